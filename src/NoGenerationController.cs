@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds no behaviour; the block type alone gives its meaning.
+/// </summary>
+public class NoGenerationController : BaseBlock {
+}
