@@ -1,0 +1,17 @@
+// Stand-in for the Unity engine (UnityEngine): Bounds
+namespace UnityEngine
+{
+	public struct Bounds
+	{
+		public Vector3 center;
+		public Vector3 size;
+
+		public Bounds(Vector3 center, Vector3 size)
+		{
+			this.center = center;
+			this.size = size;
+		}
+
+		public Vector3 min { get { return center - size * 0.5f; } }
+	}
+}

@@ -1,0 +1,112 @@
+// Stand-in for the Unity engine (UnityEngine): Component, a part attached to a GameObject, with the Unity 4 shortcuts.
+using System;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject owner;
+
+		public GameObject gameObject
+		{
+			get { return owner; }
+		}
+
+		public Transform transform
+		{
+			get { return owner.transform; }
+		}
+
+		public override string name
+		{
+			get { return owner.name; }
+			set { owner.name = value; }
+		}
+
+		public string tag
+		{
+			get { return owner.tag; }
+			set { owner.tag = value; }
+		}
+
+		public Renderer renderer
+		{
+			get { return owner.renderer; }
+		}
+
+		public Camera camera
+		{
+			get { return owner.camera; }
+		}
+
+		public AudioSource audio
+		{
+			get { return owner.audio; }
+		}
+
+		public Collider collider
+		{
+			get { return owner.collider; }
+		}
+
+		public Animation animation
+		{
+			get { return owner.animation; }
+		}
+
+		public GUIText guiText
+		{
+			get { return owner.guiText; }
+		}
+
+		public T GetComponent<T>() where T : Component
+		{
+			return owner.GetComponent<T>();
+		}
+
+		public Component GetComponent(Type type)
+		{
+			return owner.GetComponent(type);
+		}
+
+		public T[] GetComponents<T>() where T : Component
+		{
+			return owner.GetComponents<T>();
+		}
+
+		public T GetComponentInChildren<T>() where T : Component
+		{
+			return owner.GetComponentInChildren<T>();
+		}
+
+		public T[] GetComponentsInChildren<T>() where T : Component
+		{
+			return owner.GetComponentsInChildren<T>();
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
+		{
+			return owner.GetComponentsInChildren<T>(includeInactive);
+		}
+
+		public void SendMessage(string methodName)
+		{
+			owner.SendMessage(methodName);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			owner.SendMessage(methodName, value);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			owner.SendMessage(methodName, value, options);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			owner.SendMessage(methodName, options);
+		}
+	}
+}

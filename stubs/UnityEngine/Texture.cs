@@ -1,0 +1,19 @@
+// Stand-in for the Unity engine (UnityEngine): Texture, an image's size (no pixels are drawn).
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		internal int widthValue;
+		internal int heightValue;
+
+		public virtual int width
+		{
+			get { return widthValue; }
+		}
+
+		public virtual int height
+		{
+			get { return heightValue; }
+		}
+	}
+}

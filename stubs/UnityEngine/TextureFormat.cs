@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine (UnityEngine): TextureFormat
+namespace UnityEngine
+{
+	public enum TextureFormat
+	{
+		RGBA32 = 4,
+		ARGB32 = 5
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for the Unity engine (UnityEngine): WaitForSeconds, a coroutine wait of game time.
+namespace UnityEngine
+{
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float seconds;
+
+		public WaitForSeconds(float seconds)
+		{
+			this.seconds = seconds;
+		}
+	}
+}
