@@ -1,0 +1,54 @@
+// Stand-in for 2D Toolkit: tk2dSprite keeps the sprite name, colour and scale the game sets, and carries the renderer the code switches.
+using UnityEngine;
+
+public class tk2dSprite : MonoBehaviour
+{
+	public string spriteName;
+	public Color color = Color.white;
+	public Vector3 scale = new Vector3(1f, 1f, 1f);
+
+	protected void Awake()
+	{
+		if (GetComponent<Renderer>() == null)
+			gameObject.AddComponent<Renderer>();
+	}
+
+	public void SetSprite(string name)
+	{
+		spriteName = name;
+	}
+
+	public void ForceBuild()
+	{
+	}
+
+	// A unit quad times the sprite's scale, in the sprite's own space.
+	public Bounds GetBounds()
+	{
+		return new Bounds(Vector3.zero, new Vector3(scale.x, scale.y, 0f));
+	}
+
+	// Like the plug-in, leaves a new "SpriteCollection" object in the scene beside the sprite.
+	public static GameObject CreateFromTexture(Texture2D texture, tk2dSpriteCollectionSize size, Rect region, Vector2 anchor)
+	{
+		new GameObject("SpriteCollection");
+		GameObject go = new GameObject("Sprite");
+		tk2dSprite sprite = go.AddComponent<tk2dSprite>();
+		sprite.spriteName = texture != null ? texture.name : null;
+		return go;
+	}
+}
+
+public class tk2dSpriteCollectionSize
+{
+	public float width;
+	public float height;
+
+	public static tk2dSpriteCollectionSize Explicit(float width, float height)
+	{
+		tk2dSpriteCollectionSize size = new tk2dSpriteCollectionSize();
+		size.width = width;
+		size.height = height;
+		return size;
+	}
+}
