@@ -1,5 +1,4 @@
 using UnityEngine;
-using TouchScript.Examples.Cube;
 using Core;
 using Core.Render;
 using Core.Helpers;

@@ -1,5 +1,5 @@
 using System;
-using LoaderOnXml;
+using static LoaderOnXml;
 using UnityEngine;
 using System.Collections.Generic;
 
@@ -26,6 +26,8 @@ public class BlockData
         UNKNOWN = -1,
 
         REGULAR = 0,
+        NORMAL = REGULAR,
+        NONE = REGULAR,
         NO_GENERATION,
         NO_GENERATION2,
         GNOME,

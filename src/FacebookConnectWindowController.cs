@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Core.Helpers;
 using System.Collections.Generic;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// Dialog that links a Facebook account; state 0 is the offer, 1 is connecting, 2 shows the result

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// Help dialog with a close button and support and follow-us links.

@@ -1,4 +1,4 @@
-using LoaderOnXml;
+using static LoaderOnXml;
 using UnityEngine;
 using System.Collections.Generic;
 

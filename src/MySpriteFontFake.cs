@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using SyveTor.FMWP.Core;
-using SyveTor.FMWP.Utils;
 
 /// <summary>
 /// Writes each character into preplaced children named sym1, sym2 and so on, plus their shadows;

@@ -1,7 +1,5 @@
 using UnityEngine;
-using TouchScript.Examples.Cube;
 using Core;
-using Core.Settings;
 using Core.Helpers;
 
 public class SlotWinComboLineController : MonoBehaviour {

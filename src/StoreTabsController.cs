@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.Controls;
 using Core;
-using Core.Events;
 using Core.Parsing;
 
 public class StoreTabsController : MonoBehaviour 
@@ -131,10 +130,12 @@ public class StoreTabsController : MonoBehaviour
             }
 
             ActiveTab = tab;
+            Children.Clear();
             Transform newTab = null;
             if (ActiveTab != null && ActiveTab != string.Empty)
             {
                 newTab = transform.Find("Items/" + ActiveTab);
+                List = newTab;
                 Debug.Log("Active: " + ActiveTab);
 
                 GameAudio.Play("TabChange");
@@ -163,6 +164,7 @@ public class StoreTabsController : MonoBehaviour
                     obj.transform.localPosition = pos;
 
                     obj.GetComponent<StoreItemController>().SetData(dictItem[i]);
+                    Children.Add(obj.transform);
                 }
             }
         }

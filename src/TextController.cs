@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TouchScript.Examples.Cube;
 using Core;
 using Core.Helpers;
 using Core.Parsing;

@@ -199,7 +199,7 @@ public class TutorialController : MonoBehaviour {
 						Position pos = new Position(i, j + offsetHeight);
 						if (GPC.blocksData.ContainsKey(pos))
 						{
-							GameObject block = GPC.blocksData[pos];
+							GameObject block = GPC.blocksData[pos].gameObject;
 							BaseBlock baseBlock = block.GetComponent<BaseBlock>();
 							
 							// Matching blocks are skipped so they stay lit; every other visible

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TouchScript.Examples.Cube;
 using System.Collections.Generic;
 using Core;
 

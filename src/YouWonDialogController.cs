@@ -1,8 +1,6 @@
 using UnityEngine;
-using TouchScript.Examples.Cube;
 using System.Collections.Generic;
 using Core;
-using Core.Settings;
 using Core.Helpers;
 using Core.Render;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.Controls;
 using UnityEngine;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// Invite list of 10 friend rows that scroll by dragging and hide any row outside the visible area.

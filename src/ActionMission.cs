@@ -1,0 +1,9 @@
+/// <summary>
+/// What ManagerMission passes on to each mission.
+/// </summary>
+public enum ActionMission
+{
+    OnDelBlock,
+    OnMatch,
+    OnEndMatch
+}
