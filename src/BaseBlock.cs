@@ -9,6 +9,8 @@ public abstract class BaseBlock : MonoBehaviour{
         /// Sleep is the only state from which a neighbour may start a chained move.
         /// </summary>
         Sleep,          // Блок может исчезнуть
+        Awake = Sleep,
+        Active = Sleep,
         Moved,          // Блок двигается и можно сделать NoGeneration сразу
         Destroy,        // Блок ломается но его нельзя использовать как NoGeneration
         Already_Processed,
@@ -278,7 +280,7 @@ public abstract class BaseBlock : MonoBehaviour{
         return null;
     }
 
-    public tk2dSprite CreateSprite(string name, string sprite, float layer) {
+    public tk2dSprite CreateSprite(string name, string sprite, float layer = 0f) {
         return CreateSprite(name, sprite, layer, 0.0f, 0.0f);
     }
 
