@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using TouchScript.Examples.Cube;
 using Core;
 using Core.Helpers;
 using Core.Parsing;
@@ -151,10 +150,7 @@ public class SlotMachineController : MonoBehaviour {
 			if (spinsStop != null) {
 				for(int i = 0; i < COUNT_SPINS; i++) {
 					for(int j = 0; j < 3; j++) {
-                        // "{0:0}{0:0}" uses argument 0 twice, giving "spin11", "spin22", "spin33";
-                        // it does not produce "spin12". The stoppedSpins lookup depends on this
-                        // exact format.
-                        string spin_name = "spin" + String.Format("{0:0}{0:0}", i + 1, j + 1);
+                        string spin_name = "spin" + String.Format("{0:0}{1:0}", i + 1, j + 1);
 						GameObject spin = spinsStop.Search(spin_name);
 						if (spin != null) {
 							stoppedSpins[i,j] = spin;
@@ -389,9 +385,7 @@ public class SlotMachineController : MonoBehaviour {
                 gettedCombo = new ProfileData.SlotMachineWinCombo();
                 gettedCombo.id = int.Parse(item["id"].ToString());
                 string[] combo_ids = item["combo"].ToString().Split(',');
-                // The copy is bounded by the split count and by the key count of the response, not
-                // by the size of gettedCombo.combo.
-                for (int i = 0; (i < combo_ids.Length) && (i < item.Count); i++) {
+                for (int i = 0; (i < combo_ids.Length) && (i < gettedCombo.combo.Length); i++) {
                     gettedCombo.combo[i] = int.Parse(combo_ids[i]);
                 }
 
