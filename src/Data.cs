@@ -170,11 +170,12 @@ public sealed class Data
 
     /// <summary>
     /// Each entry must carry "id", "day", "coins", "lives" and "spins"; only "gems" is optional.
-    /// Dictionary.Add throws on a repeated id, including ids from an earlier call, since the list
-    /// is never cleared here.
+    /// The list is cleared first, so a later loading replaces it; Dictionary.Add throws on an id
+    /// repeated within one answer.
     /// </summary>
     public void SetupDailyBonuses(List<Dictionary<string, object>> dailyList)
     {
+        Instance.dailyBonusesList.Clear();
         foreach (Dictionary<string, object> item in dailyList)
         {
             DailyBonusData data = new DailyBonusData();

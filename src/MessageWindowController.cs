@@ -24,7 +24,7 @@ public class MessageWindowController : MonoBehaviour
 
         // Disables the interface buttons while the message is open; only the close button turns
         // them back on.
-        THHelper.SetEnableButtonSet(GameObject.Find("interfaceButtons"), false);// disable buttons for push
+        EnableButtons("interfaceButtons", false);// disable buttons for push
 	}
 	
 	void Update ()
@@ -47,9 +47,21 @@ public class MessageWindowController : MonoBehaviour
 		{
 			THHelper.EnableMapControl(true);
 			GetComponent<EventDispatcher>().SendEvent("MessageWindowClose", gameObject);
-            THHelper.SetEnableButtonSet(GameObject.Find("interfaceButtons"), true);
-            THHelper.SetEnableButtonSet(GameObject.Find("levels"), true);
+            EnableButtons("interfaceButtons", true);
+            EnableButtons("levels", true);
 			Object.Destroy(this.gameObject);
+		}
+	}
+	
+	/// <summary>
+	/// The map's button sets; scenes without them (a level) are passed over.
+	/// </summary>
+	static void EnableButtons(string name, bool enable)
+	{
+		GameObject buttons = GameObject.Find(name);
+		if (buttons != null)
+		{
+			THHelper.SetEnableButtonSet(buttons, enable);
 		}
 	}
 	

@@ -359,7 +359,7 @@ string answer_shop_items = "{\"response\":["
          {
              if (lives + count > 5)
              {
-                 count = 5 - lives;
+                 count = Math.Max(0, 5 - lives);
              }
 
              lives += count;
@@ -368,7 +368,6 @@ string answer_shop_items = "{\"response\":["
 
              if (lives >= 5)
              {
-                 lives = 5;
                  // Full lives stop the timer so it restarts on the next loss.
                  lastDecLiveTime = 0;
              }
