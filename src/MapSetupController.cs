@@ -38,9 +38,9 @@ public class MapSetupController : MonoBehaviour {
 			int missing = sz - Data.Instance.levelsData.levels.Count;
 			for(int i = 0; i < missing; i++)
 			{
-				// New entries are three zeros; slot 0 is the unlocked flag and slot 2 the star
-				// count.
-				int[] stars = new int[3];
+				// New entries are five zeros, as LevelsData makes them; slot 0 is the unlocked
+				// flag and slot 2 the star count.
+				int[] stars = new int[5];
 				Data.Instance.levelsData.levels.Add(stars);
 			}
 		}

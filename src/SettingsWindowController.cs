@@ -288,8 +288,7 @@ public class SettingsWindowController : MonoBehaviour
         Data.Instance.profileData.isFacebookConnected = connected_;
         Data.Instance.profileData.FacebookId = id;
         connected = connected_;
-        // Called on both connect and disconnect.
-        Data.Instance.profileData.IncFacebookStuff();
+        if (connected_) Data.Instance.profileData.IncFacebookStuff();
         Data.Instance.Save();
         Data.Instance.saveProgressToServer = true;
 

@@ -16,6 +16,8 @@ static class GameWorld
 	public static void Fresh()
 	{
 		EngineHost.Reset();
+		// The game's static event hub would still call the last world's objects (Reset sends no OnDestroy).
+		EventManager.Clear();
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(EngineHost.PersistentDataPath);
 		Data data = Data.Instance;
