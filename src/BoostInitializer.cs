@@ -38,6 +38,11 @@ public class BoostInitializer : MonoBehaviour
         {
             boosts[i].GetComponent<tk2dSprite>().SetSprite("add_boost_white");
             boosts[i].GetComponent<tk2dButton>().enabled = false;
+            boosts[i].ButtonPressedEvent += PressBoost;
+            if (boosts[i].transform.FindChild("buttonCancel") != null)
+            {
+                boosts[i].transform.FindChild("buttonCancel").GetComponent<tk2dButton>().ButtonPressedEvent += OnCancelBoost;
+            }
             Transform t = boosts[i].transform.FindChild("boostImg");
             if (t != null)
             {

@@ -109,6 +109,7 @@ public class MapBoostInfo : MonoBehaviour
 		
 		// Runs only after the gems panel exists, because it looks up gems_back/gems_text.
 		UpdateGemsInfo();
+		transform.FindChild("button_buy").GetComponent<tk2dButton>().ButtonPressedEvent += Buy;
 		GameObjectHelper.SetText(transform.FindChild("button_buy/price"), price.ToString());
 		// description
 		string desc = (boostInfo["description"] as string != null) ? boostInfo["description"] as string : string.Empty;
