@@ -400,7 +400,7 @@ public class BoxController : MonoBehaviour
 
 
 	/// <summary>
-	/// cache_art is never assigned here, so each call builds a new sprite child.
+	/// Builds the icon sprite once; null when the artefact has no image.
 	/// </summary>
 	public tk2dSprite LoadArtefactIcon()
 	{
@@ -423,7 +423,8 @@ public class BoxController : MonoBehaviour
 			go.transform.parent = transform;
 			go.transform.localPosition = new Vector3( 0, 0, -0.5f);
 
-			return go.GetComponent< tk2dSprite >();
+			cache_art = go.GetComponent< tk2dSprite >();
+			return cache_art;
 		}
 		else
 			return null;
@@ -434,6 +435,8 @@ public class BoxController : MonoBehaviour
 		{
 			art_icon.gameObject.SetActive( true );
 			tk2dSprite spr = LoadArtefactIcon();
+			if ( spr == null )
+				return;
 
 			Color col = spr.color;
 			col.a = 0.5f;
@@ -538,11 +541,12 @@ public class BoxController : MonoBehaviour
 					if ( game.freeze )
 						return;
 
-					gameInterfaceController.DecClick();
-
 					game.UnLockAllBoxes();
 				
 					game.DelBox( this );
+
+					// Counted after the move, as the last move may end the level.
+					gameInterfaceController.DecClick();
 				} 
 				else
 				{
@@ -551,8 +555,8 @@ public class BoxController : MonoBehaviour
 					// is never removed.
 					if ( !Set_Get_Grass && !SetGlassActive && count > 0 && !Set_Get_Lock && color != BoxColor.lava && color != BoxColor.glass && type == BoxType.ColorBox )
 					{
-						gameInterfaceController.DecClick();
 						game.DelColorBoxes( this );
+						gameInterfaceController.DecClick();
 					}
 				}
 			
@@ -688,7 +692,7 @@ public class BoxController : MonoBehaviour
 			{
 				if ( neighbor.color == color || neighbor.color == BoxColor.hamer )
 				{
-					if ( !neighbor.Checked && !neighbor.SetGlassActive && !Set_Get_Lock && !neighbor.find_wooden_checker )
+					if ( !neighbor.Checked && !neighbor.SetGlassActive && !neighbor.Set_Get_Lock && !neighbor.find_wooden_checker )
 					{
 						// A plank loses one level each time the search reaches it.
 						// find_wooden_checker stops it from being damaged twice or spreading the
@@ -716,6 +720,9 @@ public class BoxController : MonoBehaviour
 		
 		foreach ( BoxController a in temparyBox ) 
 		{
+			// Already taken in by an earlier neighbour's search; listing it again would count it twice.
+			if ( a.Checked )
+				continue;
 			if ( !a.find_wooden_checker && !a.Set_Get_Grass )
 				listBox.AddRange( a.SameColorNeighbors() );
 			else

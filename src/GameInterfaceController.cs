@@ -44,7 +44,8 @@ public class GameInterfaceController : MonoBehaviour
 		LoadActualBack();
 
 		Core.Helpers.GameObjectHelper.SetText(GameObject.Find("levelTitle"), "Level " + (Data.Instance.levelsData.currentLevel + 1));
-		Core.Helpers.GameObjectHelper.SetText(GameObject.Find("text_score"), "0");
+		textScore = GameObject.Find("text_score");
+		Core.Helpers.GameObjectHelper.SetText(textScore, "0");
 
 		var interfaceTop = GameObject.Find("Interface/interface_top");
 		if(interfaceTop != null)
@@ -264,7 +265,8 @@ public class GameInterfaceController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Lowers the move count and its display only in moves mode; in time mode it does nothing.
+	/// Lowers the move count and its display only in moves mode, and reports the last move; in
+	/// time mode it does nothing.
 	/// </summary>
 	public void DecClick()
 	{
@@ -279,6 +281,10 @@ public class GameInterfaceController : MonoBehaviour
 					tfValue.GetComponent<tk2dTextMesh>().text = clickLimit.ToString();
 					tfValue.GetComponent<tk2dTextMesh>().ForceBuild();
 				}
+			}
+			if(clickLimit == 0)
+			{
+				GetComponent<EventDispatcher>().SendEvent("GameInterfaceEndOfSteps", gameObject);
 			}
 		}
 	}
@@ -297,7 +303,7 @@ public class GameInterfaceController : MonoBehaviour
 				if(goTimeOrSteps != null)
 				{
 					string val_str = Core.Format.Converter.SecondsToTimeString(timeLimit - curSeconds);
-					Core.Helpers.GameObjectHelper.SetText(goTimeOrSteps, val_str);
+					Core.Helpers.GameObjectHelper.SetText(goTimeOrSteps.transform.FindChild("value"), val_str);
 				}
 
 				// Sends the end-of-time event once and then clears time_timer, which stops Update
@@ -471,6 +477,7 @@ public class GameInterfaceController : MonoBehaviour
 			bool hsValue = Data.Instance.levelsData.levels[curLevel][3] == 0? false : true;
 			finalWindow.GetComponent<LevCompleteWindowController>().highScoreFlag = hsValue;
 			finalWindow.GetComponent<LevCompleteWindowController>().levelWin = isWin;
+			finalWindow.GetComponent<LevCompleteWindowController>().star = isWin ? Data.Instance.levelsData.levels[curLevel][2] : 0;
 		}
 	}
 	private bool finish_start1 = false; 

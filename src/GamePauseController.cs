@@ -1,5 +1,4 @@
 using UnityEngine;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// In-game pause menu. Gameplay and the timer resume only on resume or exit.
@@ -47,6 +46,7 @@ public class GamePauseController : MonoBehaviour {
 		if(btn.name == "resume_button" || btn.name == "exit_button"){
 			EventManager.CreateEvent("ChangeStatusActive", true);
 			EventManager.CreateEvent("ResumeTimer", null);
+			if(game != null) game.Resume();
 			Destroy(gameObject);
 		} else
 		if( (btn.name == "restart_button" ) ||

@@ -34,9 +34,8 @@ public class GameplayController : MonoBehaviour {
 	private float distance = 64;
 
 	/// <summary>
-	/// This is evaluated when the instance is created, from the static sizes as they are at that
-	/// moment. With the defaults of 9 visible and 18 total rows it gives 9. LoadXmlMap changes
-	/// boxesYSize later, but that does not recompute this value.
+	/// The first row of the start window: rows above one screen. GenerateBoxes recomputes it once
+	/// LoadXmlMap has set this level's boxesYSize.
 	/// </summary>
 	private int startYLevel = boxesYScreenSize < boxesYSize ? boxesYSize - boxesYScreenSize : 0;
     private List<int> use_color_generation = new List<int>(){0,1,2,3,4,5};
@@ -89,8 +88,7 @@ public class GameplayController : MonoBehaviour {
     public int last_score = 0;
 
 	/// <summary>
-	/// There is one tracker per level target. KillBoxes is run on every tracker for every removed
-	/// box, so each tracker counts removals for all targets, not only its own.
+	/// There is one tracker per level target; KillBoxes counts a removed box for its own target.
 	/// </summary>
 	public class BlockFinishInfo
 	{
@@ -100,7 +98,7 @@ public class GameplayController : MonoBehaviour {
         public int treasures_collected = 0;         // Собрано артефактов
         public int gnomes_collected = 0;            // Спасено гномов
 
-		public void KillBoxes(BoxController kill_box)
+		public void KillBoxes(BoxController kill_box, int target)
 		{
 			BoxController box = kill_box;
 			// Counts every removal, walls and fillers included, for the percentage target.
@@ -109,12 +107,12 @@ public class GameplayController : MonoBehaviour {
 
 			for (int i = 0; i < Data.Instance.levelsData.currentTarget.Count; i++)
 			{
+				if (i != target)
+					continue;
 				if (Data.Instance.levelsData.currentTarget[i] == LevelsData.TARGET_BLOCKS_COUNT_OF_COLOR && box.color == (BoxController.BoxColor)Data.Instance.levelsData.targetParams[i][1])
 					blocks_count_of_color += 1;								// Если была цель 'собрать определенный цвет', то увеличим счетчик блоков выбранного цвета
 				else if (Data.Instance.levelsData.currentTarget[i] != LevelsData.TARGET_BLOCKS_COUNT_OF_COLOR)
 				{
-					// Every non-colour target increments this once for each removal, so a box can
-					// add more than 1 when there are several targets.
 					blocks_count_of_color += 1;
 					// Если цель собрать проценты или набрать очков, то увеличим счетчик блоков выбранного цвета независимо от того, какого был цвета убитый блок
 				}
@@ -544,10 +542,9 @@ public class GameplayController : MonoBehaviour {
             objs.Remove(zero);
             BoxController first = objs[UnityEngine.Random.Range(0, objs.Count - 1)];
             objs.Remove(first);
-            // Both calls read local_id after the first SetColor has already run on zero. The swap
-            // therefore depends on SetColor and local_id as BoxController defines them.
+            int zero_id = zero.local_id;
             zero.SetColor(first.local_id);
-            first.SetColor(zero.local_id);
+            first.SetColor(zero_id);
         }
 
 		Debug.Log("Deactive Color Repleac");
@@ -950,12 +947,12 @@ public class GameplayController : MonoBehaviour {
         Transform messageWindow = InterfaceHelper.ShowMessage("Exit Level", "Are you sure?", "Yes", "Cancel");//Остановка игры
         messageWindow.GetComponent<EventDispatcher>().AddListener(gameObject);
 	}
-	void OnEvent_MessageWindowOK(GameObject sender)
+	void OnEvent_MessageWindowOk(GameObject sender)
 	{
         FinnishGame(false, false, false);
 		Destroy(sender.gameObject);
 	}
-    void OnEvent_MessageWindowMessageWindowClose(GameObject sender)
+    void OnEvent_MessageWindowClose(GameObject sender)
 	{
 		Resume();
 	}
@@ -1031,11 +1028,11 @@ public class GameplayController : MonoBehaviour {
                 GameAudio.Play("DwarfSuccessEndLevel");
             }
             Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel][0] = 1;
-            // Compared against the stored score before that score is overwritten below. The stored
-            // score is replaced even when it was higher.
+            // Compared against the stored score; only a higher score replaces it.
             bool bestScore = Data.Instance.levelsData.currentScore > Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel][1];
             GameAudio.Play(bestScore ? "HighScore" : "WithoutHighScore");
-            Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel][1] = Data.Instance.levelsData.currentScore;
+            if (bestScore)
+                Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel][1] = Data.Instance.levelsData.currentScore;
             int stars;
             // scoreForStars[1] and [2] are the two- and three-star thresholds, and any win gets at
             // least one star.
@@ -1046,7 +1043,8 @@ public class GameplayController : MonoBehaviour {
             else
                 stars = 1;
             
-            Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel][2] = stars;
+            if (stars > Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel][2])
+                Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel][2] = stars;
             Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel][3] = bestScore ? 1 : 0;
             Data.Instance.Save();
         }
@@ -1082,32 +1080,13 @@ public class GameplayController : MonoBehaviour {
 	{
         FinnishGame(false, true, false); 
     }
+	/// <summary>
+	/// The window has already taken the gems, so play simply goes on.
+	/// </summary>
 	void OnEvent_OutOfTimeBuy(GameObject sender)
 	{
-		if (Data.Instance.profileData.Buy(ProfileData.TIME_PACKET_PRIZE, 0))
-		{
-			Resume();
-            freeze = false;
-		}
-		else
-		{
-			GameObject prefab = Instantiate(Resources.Load("Prefabs/interface_elements/NotEnoughGoldWindow")) as GameObject;
-			
-			if (prefab != null)
-			{
-				GameObject closeButton = prefab.Search("closeButton");
-				if (closeButton != null)
-				{
-					closeButton.GetComponent<tk2dButton>().ButtonPressedEvent += HandleButtonPressedEvent;
-				}
-				
-				GameObject buyButton = prefab.Search("buyButton");
-				if (buyButton != null)
-				{
-					buyButton.GetComponent<tk2dButton>().ButtonPressedEvent += HandleButtonPressedEvent;
-				}
-			}			
-		}
+		Resume();
+		freeze = false;
 	}
     void HandleButtonPressedEvent (tk2dButton source)
     {
@@ -1626,6 +1605,7 @@ public class GameplayController : MonoBehaviour {
         Debug.Log("Generate Boxes");
         box_glass.Clear();
 		LoadXmlMap();
+        startYLevel = boxesYScreenSize < boxesYSize ? boxesYSize - boxesYScreenSize : 0;
         Dictionary<string, BoxController> FindAttach_Art = new Dictionary<string, BoxController>();
         for (int i = 0; i < boxesXSize; i++)
         {
@@ -1648,8 +1628,8 @@ public class GameplayController : MonoBehaviour {
                         if (zoneInfo.no_gen2)
                         {
                             NewBox = Instantiate(fixElPrefab) as Transform;
-                            NewBox.GetComponent<BoxController>().type = BoxController.BoxType.ColorBox;
-                            NewBox.GetComponent<BoxController>().color = BoxController.BoxColor.NoGen2;
+                            NewBox.GetComponent<BoxController>().type = global::BoxController.BoxType.ColorBox;
+                            NewBox.GetComponent<BoxController>().color = global::BoxController.BoxColor.NoGen2;
                             NewBox.Find("box_picture").gameObject.SetActive(false);
                             nogen2_pos.Add(new Position(i, j));
                         }
@@ -1658,14 +1638,14 @@ public class GameplayController : MonoBehaviour {
 
                             // Uses the non-short-circuit | operator; both comparisons are
                             // evaluated either way.
-                            if (zoneInfo.ID == BoxController.GNOME_ID | zoneInfo.ID == BoxController.WALL_SOLID_ID)
+                            if (zoneInfo.ID == global::BoxController.GNOME_ID | zoneInfo.ID == global::BoxController.WALL_SOLID_ID)
                             {
-                                if (zoneInfo.ID == BoxController.GNOME_ID)
+                                if (zoneInfo.ID == global::BoxController.GNOME_ID)
                                 {
                                     gnome_count++;
                                     NewBox = Instantiate(gnomePrefab) as Transform;
                                 }
-                                else if (zoneInfo.ID == BoxController.WALL_SOLID_ID)
+                                else if (zoneInfo.ID == global::BoxController.WALL_SOLID_ID)
                                 {
                                     NewBox = Instantiate(fixElPrefab) as Transform;
                                     NewBox.Find("box_picture").gameObject.SetActive(zoneInfo.Visible);
@@ -1952,9 +1932,9 @@ public class GameplayController : MonoBehaviour {
             Data.Instance.levelsData.AddScore(ProfileData.BOX_PRIZE * box.boosters);
         }
 
-        foreach (BlockFinishInfo blockInfo in blocks_finish_info)
+        for (int i = 0; i < blocks_finish_info.Count; i++)
         {
-            blockInfo.KillBoxes(box);
+            blocks_finish_info[i].KillBoxes(box, i);
         }
 
         CheckComplead();
@@ -2428,24 +2408,19 @@ public class GameplayController : MonoBehaviour {
 	}
     /// <summary>
     /// A rune fires only on a neighbour in line with its direction: the same column for vertical
-    /// runes and the same row for horizontal ones. It reads zone_box, so runes without zone data
-    /// never fire.
+    /// runes and the same row for horizontal ones.
     /// </summary>
     bool IsRuneDestr(BoxController cont, BoxController cont2)
     {
         if (cont.Set_Get_Rune)
         {
-            InfoZone zone = cont.zone_box;
-            if (zone != null)
+            if (cont.SetVerRune == InfoZone.state_vet.Vertival && cont2.boxPos.x == cont.boxPos.x)
             {
-                if (zone.Vertec == InfoZone.state_vet.Vertival && cont2.boxPos.x == cont.boxPos.x)
-                {
-                    return true;
-                }
-                else if (zone.Vertec == InfoZone.state_vet.Horizontal && cont2.boxPos.y == cont.boxPos.y)
-                {
-                    return true;
-                }
+                return true;
+            }
+            else if (cont.SetVerRune == InfoZone.state_vet.Horizontal && cont2.boxPos.y == cont.boxPos.y)
+            {
+                return true;
             }
         }
         return false;

@@ -28,7 +28,7 @@ public class InfoZone  {
 	public bool no_gen2;
 	public int Attach_ID;
 	public string icon_gig_artefact = string.Empty;
-	public int Boosters;
+	public int Boosters = 1;
 
 	public Info_Artefact Artefact_Info;
 	public string name_texture_wall = string.Empty;
