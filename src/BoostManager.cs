@@ -277,9 +277,9 @@ public class BoostManager : MonoBehaviour
         if (!GameObject.Find("_Interface"))
             return;
 
-        // Passing true pauses the timer and false resumes it; nothing happens when no "_Interface"
+        // Passing true resumes the timer and false pauses it; nothing happens when no "_Interface"
         // object exists.
-        EventManager.CreateEvent(flag ? "PauseTimer" : "ResumeTimer", null);
+        EventManager.CreateEvent(flag ? "ResumeTimer" : "PauseTimer", null);
     }
 
     public Vector3 GetPosNextBoost()

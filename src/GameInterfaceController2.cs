@@ -26,6 +26,7 @@ public class GameInterfaceController2 : MonoBehaviour
         // Until this runs, UpdateInfo returns without drawing, since it reads star thresholds from
         // this controller.
         GPC = gpc;
+        this.gpc = gpc;
         UpdateInfo();
     }
 
@@ -244,6 +245,7 @@ public class GameInterfaceController2 : MonoBehaviour
 
 	void UpdateInterface(object obj)
 	{
+		if (gpc == null) return;
 		// The argument overrides one of these: a float is time left, an int is moves left. Moves
 		// win whenever they are non-zero.
 		int click = gpc.lvlSettings.Click;
@@ -534,7 +536,7 @@ public class GameInterfaceController2 : MonoBehaviour
             {
                 Destroy(settWindow);
                 GameplayController gameController = GameObject.Find("GameField").GetComponent<GameplayController>();
-                gameController.Resume();
+                if (gameController != null) gameController.Resume();
                 pauseNow = false;
             }
             else

@@ -52,7 +52,8 @@ public class LevCompleteWindowController : MonoBehaviour
                 Data.Instance.levelsData.lastMaxCompletedLevel = Data.Instance.levelsData.currentLevel;
             }
 			// unlock next level
-			Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel + 1][0] = 1;
+			if (Data.Instance.levelsData.currentLevel + 1 < Data.Instance.levelsData.levels.Count)
+				Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel + 1][0] = 1;
 			// gem
 			if (Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel][2] == 3 && Data.Instance.levelsData.levels[Data.Instance.levelsData.currentLevel][4] == 0)
 			{
