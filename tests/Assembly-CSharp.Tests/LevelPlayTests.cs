@@ -318,9 +318,7 @@ public class LevelPlayTests
 	[Fact]
 	public void BoostsActOnTheFieldAndACancelReturnsTheCharge()
 	{
-		LevelScene.Open(0);
-		LevelScene.Settle();
-		Dictionary<BoostType, BaseBoost> boosts = LevelScene.Boosts(BoostType.Magic_Hammer, BoostType.Bomb, BoostType.Color_Dynamite, BoostType.Magic_Magnet);
+		Dictionary<BoostType, BaseBoost> boosts = LevelScene.OpenWithBoosts(29, "level_001", BoostType.Magic_Hammer, BoostType.Bomb, BoostType.Color_Dynamite);
 		GameProcessController gpc = LevelScene.Gpc;
 
 		LevelScene.UseBoost(boosts[BoostType.Magic_Hammer], 4, 4);
@@ -331,23 +329,24 @@ public class LevelPlayTests
 		LevelScene.UseBoost(boosts[BoostType.Color_Dynamite], 7, 1);
 		Assert.Equal(71 - 18, gpc.blocksData.Count);
 		Assert.DoesNotContain(gpc.blocksData.Values, delegate(BaseBlock block) { return block.Data.color == BlockData.BLOCK_COLOR.YELLOW; });
+		LevelScene.UseBoost(boosts[BoostType.Magic_Hammer], -1, -1);
+		Assert.Equal(0, boosts[BoostType.Magic_Hammer].Count);
+		boosts[BoostType.Magic_Hammer].transform.Find("buttonCancel").GetComponent<tk2dButton>().Press();
+		Assert.Equal(1, boosts[BoostType.Magic_Hammer].Count);
+		Assert.Equal("x1", boosts[BoostType.Magic_Hammer].transform.Find("count").GetComponent<tk2dTextMesh>().text);
+		Assert.Equal(GameProcessController.GameState.Complead, gpc.StateGame);
+
+		boosts = LevelScene.OpenWithBoosts(45, "level_002", BoostType.Master_key, BoostType.Vine_Clipper, BoostType.Magic_Magnet);
+		gpc = LevelScene.Gpc;
+		Assert.False(boosts.ContainsKey(BoostType.Bomb));
+		BaseBlock locked = gpc.blocksData[new Position(3, 4)];
+		BaseBlock grass = gpc.blocksData[new Position(2, 1)];
+		Assert.True(locked.GetObstacles.GetLockMatch && grass.GetObstacles.GetLockMatch);
 		Dictionary<BaseBlock, Position> before = new Dictionary<BaseBlock, Position>();
 		foreach (KeyValuePair<Position, BaseBlock> cell in gpc.blocksData)
 			before.Add(cell.Value, cell.Key);
 		LevelScene.UseBoost(boosts[BoostType.Magic_Magnet], -1, -1);
 		Assert.Contains(gpc.blocksData, delegate(KeyValuePair<Position, BaseBlock> cell) { return !before[cell.Value].Equals(cell.Key); });
-		LevelScene.UseBoost(boosts[BoostType.Magic_Hammer], -1, -1);
-		Assert.Equal(0, boosts[BoostType.Magic_Hammer].Count);
-		boosts[BoostType.Magic_Hammer].CancelBoost();
-		Assert.Equal(1, boosts[BoostType.Magic_Hammer].Count);
-		Assert.Equal(GameProcessController.GameState.Complead, gpc.StateGame);
-
-		LevelScene.Open(1);
-		LevelScene.Settle();
-		boosts = LevelScene.Boosts(BoostType.Master_key, BoostType.Vine_Clipper);
-		BaseBlock locked = LevelScene.Gpc.blocksData[new Position(3, 4)];
-		BaseBlock grass = LevelScene.Gpc.blocksData[new Position(2, 1)];
-		Assert.True(locked.GetObstacles.GetLockMatch && grass.GetObstacles.GetLockMatch);
 		LevelScene.UseBoost(boosts[BoostType.Master_key], -1, -1);
 		LevelScene.UseBoost(boosts[BoostType.Vine_Clipper], -1, -1);
 		Assert.False(locked.GetObstacles.GetLockMatch || grass.GetObstacles.GetLockMatch);
@@ -392,6 +391,59 @@ public class LevelPlayTests
 		Assert.False(locked.GetObstacles.GetLockMatch);
 		Assert.Same(wall, gpc.blocksData[new Position(0, 4)]);
 		Assert.False(wall.CheckDestroy());
+	}
+
+	[Fact]
+	public void IceCracksUnderADropLavaOnEachFallPlanksPerGroupGlassOnTheGroundRunesAlongTheirRow()
+	{
+		UnityEngine.Random.seed = 20;
+		LevelScene.Open(1);
+		LevelScene.Settle();
+		GameProcessController gpc = LevelScene.Gpc;
+		BaseBlock ice = gpc.blocksData[new Position(2, 6)];
+		BaseBlock lava = gpc.blocksData[new Position(6, 6)];
+		BaseBlock plank = gpc.blocksData[new Position(4, 2)];
+		BaseBlock glass = gpc.blocksData[new Position(1, 1)];
+
+		LevelScene.Tap(2, 7);
+		LevelScene.Settle();
+		Assert.Equal("ice_1_1", ice.GetSprite("background").spriteName);
+		LevelScene.Tap(glass);
+		LevelScene.Settle();
+		Assert.Same(glass, gpc.blocksData[new Position(1, 1)]);
+		LevelScene.Tap(1, 0);
+		LevelScene.Settle();
+		Assert.False(glass.Data.Y != 0 || glass.GetObstacles.GetLockMatch);
+		Assert.Equal(5, ice.Data.Y);
+		Assert.Equal("ice_1_1", ice.GetSprite("background").spriteName);
+
+		LevelScene.Tap(6, 3);
+		LevelScene.Settle();
+		Assert.Equal("lava_1_2", lava.GetSprite("background").spriteName);
+		Assert.Equal("wooden_planks_1", plank.GetSprite("background").spriteName);
+		LevelScene.Tap(6, 2);
+		LevelScene.Settle();
+		Assert.True(lava == null);
+		Assert.Equal("wooden_planks_1", plank.GetSprite("background").spriteName);
+		LevelScene.Tap(3, 2);
+		LevelScene.Settle();
+		Assert.True(plank == null);
+
+		UnityEngine.Random.seed = 20;
+		LevelScene.Open(2);
+		LevelScene.Settle();
+		gpc = LevelScene.Gpc;
+		BaseBlock vertical = gpc.blocksData[new Position(6, 3)];
+		BaseBlock[] row = { gpc.blocksData[new Position(1, 3)], gpc.blocksData[new Position(2, 3)], gpc.blocksData[new Position(3, 3)] };
+		Assert.Equal(0.7f, vertical.GetSprite("background").color.a);
+		LevelScene.Tap(vertical);
+		LevelScene.Settle();
+		LevelScene.Tap(row[1]);
+		LevelScene.Settle();
+
+		Assert.Same(vertical, gpc.blocksData[new Position(6, 3)]);
+		Assert.All(row, delegate(BaseBlock block) { Assert.True(block == null); });
+		Assert.Equal(2 * 10 * 2, Data.Instance.levelsData.currentScore);
 	}
 
 	[Fact]
@@ -519,25 +571,35 @@ static class LevelScene
 		Tap(block.Data.X, block.Data.Y);
 	}
 
-	/// <summary>The level's boost panel as the boost initializer hands it to the manager, two charges each.</summary>
-	public static Dictionary<BoostType, BaseBoost> Boosts(params BoostType[] types)
+	/// <summary>The next scene built holds the level's five boost slots under the boost initializer.</summary>
+	static bool withBoosts;
+
+	/// <summary>
+	/// Opens the level (as Open) with the boost slots, after the map's start-up has named the deals
+	/// rows (InitBoostTypes) and two charges of each type given are in stock; returns the slots' boosts.
+	/// </summary>
+	public static Dictionary<BoostType, BaseBoost> OpenWithBoosts(int level, string updateFrom, params BoostType[] stock)
 	{
-		GameObject manager = GameObject.Find("BoostManager");
-		tk2dButton[] buttons = new tk2dButton[types.Length];
-		List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
-		Data.Instance.levelsData.boost.Clear();
-		for (int i = 0; i < types.Length; i++)
+		string[] deals = { "Big Bomb", "Color Dynamite", "Magic Hammer", "Master Key", "", "Vine Clipper", "Magic Magnet" };
+		InitBoostTypes names = new GameObject("InitBoostTypes").AddComponent<InitBoostTypes>();
+		names.boostTypes = new InitBoostTypes.BoostNameAndType[deals.Length];
+		for (int i = 0; i < deals.Length; i++)
 		{
-			buttons[i] = GameWorld.Child(manager, "boost" + (i + 1)).AddComponent<tk2dButton>();
-			Dictionary<string, object> row = new Dictionary<string, object>();
-			row.Add("boost_type", (int)types[i]);
-			rows.Add(row);
-			Data.Instance.levelsData.boost.Add(new LevelsData.Boost_Data(types[i], 2));
+			names.boostTypes[i] = new InitBoostTypes.BoostNameAndType();
+			names.boostTypes[i].type = (BoostType)i;
+			names.boostTypes[i].name = deals[i];
+			names.boostTypes[i].sprite = deals[i];
 		}
-		manager.GetComponent<BoostManager>().Setup(buttons, rows);
+		names.Init(Data.Instance.profileData.shopData);
+		Data.Instance.levelsData.boost.Clear();
+		foreach (BoostType type in stock)
+			Data.Instance.levelsData.boost.Add(new LevelsData.Boost_Data(type, 2));
+		withBoosts = true;
+		Open(level, updateFrom);
+		Settle();
 		Dictionary<BoostType, BaseBoost> boosts = new Dictionary<BoostType, BaseBoost>();
-		for (int i = 0; i < types.Length; i++)
-			boosts.Add(types[i], buttons[i].GetComponent<BaseBoost>());
+		foreach (tk2dButton slot in GameObject.Find("BoostManager").GetComponent<BoostInitializer>().boosts)
+			boosts.Add(slot.GetComponent<BaseBoost>().GetBoostType, slot.GetComponent<BaseBoost>());
 		return boosts;
 	}
 
@@ -661,7 +723,24 @@ static class LevelScene
 
 		GameObject boosts = new GameObject("BoostManager");
 		GameWorld.Child(GameWorld.Child(boosts, "rocket_boost"), "btn").AddComponent<tk2dButton>();
-		boosts.AddComponent<BoostManager>();
+		BoostManager manager = boosts.AddComponent<BoostManager>();
+		if (withBoosts)
+		{
+			withBoosts = false;
+			BoostInitializer slots = boosts.AddComponent<BoostInitializer>();
+			slots.boostManager = manager;
+			slots.boosts = new tk2dButton[5];
+			for (int i = 0; i < slots.boosts.Length; i++)
+			{
+				GameObject slot = GameWorld.Child(boosts, "boost" + (i + 1));
+				slot.AddComponent<tk2dSprite>();
+				GameWorld.Child(slot, "count").AddComponent<tk2dTextMesh>();
+				GameObject cancel = GameWorld.Child(slot, "buttonCancel");
+				cancel.AddComponent<Renderer>();
+				cancel.AddComponent<tk2dButton>();
+				slots.boosts[i] = slot.AddComponent<tk2dButton>();
+			}
+		}
 	}
 
 	static void Prefabs()
