@@ -6,13 +6,7 @@ public static class AndroidPurchases2
 	// Test-only: the next PurchaseItem answers RESULT_OK (then reset).
 	public static bool NextPurchasePaid;
 
-	static string logInfo = string.Empty;
-
-	public static string LogInfo
-	{
-		get { return logInfo; }
-		set { logInfo = value; }
-	}
+	public static string LogInfo = string.Empty;
 
 	public static void Load()
 	{
@@ -38,14 +32,8 @@ public static class AndroidPurchases2
 	}
 }
 
-// A verified purchase as the store reports it; LitJson fills it by name.
+// A verified purchase as the store reports it; LitJson fills it by name (other fields are skipped).
 public class PurchaseInfo
 {
-	public string orderId;
-	public string packageName;
 	public string productId;
-	public long purchaseTime;
-	public int purchaseState;
-	public string developerPayload;
-	public string purchaseToken;
 }

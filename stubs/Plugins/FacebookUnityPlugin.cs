@@ -1,6 +1,4 @@
-// Stand-in for the Facebook sign-in plug-in: records calls; sign-in fails unless a test set NextLoginSucceedsWithId. Replies reach UnityGameObjectReceiverIAB2 on a later frame.
-using System.Collections.Generic;
-
+// Stand-in for the Facebook sign-in plug-in: sign-in fails unless a test set NextLoginSucceedsWithId. Replies reach UnityGameObjectReceiverIAB2 on a later frame.
 public static class FacebookUnityPlugin
 {
 	public static string response;
@@ -8,24 +6,19 @@ public static class FacebookUnityPlugin
 	// Test-only: the next Login succeeds as this id (then reset); null means it fails.
 	public static string NextLoginSucceedsWithId;
 
-	public static List<string> Calls = new List<string>();
-
 	// The id that the "me" request after a successful Login answers with, once.
 	static string meId;
 
 	public static void EnableLog()
 	{
-		Calls.Add("EnableLog");
 	}
 
 	public static void Init(string appId, string[] permissions)
 	{
-		Calls.Add("Init " + appId);
 	}
 
 	public static void Login()
 	{
-		Calls.Add("Login");
 		meId = NextLoginSucceedsWithId;
 		NextLoginSucceedsWithId = null;
 		if (meId != null)
@@ -36,13 +29,11 @@ public static class FacebookUnityPlugin
 
 	public static void Logout()
 	{
-		Calls.Add("Logout");
 		meId = null;
 	}
 
 	public static void GenericRequest(string graphPath, string parameters, string httpMethod, string data)
 	{
-		Calls.Add("GenericRequest " + graphPath);
 		if (graphPath == "me" && meId != null)
 		{
 			JSONObject me = new JSONObject();

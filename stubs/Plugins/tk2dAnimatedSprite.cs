@@ -6,11 +6,10 @@ public class tk2dAnimatedSprite : tk2dSprite
 	public delegate void AnimationCompleteDelegate(tk2dAnimatedSprite sprite, int clipId);
 
 	// Every clip lasts this long in engine time.
-	public const float ClipLength = 0.5f;
+	const float ClipLength = 0.5f;
 
 	public AnimationCompleteDelegate animationCompleteDelegate;
 
-	string clip;
 	float clipTime;
 	bool playing;
 	bool paused;
@@ -20,14 +19,8 @@ public class tk2dAnimatedSprite : tk2dSprite
 		get { return new tk2dSpriteDefinition(spriteName); }
 	}
 
-	public string CurrentClip
-	{
-		get { return clip; }
-	}
-
 	public void Play(string name)
 	{
-		clip = name;
 		clipTime = 0f;
 		playing = true;
 	}

@@ -1,11 +1,10 @@
-// Stand-in for 2D Toolkit: tk2dSprite keeps the sprite name, colour and scale the game sets, and carries the renderer the code switches.
+// Stand-in for 2D Toolkit: tk2dSprite keeps the sprite name and colour the game sets, and carries the renderer the code switches.
 using UnityEngine;
 
 public class tk2dSprite : MonoBehaviour
 {
 	public string spriteName;
 	public Color color = Color.white;
-	public Vector3 scale = new Vector3(1f, 1f, 1f);
 
 	protected void Awake()
 	{
@@ -22,10 +21,10 @@ public class tk2dSprite : MonoBehaviour
 	{
 	}
 
-	// A unit quad times the sprite's scale, in the sprite's own space.
+	// A unit quad, in the sprite's own space.
 	public Bounds GetBounds()
 	{
-		return new Bounds(Vector3.zero, new Vector3(scale.x, scale.y, 0f));
+		return new Bounds(Vector3.zero, new Vector3(1f, 1f, 0f));
 	}
 
 	// Like the plug-in, leaves a new "SpriteCollection" object in the scene beside the sprite.
@@ -41,14 +40,8 @@ public class tk2dSprite : MonoBehaviour
 
 public class tk2dSpriteCollectionSize
 {
-	public float width;
-	public float height;
-
 	public static tk2dSpriteCollectionSize Explicit(float width, float height)
 	{
-		tk2dSpriteCollectionSize size = new tk2dSpriteCollectionSize();
-		size.width = width;
-		size.height = height;
-		return size;
+		return new tk2dSpriteCollectionSize();
 	}
 }

@@ -3,11 +3,10 @@ namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
-		internal float lengthValue = 1f;
-
+		/// <summary>Every sound lasts one second.</summary>
 		public float length
 		{
-			get { return lengthValue; }
+			get { return 1f; }
 		}
 	}
 }

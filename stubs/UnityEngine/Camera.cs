@@ -4,12 +4,8 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		[SerializeField]
-		float size = 5f;
-		[SerializeField]
-		Rect viewRect = new Rect(0f, 0f, 1f, 1f);
-		[SerializeField]
-		float aspectValue = -1f;
+		public float orthographicSize = 5f;
+		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
 		/// <summary>The first enabled camera tagged "MainCamera" on a live object.</summary>
 		public static Camera main
@@ -34,69 +30,53 @@ namespace UnityEngine
 			}
 		}
 
-		public float orthographicSize
-		{
-			get { return size; }
-			set { size = value; }
-		}
-
-		public Rect rect
-		{
-			get { return viewRect; }
-			set { viewRect = value; }
-		}
-
 		float pixelWidth
 		{
-			get { return viewRect.width * Screen.width; }
+			get { return rect.width * Screen.width; }
 		}
 
 		float pixelHeight
 		{
-			get { return viewRect.height * Screen.height; }
+			get { return rect.height * Screen.height; }
 		}
 
-		/// <summary>Width over height of the view, unless set.</summary>
+		/// <summary>Width over height of the view.</summary>
 		public float aspect
 		{
-			get { return aspectValue > 0f ? aspectValue : (pixelHeight == 0f ? 1f : pixelWidth / pixelHeight); }
-			set { aspectValue = value; }
+			get { return pixelHeight == 0f ? 1f : pixelWidth / pixelHeight; }
 		}
 
-		/// <summary>World units per screen pixel across (x) and up (y).</summary>
-		void UnitsPerPixel(out float x, out float y)
+		/// <summary>World units per screen pixel across (ux) and up (uy), and the view's centre in screen pixels.</summary>
+		void Mapping(out float ux, out float uy, out float cx, out float cy)
 		{
-			x = pixelWidth == 0f ? 0f : 2f * size * aspect / pixelWidth;
-			y = pixelHeight == 0f ? 0f : 2f * size / pixelHeight;
+			ux = pixelWidth == 0f ? 0f : 2f * orthographicSize * aspect / pixelWidth;
+			uy = pixelHeight == 0f ? 0f : 2f * orthographicSize / pixelHeight;
+			cx = rect.x * Screen.width + pixelWidth / 2f;
+			cy = rect.y * Screen.height + pixelHeight / 2f;
 		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 position)
 		{
-			float ux;
-			float uy;
-			UnitsPerPixel(out ux, out uy);
+			float ux, uy, cx, cy;
+			Mapping(out ux, out uy, out cx, out cy);
 			Vector3 cam = transform.position;
-			float cx = viewRect.x * Screen.width + pixelWidth / 2f;
-			float cy = viewRect.y * Screen.height + pixelHeight / 2f;
 			return new Vector3(cam.x + (position.x - cx) * ux, cam.y + (position.y - cy) * uy, cam.z + position.z);
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
-			float ux;
-			float uy;
-			UnitsPerPixel(out ux, out uy);
+			float ux, uy, cx, cy;
+			Mapping(out ux, out uy, out cx, out cy);
 			Vector3 cam = transform.position;
-			float cx = viewRect.x * Screen.width + pixelWidth / 2f;
-			float cy = viewRect.y * Screen.height + pixelHeight / 2f;
 			return new Vector3(ux == 0f ? cx : cx + (position.x - cam.x) / ux, uy == 0f ? cy : cy + (position.y - cam.y) / uy, position.z - cam.z);
 		}
 
 		/// <summary>From the screen point on the camera's plane, straight ahead (+z).</summary>
 		public Ray ScreenPointToRay(Vector3 position)
 		{
-			Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, 0f));
-			return new Ray(origin, new Vector3(0f, 0f, 1f));
+			Ray ray = new Ray();
+			ray.origin = ScreenToWorldPoint(new Vector3(position.x, position.y, 0f));
+			return ray;
 		}
 	}
 }

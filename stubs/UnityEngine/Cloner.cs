@@ -31,7 +31,7 @@ namespace UnityEngine
 			{
 				if (pair.Key is Component)
 				{
-					CopyFields(pair.Key, pair.Value, pair.Key.GetType(), map);
+					CopyFields(pair.Key, pair.Value, pair.Key.GetType(), map, 0);
 				}
 			}
 			copy.name = source.name + "(Clone)";
@@ -76,11 +76,6 @@ namespace UnityEngine
 				CopyTree(child.gameObject, copy.transform, map);
 			}
 			return copy;
-		}
-
-		static void CopyFields(object from, object to, Type type, Dictionary<Object, Object> map)
-		{
-			CopyFields(from, to, type, map, 0);
 		}
 
 		static void CopyFields(object from, object to, Type type, Dictionary<Object, Object> map, int depth)

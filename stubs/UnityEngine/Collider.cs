@@ -3,14 +3,7 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		[SerializeField]
-		bool enabledValue = true;
-
-		public bool enabled
-		{
-			get { return enabledValue; }
-			set { enabledValue = value; }
-		}
+		public bool enabled = true;
 
 		public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
 		{

@@ -23,12 +23,6 @@ namespace UnityEngine
 			set { owner.name = value; }
 		}
 
-		public string tag
-		{
-			get { return owner.tag; }
-			set { owner.tag = value; }
-		}
-
 		public Renderer renderer
 		{
 			get { return owner.renderer; }
@@ -44,19 +38,14 @@ namespace UnityEngine
 			get { return owner.audio; }
 		}
 
-		public Collider collider
-		{
-			get { return owner.collider; }
-		}
-
 		public Animation animation
 		{
-			get { return owner.animation; }
+			get { return owner.GetComponent<Animation>(); }
 		}
 
 		public GUIText guiText
 		{
-			get { return owner.guiText; }
+			get { return owner.GetComponent<GUIText>(); }
 		}
 
 		public T GetComponent<T>() where T : Component
@@ -84,11 +73,6 @@ namespace UnityEngine
 			return owner.GetComponentsInChildren<T>();
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
-		{
-			return owner.GetComponentsInChildren<T>(includeInactive);
-		}
-
 		public void SendMessage(string methodName)
 		{
 			owner.SendMessage(methodName);
@@ -97,16 +81,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			owner.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			owner.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			owner.SendMessage(methodName, options);
 		}
 	}
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal static readonly List<Coroutine> running = new List<Coroutine>();
 

@@ -122,7 +122,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static void SendMessage(GameObject go, string name, object value, bool hasValue, SendMessageOptions options)
+		internal static void SendMessage(GameObject go, string name, object value, SendMessageOptions options)
 		{
 			if (!go.IsLive)
 			{
@@ -437,14 +437,11 @@ namespace UnityEngine
 		internal static List<Type> RequiredComponents(Type type)
 		{
 			List<Type> result = new List<Type>();
-			foreach (object attribute in type.GetCustomAttributes(typeof(RequireComponent), true))
+			foreach (RequireComponent attribute in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (FieldInfo f in attribute.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!result.Contains(attribute.m_Type0))
 				{
-					if (f.FieldType == typeof(Type) && f.GetValue(attribute) != null && !result.Contains((Type)f.GetValue(attribute)))
-					{
-						result.Add((Type)f.GetValue(attribute));
-					}
+					result.Add(attribute.m_Type0);
 				}
 			}
 			return result;

@@ -206,15 +206,9 @@ namespace UnityEngine
 
 		static void SendMouse(GameObject target, string name)
 		{
-			if (target && target.IsLive)
+			if (target)
 			{
-				foreach (Component c in target.components.ToArray())
-				{
-					if (c is MonoBehaviour && !c.destroyed)
-					{
-						Engine.Call(c, name, null);
-					}
-				}
+				Engine.SendMessage(target, name, null, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 

@@ -3,12 +3,6 @@ namespace UnityEngine
 {
 	public class GUIStyle
 	{
-		private GUIStyleState activeState = new GUIStyleState();
-
-		public GUIStyleState active
-		{
-			get { return activeState; }
-			set { activeState = value; }
-		}
+		public GUIStyleState active = new GUIStyleState();
 	}
 }

@@ -51,7 +51,6 @@ namespace UnityEngine
 		public bool active
 		{
 			get { return activeInHierarchy; }
-			set { SetActive(value); }
 		}
 
 		internal bool IsAsset
@@ -89,21 +88,6 @@ namespace UnityEngine
 			get { return GetComponent<AudioSource>(); }
 		}
 
-		public Collider collider
-		{
-			get { return GetComponent<Collider>(); }
-		}
-
-		public Animation animation
-		{
-			get { return GetComponent<Animation>(); }
-		}
-
-		public GUIText guiText
-		{
-			get { return GetComponent<GUIText>(); }
-		}
-
 		public T GetComponent<T>() where T : Component
 		{
 			return GetComponent(typeof(T)) as T;
@@ -136,41 +120,19 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>() where T : Component
 		{
-			Component[] found = GetComponentsInChildren(typeof(T), false);
-			return found.Length > 0 ? (T)found[0] : null;
+			T[] found = GetComponentsInChildren<T>();
+			return found.Length > 0 ? found[0] : null;
 		}
 
+		/// <summary>Active objects only, this one first.</summary>
 		public T[] GetComponentsInChildren<T>() where T : Component
 		{
-			return GetComponentsInChildren<T>(false);
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
-		{
-			Component[] found = GetComponentsInChildren(typeof(T), includeInactive);
-			T[] result = new T[found.Length];
-			for (int i = 0; i < found.Length; i++)
-			{
-				result[i] = (T)found[i];
-			}
-			return result;
-		}
-
-		internal Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> result = new List<Component>();
+			List<T> result = new List<T>();
 			foreach (GameObject go in transformValue.Subtree())
 			{
-				if (!includeInactive && !go.activeInHierarchy)
+				if (go.activeInHierarchy)
 				{
-					continue;
-				}
-				foreach (Component c in go.components)
-				{
-					if (type.IsInstanceOfType(c) && !c.destroyed)
-					{
-						result.Add(c);
-					}
+					result.AddRange(go.GetComponents<T>());
 				}
 			}
 			return result.ToArray();
@@ -229,22 +191,17 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName)
 		{
-			Engine.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
+			Engine.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, object value)
 		{
-			Engine.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver);
+			Engine.SendMessage(this, methodName, value, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
-			Engine.SendMessage(this, methodName, value, true, options);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			Engine.SendMessage(this, methodName, null, false, options);
+			Engine.SendMessage(this, methodName, value, options);
 		}
 
 		public static GameObject Find(string name)

@@ -1,19 +1,10 @@
-// Stand-in for the Unity engine (UnityEngine): LineRenderer, the points of a line (nothing is drawn).
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine (UnityEngine): LineRenderer, a line's points (nothing is drawn or kept).
 namespace UnityEngine
 {
 	public class LineRenderer : Renderer
 	{
-		internal readonly List<Vector3> points = new List<Vector3>();
-
 		public void SetPosition(int index, Vector3 position)
 		{
-			while (points.Count <= index)
-			{
-				points.Add(new Vector3(0f, 0f, 0f));
-			}
-			points[index] = position;
 		}
 	}
 }

@@ -104,14 +104,7 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type)
 		{
-			Object[] found = FindObjectsOfType(type);
-			return found.Length > 0 ? found[0] : null;
-		}
-
-		internal static Object[] FindObjectsOfType(Type type)
-		{
-			System.Collections.Generic.List<Object> result = new System.Collections.Generic.List<Object>();
-			foreach (GameObject go in Engine.objects.ToArray())
+			foreach (GameObject go in Engine.objects)
 			{
 				if (!go.IsLive)
 				{
@@ -119,17 +112,17 @@ namespace UnityEngine
 				}
 				if (type.IsInstanceOfType(go))
 				{
-					result.Add(go);
+					return go;
 				}
 				foreach (Component c in go.components)
 				{
 					if (type.IsInstanceOfType(c))
 					{
-						result.Add(c);
+						return c;
 					}
 				}
 			}
-			return result.ToArray();
+			return null;
 		}
 	}
 }

@@ -3,13 +3,11 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		private static int currentSeed = System.Environment.TickCount;
-		private static System.Random generator = new System.Random(currentSeed);
+		private static System.Random generator = new System.Random();
 
 		public static int seed
 		{
-			get { return currentSeed; }
-			set { currentSeed = value; generator = new System.Random(value); }
+			set { generator = new System.Random(value); }
 		}
 
 		/// <summary>min..max-1; min when the range is empty.</summary>

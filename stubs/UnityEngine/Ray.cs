@@ -1,15 +1,8 @@
-// Stand-in for the Unity engine (UnityEngine): Ray
+// Stand-in for the Unity engine (UnityEngine): Ray, its origin (colliders are hit straight ahead, +z).
 namespace UnityEngine
 {
 	public struct Ray
 	{
 		public Vector3 origin;
-		public Vector3 direction;
-
-		public Ray(Vector3 origin, Vector3 direction)
-		{
-			this.origin = origin;
-			this.direction = direction;
-		}
 	}
 }

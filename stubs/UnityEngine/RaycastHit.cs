@@ -1,9 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine): RaycastHit
+// Stand-in for the Unity engine (UnityEngine): RaycastHit, what Collider.Raycast reports (no hit detail is kept).
 namespace UnityEngine
 {
 	public struct RaycastHit
 	{
-		public Vector3 point;
-		public float distance;
 	}
 }

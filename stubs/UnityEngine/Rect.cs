@@ -16,19 +16,12 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		public float xMin { get { return x; } }
 		public float yMin { get { return y; } }
-		public float xMax { get { return x + width; } }
 		public float yMax { get { return y + height; } }
-
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
 
 		public bool Contains(Vector3 point)
 		{
-			return Contains(new Vector2(point.x, point.y));
+			return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
 		}
 	}
 }

@@ -3,13 +3,6 @@ namespace UnityEngine
 {
 	public class Renderer : Component
 	{
-		[SerializeField]
-		bool enabledValue = true;
-
-		public bool enabled
-		{
-			get { return enabledValue; }
-			set { enabledValue = value; }
-		}
+		public bool enabled = true;
 	}
 }

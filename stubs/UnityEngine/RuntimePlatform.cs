@@ -5,14 +5,12 @@ namespace UnityEngine
 	{
 		OSXEditor = 0,
 		OSXPlayer = 1,
-		WindowsPlayer = 2,
 		OSXWebPlayer = 3,
 		OSXDashboardPlayer = 4,
 		WiiPlayer = 6,
 		IPhonePlayer = 8,
 		PS3 = 9,
 		XBOX360 = 10,
-		Android = 11,
-		LinuxPlayer = 13
+		Android = 11
 	}
 }

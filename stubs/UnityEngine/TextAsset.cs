@@ -16,10 +16,5 @@ namespace UnityEngine
 			int skip = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
 			return System.Text.Encoding.UTF8.GetString(data, skip, data.Length - skip);
 		}
-
-		public byte[] bytes
-		{
-			get { return data; }
-		}
 	}
 }

@@ -6,12 +6,12 @@ namespace UnityEngine
 		internal int widthValue;
 		internal int heightValue;
 
-		public virtual int width
+		public int width
 		{
 			get { return widthValue; }
 		}
 
-		public virtual int height
+		public int height
 		{
 			get { return heightValue; }
 		}

@@ -1,10 +1,8 @@
-// Stand-in for the Unity engine (UnityEngine): Texture2D, an image kept as its encoded bytes and size.
+// Stand-in for the Unity engine (UnityEngine): Texture2D, an image's size (its pixels are not kept).
 namespace UnityEngine
 {
 	public sealed class Texture2D : Texture
 	{
-		internal byte[] encoded;
-
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 			: this(width, height, format, mipmap, false)
 		{
@@ -16,7 +14,7 @@ namespace UnityEngine
 			heightValue = height;
 		}
 
-		/// <summary>Takes a PNG or JPEG file's bytes; the texture takes the size its header gives.</summary>
+		/// <summary>Reads a PNG or JPEG file's bytes; the texture takes the size its header gives.</summary>
 		public bool LoadImage(byte[] data)
 		{
 			int w;
@@ -25,13 +23,12 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			encoded = data;
 			widthValue = w;
 			heightValue = h;
 			return true;
 		}
 
-		internal static bool ReadSize(byte[] d, out int w, out int h)
+		static bool ReadSize(byte[] d, out int w, out int h)
 		{
 			w = h = 0;
 			if (d.Length >= 24 && d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G')

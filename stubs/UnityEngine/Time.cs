@@ -7,7 +7,6 @@ namespace UnityEngine
 		internal static double realTime;
 		static float delta;
 		static int frames;
-		static float scale = 1f;
 		static float maxDelta = 1f / 3f;
 
 		internal static void Reset()
@@ -16,15 +15,14 @@ namespace UnityEngine
 			realTime = 0;
 			delta = 0f;
 			frames = 0;
-			scale = 1f;
 			maxDelta = 1f / 3f;
 		}
 
-		/// <summary>Start of a frame: one step of EngineHost.FrameTime, scaled by timeScale.</summary>
+		/// <summary>Start of a frame: one step of EngineHost.FrameTime, at most maximumDeltaTime.</summary>
 		internal static void Advance()
 		{
 			frames++;
-			delta = System.Math.Min(EngineHost.FrameTime, maxDelta) * scale;
+			delta = System.Math.Min(EngineHost.FrameTime, maxDelta);
 			exactTime += delta;
 			realTime += EngineHost.FrameTime;
 		}
@@ -49,10 +47,10 @@ namespace UnityEngine
 			get { return frames; }
 		}
 
+		/// <summary>Time runs at normal speed.</summary>
 		public static float timeScale
 		{
-			get { return scale; }
-			set { scale = value; }
+			get { return 1f; }
 		}
 
 		public static float maximumDeltaTime

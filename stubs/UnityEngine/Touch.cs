@@ -5,14 +5,12 @@ namespace UnityEngine
 	{
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
 
 		public Touch(int fingerId, Vector2 position, TouchPhase phase)
 		{
 			this.fingerId = fingerId;
 			this.position = position;
-			this.deltaPosition = new Vector2(0f, 0f);
 			this.phase = phase;
 		}
 	}

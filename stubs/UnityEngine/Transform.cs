@@ -153,11 +153,6 @@ namespace UnityEngine
 			position = Add(position, new Vector3(x, y, z));
 		}
 
-		public void Translate(Vector3 translation)
-		{
-			position = Add(position, translation);
-		}
-
 		public void Rotate(float xAngle, float yAngle, float zAngle)
 		{
 			localRotationValue = Compose(localRotationValue, Euler(xAngle, yAngle, zAngle));

@@ -66,11 +66,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone
-		{
-			get { return true; }
-		}
-
 		public string error
 		{
 			get { return errorText; }
