@@ -6,18 +6,7 @@ public class BoostTests
 	// The deals rows as the start-up dialogs leave them (InitBoostTypes), the buy pop-up prefab, and four slots.
 	static tk2dButton[] Slots(GameObject parent, int level, BoostManager manager)
 	{
-		InitBoostTypes types = new GameObject("types").AddComponent<InitBoostTypes>();
-		string[] names = { "Magic Hammer", "Big Bomb", "Color Dynamite", "Master Key", "Vine Clipper", "Magic Magnet" };
-		BoostType[] kinds = { BoostType.Magic_Hammer, BoostType.Bomb, BoostType.Color_Dynamite, BoostType.Master_key, BoostType.Vine_Clipper, BoostType.Magic_Magnet };
-		types.boostTypes = new InitBoostTypes.BoostNameAndType[names.Length];
-		for (int i = 0; i < names.Length; i++)
-		{
-			types.boostTypes[i] = new InitBoostTypes.BoostNameAndType();
-			types.boostTypes[i].type = kinds[i];
-			types.boostTypes[i].name = names[i];
-			types.boostTypes[i].sprite = kinds[i].ToString().ToLower();
-		}
-		types.Init(Data.Instance.profileData.shopData);
+		ShopScene.NameDeals();
 		GameObject popup = EngineHost.CreatePrefab("Prefabs/boosts/levelInfoBoostInfo");
 		popup.tag = "MapBoostInfoPopup";
 		popup.AddComponent<BoxCollider>();

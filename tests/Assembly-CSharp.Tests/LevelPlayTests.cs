@@ -580,17 +580,7 @@ static class LevelScene
 	/// </summary>
 	public static Dictionary<BoostType, BaseBoost> OpenWithBoosts(int level, string updateFrom, params BoostType[] stock)
 	{
-		string[] deals = { "Big Bomb", "Color Dynamite", "Magic Hammer", "Master Key", "", "Vine Clipper", "Magic Magnet" };
-		InitBoostTypes names = new GameObject("InitBoostTypes").AddComponent<InitBoostTypes>();
-		names.boostTypes = new InitBoostTypes.BoostNameAndType[deals.Length];
-		for (int i = 0; i < deals.Length; i++)
-		{
-			names.boostTypes[i] = new InitBoostTypes.BoostNameAndType();
-			names.boostTypes[i].type = (BoostType)i;
-			names.boostTypes[i].name = deals[i];
-			names.boostTypes[i].sprite = deals[i];
-		}
-		names.Init(Data.Instance.profileData.shopData);
+		ShopScene.NameDeals();
 		Data.Instance.levelsData.boost.Clear();
 		foreach (BoostType type in stock)
 			Data.Instance.levelsData.boost.Add(new LevelsData.Boost_Data(type, 2));

@@ -6,6 +6,23 @@ using UnityEngine;
 /// </summary>
 static class ShopScene
 {
+	/// <summary>The map's start-up naming the shop's deals rows by boost type (InitBoostTypes.Init).</summary>
+	public static void NameDeals()
+	{
+		string[] names = { "Magic Hammer", "Big Bomb", "Color Dynamite", "Master Key", "Vine Clipper", "Magic Magnet" };
+		BoostType[] kinds = { BoostType.Magic_Hammer, BoostType.Bomb, BoostType.Color_Dynamite, BoostType.Master_key, BoostType.Vine_Clipper, BoostType.Magic_Magnet };
+		InitBoostTypes types = new GameObject("InitBoostTypes").AddComponent<InitBoostTypes>();
+		types.boostTypes = new InitBoostTypes.BoostNameAndType[names.Length];
+		for (int i = 0; i < names.Length; i++)
+		{
+			types.boostTypes[i] = new InitBoostTypes.BoostNameAndType();
+			types.boostTypes[i].type = kinds[i];
+			types.boostTypes[i].name = names[i];
+			types.boostTypes[i].sprite = kinds[i].ToString().ToLower();
+		}
+		types.Init(Data.Instance.profileData.shopData);
+	}
+
 	/// <summary>Camera.main with its GuiCamera child; the start-up dialogs on it (job 7) stay off, only its setProfile is used.</summary>
 	public static GameObject Gui()
 	{
