@@ -24,7 +24,8 @@ public sealed class Data
     
     private static readonly string API_URL = "http://games.example/data/treasure_trail/api.php";
 
-    public static readonly string RESOURCES_URL = "http://games.example/data/treasure_trail/resources/_game";
+    // The start and the tests point this at the server stand-in on this machine.
+    public static string RESOURCES_URL = "http://games.example/data/treasure_trail/resources/_game";
     public static readonly string LEVELS_FOLDER = "/levels";
     public static readonly string MAPS_FOLDER = "/maps";
     

@@ -22,6 +22,7 @@ static class Program
 		}
 		Data data = Data.Instance;
 		HTTPRequest.urlApi = server.Start();
+		Data.RESOURCES_URL = HTTPRequest.urlApi.Replace("/api.php", "");
 
 		EngineHost.RegisterScene("loading", BuildLoading);
 		EngineHost.LoadScene("loading");

@@ -1,5 +1,6 @@
 // Stand-in for the game's server: answers the form POSTs that HTTPRequest sends, on 127.0.0.1,
-// from its own data file (server-data.json) and from what setProfile stored per uid (in memory).
+// from its own data file (server-data.json) and from what setProfile stored per uid (in memory);
+// GETs of the level/map downloads get the file at that path under the data file's folder, or 404.
 // Answers are compact JSON with string values, always {"response": ...}; the signature is not checked.
 using System;
 using System.Collections.Generic;
@@ -28,6 +29,7 @@ namespace GameServer
         public string PriceIdPrefix = "";
 
         private JsonObject data;
+        private string folder;
         private Dictionary<string, JsonObject> profiles = new Dictionary<string, JsonObject>();
         private Random winSpins = new Random(1);
         private HttpListener listener;
@@ -40,6 +42,7 @@ namespace GameServer
                 dataFile = Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "server-data.json");
             }
             data = JsonNode.Parse(File.ReadAllText(dataFile)).AsObject();
+            folder = Path.GetDirectoryName(Path.GetFullPath(dataFile));
         }
 
         /// <summary>
@@ -90,8 +93,21 @@ namespace GameServer
                 }
                 try
                 {
-                    byte[] bytes = Encoding.UTF8.GetBytes(Answer(ReadForm(context.Request)));
-                    context.Response.ContentType = "application/json; charset=utf-8";
+                    byte[] bytes;
+                    if (context.Request.HttpMethod == "GET")
+                    {
+                        bytes = ReadFile(context.Request.Url.AbsolutePath);
+                        if (bytes == null)
+                        {
+                            context.Response.StatusCode = 404;
+                            bytes = new byte[0];
+                        }
+                    }
+                    else
+                    {
+                        bytes = Encoding.UTF8.GetBytes(Answer(ReadForm(context.Request)));
+                        context.Response.ContentType = "application/json; charset=utf-8";
+                    }
                     context.Response.ContentLength64 = bytes.Length;
                     context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     context.Response.Close();
@@ -101,6 +117,15 @@ namespace GameServer
                     Console.Error.WriteLine("GameServer: " + e.Message);
                 }
             }
+        }
+
+        /// <summary>
+        /// The file at the request path under the data file's folder; null if there is none.
+        /// </summary>
+        private byte[] ReadFile(string path)
+        {
+            string file = Path.Combine(folder, Uri.UnescapeDataString(path).TrimStart('/'));
+            return File.Exists(file) ? File.ReadAllBytes(file) : null;
         }
 
         /// <summary>

@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
 /// <summary>
 /// What each test starts from: a fresh engine world, an empty save folder, and the game server
-/// stand-in on 127.0.0.1 that HTTPRequest is pointed at (after Data has set its own address).
-/// Data is one instance per process, loaded from the first test's folder.
+/// stand-in on 127.0.0.1 that HTTPRequest and the downloads are pointed at (after Data has set
+/// its own address). Data is one instance per process, loaded from the first test's folder.
 /// </summary>
 static class GameWorld
 {
@@ -22,6 +23,23 @@ static class GameWorld
 		Directory.CreateDirectory(EngineHost.PersistentDataPath);
 		Data data = Data.Instance;
 		HTTPRequest.urlApi = ServerUrl;
+		Data.RESOURCES_URL = ServerUrl.Replace("/api.php", "");
+	}
+
+	/// <summary>
+	/// The server stand-in from a copy of its data file in folder (which it also serves files from)
+	/// with one list replaced, the API and downloads pointed at it.
+	/// </summary>
+	public static GameServer.Server ServerWith(string folder, string list, JsonNode rows)
+	{
+		JsonObject json = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server-data.json"))).AsObject();
+		json[list] = rows;
+		string file = Path.Combine(folder, "server-data.json");
+		File.WriteAllText(file, json.ToJsonString());
+		GameServer.Server server = new GameServer.Server(file);
+		HTTPRequest.urlApi = server.Start();
+		Data.RESOURCES_URL = HTTPRequest.urlApi.Replace("/api.php", "");
+		return server;
 	}
 
 	public static string ServerUrl

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -113,17 +112,11 @@ public class StartUpDialogsTests
 	/// <summary>The server stand-in with one client update (critical "1" or not), the API pointed at it.</summary>
 	static GameServer.Server UpdateServer(string critical)
 	{
-		JsonObject json = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server-data.json"))).AsObject();
 		JsonObject update = new JsonObject();
 		update["url_update"] = "http://127.0.0.1/update";
 		update["client_version"] = "999999";
 		update["critical"] = critical;
-		json["client_updates"] = new JsonArray(update);
-		string file = Path.Combine(EngineHost.PersistentDataPath, "server-data.json");
-		File.WriteAllText(file, json.ToJsonString());
-		GameServer.Server server = new GameServer.Server(file);
-		HTTPRequest.urlApi = server.Start();
-		return server;
+		return GameWorld.ServerWith(EngineHost.PersistentDataPath, "client_updates", new JsonArray(update));
 	}
 
 	static string Ask(string method, Dictionary<string, string> fields)
