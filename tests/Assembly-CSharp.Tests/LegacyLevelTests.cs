@@ -187,7 +187,7 @@ public class LegacyLevelTests
 	}
 
 	[Fact]
-	public void Job1_LevelFileBuildsTheBoard()
+	public void LevelFileBuildsTheBoard()
 	{
 		Play(2);
 
@@ -228,7 +228,7 @@ public class LegacyLevelTests
 	}
 
 	[Fact]
-	public void Job2_TapRemovesTheGroupScoresAndSpendsAClick()
+	public void TapRemovesTheGroupScoresAndSpendsAClick()
 	{
 		Play(1);
 
@@ -243,7 +243,7 @@ public class LegacyLevelTests
 	}
 
 	[Fact]
-	public void Job3_TilesFallSlideScrollRefillAndAStuckBoardEnds()
+	public void TilesFallSlideScrollRefillAndAStuckBoardEnds()
 	{
 		Play(1);
 		Tap(0, 0);
@@ -277,7 +277,7 @@ public class LegacyLevelTests
 	}
 
 	[Fact]
-	public void Job4_TileFeatures()
+	public void TileFeatures()
 	{
 		string[] rows = { "gpypy", ".ybyb", "b.p..", ".r...", ".r..." };
 		Play(6, Board("target_type=\"4\" target_params=\"1\" second_target_type=\"3\" second_target_params=\"1\" score_stars=\"1,2,3\" click_limit=\"9\"", rows,
@@ -320,7 +320,7 @@ public class LegacyLevelTests
 	}
 
 	[Fact]
-	public void Job5_BoostButtons()
+	public void BoostButtons()
 	{
 		Play(1);
 		Press("Interface/interface_down/btn_group");
@@ -355,7 +355,7 @@ public class LegacyLevelTests
 	}
 
 	[Fact]
-	public void Job6_ClearedBoardWinsAndShowsTheResult()
+	public void ClearedBoardWinsAndShowsTheResult()
 	{
 		Play(1);
 		Data.Instance.levelsData.levels[0] = new int[] { 1, 20000, 2, 0, 0 };
@@ -389,7 +389,7 @@ public class LegacyLevelTests
 	}
 
 	[Fact]
-	public void Job7_ClickAndTimeLimitsEndTheLevel()
+	public void ClickAndTimeLimitsEndTheLevel()
 	{
 		Play(1);
 		hud.clickLimit = 1;
@@ -414,7 +414,7 @@ public class LegacyLevelTests
 	}
 
 	[Fact]
-	public void Job8_PauseResumeExitAndRestart()
+	public void PauseResumeExitAndRestart()
 	{
 		Play(1);
 		Press("Interface/pauseBtn");
