@@ -201,6 +201,8 @@ public class InitDialogsController : MonoBehaviour
 			}
 
 			EventManager.CreateEvent("UpdateSaleData",  Data.Instance.shopOffersDataUpdatedNow);
+			// A later setProfile answer ends the chain again; it leaves the running sales alone.
+			Data.Instance.shopOffersDataUpdatedNow = false;
 		}
 	}
 	

@@ -6,6 +6,7 @@ public class StoreItemController : MonoBehaviour {
 public string ItemName;
 public float ItemPrice;
 private string ItemType = string.Empty;
+private Dictionary<string, object> Item;
 
 private Transform Store;
 
@@ -16,7 +17,7 @@ private Transform Store;
 		transform.Find("BuyButton").GetComponent<tk2dButton>().ButtonPressedEvent += HandleButtonPressedEvent;
 		transform.Find("Text").GetComponent<tk2dTextMesh>().text = ItemName;
 		transform.Find("Text").GetComponent<tk2dTextMesh>().Commit();
-		transform.Find("Price").GetComponent<tk2dTextMesh>().text = "$" + ItemPrice;
+		transform.Find("Price").GetComponent<tk2dTextMesh>().text = ItemType == "gems" ? "$" + ItemPrice : ItemPrice + " gems";
 		transform.Find("Price").GetComponent<tk2dTextMesh>().Commit();
 
 		Store = Camera.main.transform.Find("GuiCamera/storeWindow");
@@ -25,12 +26,16 @@ private Transform Store;
 	public void SetData(Dictionary<string, object> item) {
 		if (item == null) return;
 		
+		Item = item;
 		ItemName = item["name"].ToString();
 		ItemPrice = 0;
 		// A price_id with no entry in the price table leaves the price at 0.
 		if (ProfileData.price_items_names.ContainsKey(item["price_id"].ToString())) {
 			ItemPrice = ProfileData.price_items_names[item["price_id"].ToString()];
 		}
+		// "coins" (lives) rows cost price_id gems, "deals" rows their map price in gems.
+		if (item["type"].ToString() == "coins") ItemPrice = float.Parse(item["price_id"].ToString());
+		if (item["type"].ToString() == "deals") ItemPrice = float.Parse(item["price_map"].ToString());
 
 		// unlock_level arrives 1-based and becomes a 0-based index here, so a value of 0 gives -1
 		// and means the item has no level requirement; a value of 3 checks levels[2].
@@ -72,7 +77,7 @@ private Transform Store;
 		// The store window must already carry a StoreTabsController, since it receives the
 		// purchase status.
 		sp.Status += Store.GetComponent<StoreTabsController>().HandlePurchaseEvent;
-		sp.Buy(ItemName);
+		sp.Buy(Item);
 	}
 
 	// Update is called once per frame

@@ -46,6 +46,8 @@ public class StoreTabsController : MonoBehaviour
     private void eventGetShop(string answer)
     {
         var shop = THHelper.HttpAnswerToArray(answer);
+        // The deals rows get their boost type and map price as the map's own rows do.
+        (FindObjectOfType(typeof(InitBoostTypes)) as InitBoostTypes).Init(shop);
         for (int i = 0; i < shop.Count; i++)
         {
             if (!dictItems.ContainsKey(shop[i]["type"].ToString()))

@@ -6,7 +6,7 @@ using Xunit;
 public class SaleTests
 {
 	[Fact]
-	public void OffersFromTheServerCountDownShowSalePricesAndHideWhenOver()
+	public void OffersFromTheServerCountDownThroughALaterSaveShowSalePricesAndHideWhenOver()
 	{
 		GameWorld.Fresh();
 		ShopScene.LoadShop();
@@ -30,6 +30,12 @@ public class SaleTests
 		EngineHost.RunFrames(40);
 		Assert.Equal("23:59:59", ShopScene.TextOf(panel, "saleTime"));
 		Assert.True(panel.renderer.enabled);
+
+		// A later profile save (as after a purchase) ends the chain again and leaves the sale running.
+		SaleController.Instance.GetSale("3").Timer = 70;
+		gui.GetComponent<InitDialogsController>().SaveProfileToServer(false);
+		EngineHost.RunFrames(5);
+		Assert.InRange(SaleController.Instance.GetSale("3").Timer, 69f, 70f);
 
 		ShopScene.AddGemsPrefabs();
 		GameObject window = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/interface_elements/AddGemsWindow")) as GameObject;
