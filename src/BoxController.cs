@@ -435,8 +435,6 @@ public class BoxController : MonoBehaviour
 		{
 			art_icon.gameObject.SetActive( true );
 			tk2dSprite spr = LoadArtefactIcon();
-			if ( spr == null )
-				return;
 
 			Color col = spr.color;
 			col.a = 0.5f;
@@ -482,6 +480,12 @@ public class BoxController : MonoBehaviour
 					return;
 				}
 			
+				if ( game.Is_TNT_ACTIVE )
+				{
+					game.OnTNT( this, tnt_color.bomb );
+					return;
+				}
+
 				if ( game.Is_Drill_Active )
 				{				
 					game.OnDrill( this, btn );

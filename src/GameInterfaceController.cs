@@ -68,6 +68,8 @@ public class GameInterfaceController : MonoBehaviour
 		{
 			pauseBtn.GetComponent<tk2dButton>().ButtonPressedEvent += OnEventButtonPressed;
 		}
+		// The pause button stops the clock (pauseNow); the pause, exit or settings window starts it again.
+		EventManager.ListenEvent("ResumeTimer", ResumeTimer);
 
 		Core.Helpers.GameObjectHelper.SetText(GameObject.Find("Interface/interface_top/level_number"), "Level " + (Data.Instance.levelsData.currentLevel + 1));
 
@@ -265,6 +267,24 @@ public class GameInterfaceController : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Bought in the out-of-time window, as on the block-field level: ProfileData.ADDITIONAL_MOVES_COUNT
+	/// moves, or on a timed level 15 seconds from now.
+	/// </summary>
+	public void AddMovesOrTime()
+	{
+		if(timeLimit == 0)
+		{
+			clickLimit = ProfileData.ADDITIONAL_MOVES_COUNT;
+			Core.Helpers.GameObjectHelper.SetText(goTimeOrSteps.transform.FindChild("value"), clickLimit.ToString());
+		}
+		else
+		{
+			timeLimit = 15;
+			StartTimer();
+		}
+	}
+
+	/// <summary>
 	/// Lowers the move count and its display only in moves mode, and reports the last move; in
 	/// time mode it does nothing.
 	/// </summary>
@@ -294,6 +314,11 @@ public class GameInterfaceController : MonoBehaviour
 	{
 		if(time_timer != 0)
 		{
+			// While paused the start moves on with the clock, so paused time is not counted.
+			if(pauseNow)
+			{
+				time_timer += Time.deltaTime;
+			}
 			// Whole seconds since the timer started; the display and end check run only when that
 			// count changes, not every frame.
 			int newSeconds = (int)(Time.time - time_timer);
@@ -315,6 +340,11 @@ public class GameInterfaceController : MonoBehaviour
 				}
 			}
 		}
+	}
+
+	void ResumeTimer(object obj)
+	{
+		pauseNow = false;
 	}
 
 	public void UpdateInfo()

@@ -245,7 +245,6 @@ public class GameInterfaceController2 : MonoBehaviour
 
 	void UpdateInterface(object obj)
 	{
-		if (gpc == null) return;
 		// The argument overrides one of these: a float is time left, an int is moves left. Moves
 		// win whenever they are non-zero.
 		int click = gpc.lvlSettings.Click;

@@ -308,9 +308,9 @@ public class GameplayController : MonoBehaviour {
                 gameInterfaceController.ActiveVertRocket();
             }
             Pregenerator();
-            // No clearable group with tiles still present ends the game. That happens unless
-            // refilling adds tiles earlier in the same frame.
-            if (!is_finish && countboxdel() == 0 && boxes.Count != 0)
+            // No clearable group with tiles still present ends the game once no tile is falling.
+            // That happens unless refilling adds tiles earlier in the same frame.
+            if (!is_finish && countboxdel() == 0 && boxes.Count != 0 && iTweenCnt == 0)
             {
                 FinnishGame(false, true);
             }
@@ -712,7 +712,7 @@ public class GameplayController : MonoBehaviour {
 
     /// <summary>
     /// Visible here means at or above currentYLevel. Rows above the screen are included, and lava,
-    /// keys, big artefacts and empty cells are excluded.
+    /// keys, big artefacts, NoGen2 fillers and empty cells are excluded.
     /// </summary>
     private List<BoxController> GetListVisibleObject(BoxController.BoxType type)
     {
@@ -721,7 +721,7 @@ public class GameplayController : MonoBehaviour {
         {
             if (box.boxPos.y >= currentYLevel && box.type == type && box.local_id < BoxController.COLORS_COUNT
                 && box.color != BoxController.BoxColor.big_art && box.color != BoxController.BoxColor.key
-                && box.color != BoxController.BoxColor.lava && box.color != BoxController.BoxColor.None)
+                && box.color != BoxController.BoxColor.lava && box.color != BoxController.BoxColor.None && box.color != BoxController.BoxColor.NoGen2)
             {
                 lst.Add(box);
             }
@@ -1081,10 +1081,11 @@ public class GameplayController : MonoBehaviour {
         FinnishGame(false, true, false); 
     }
 	/// <summary>
-	/// The window has already taken the gems, so play simply goes on.
+	/// The window has already taken the gems; the bought moves or time are added and play goes on.
 	/// </summary>
 	void OnEvent_OutOfTimeBuy(GameObject sender)
 	{
+		gameInterfaceController.AddMovesOrTime();
 		Resume();
 		freeze = false;
 	}

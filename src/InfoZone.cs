@@ -66,8 +66,8 @@ public class InfoZone  {
 		Visible = is_visibl;
 	}
 	/// <summary>
-	/// Sets only position and the two no_gen flags; ID and the other ints stay 0, and Artefact_Info
-	/// stays null.
+	/// Sets only position and the two no_gen flags; ID and the other ints stay 0 (Boosters stays 1),
+	/// and Artefact_Info stays null.
 	/// </summary>
 	public InfoZone(int x, int y, bool no_gen , bool no_gen2)
 	{

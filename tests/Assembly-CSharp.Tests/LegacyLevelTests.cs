@@ -78,7 +78,7 @@ public class LegacyLevelTests
 		Part<tk2dTextMesh>(steps, "value");
 		Part<tk2dButton>(ui, "pauseBtn");
 		GameObject down = GameWorld.Child(ui, "interface_down");
-		foreach (string boost in new string[] { "btn_drill", "btn_rocket_drill", "btn_color", "btn_hammer", "btn_color_replace", "btn_visible", "btn_group", "btn_rocket_drill_bonus" })
+		foreach (string boost in new string[] { "btn_tnt", "btn_drill", "btn_rocket_drill", "btn_color", "btn_hammer", "btn_color_replace", "btn_visible", "btn_group", "btn_rocket_drill_bonus" })
 		{
 			Part<tk2dButton>(down, boost);
 		}
@@ -347,11 +347,19 @@ public class LegacyLevelTests
 		Press("Interface/interface_down/btn_hammer");
 		Tap(0, 0);
 		Assert.Equal(score + 10, Data.Instance.levelsData.currentScore);
+		Press("Interface/interface_down/btn_tnt");
+		Tap(4, 1);
+		Assert.Equal(score + 10 + 90, Data.Instance.levelsData.currentScore);
 		Assert.Equal(20, hud.clickLimit);
 
 		Play(2);
 		Press("Interface/interface_down/btn_visible");
 		Assert.True(game.GetBox(1, 7).art_icon.gameObject.activeSelf);
+
+		Play(3);
+		Press("Interface/interface_down/btn_color_replace");
+		Assert.Equal(BoxController.BoxColor.NoGen2, game.GetBox(4, 5).color);
+		Assert.Equal(BoxController.BoxColor.NoGen2, game.GetBox(4, 6).color);
 	}
 
 	[Fact]
@@ -399,6 +407,7 @@ public class LegacyLevelTests
 		Data.Instance.profileData.gems = ProfileData.BUY_STEP_5_MOVES;
 		Press("OutOfTimeWindow(Clone)/buy_more_time");
 		Assert.Equal(0, Data.Instance.profileData.gems);
+		Assert.Equal("5", Text("Interface/interface_top/time_or_steps/value"));
 		Settle();
 		Tap(0, 0);
 		Assert.Equal(180, Data.Instance.levelsData.currentScore);
@@ -407,6 +416,10 @@ public class LegacyLevelTests
 		EngineHost.FrameTime = 0.3f;
 		Assert.True(Shown("OutOfTimeWindow(Clone)"));
 		Assert.Equal("0:00", Text("Interface/interface_top/time_or_steps/value"));
+		Data.Instance.profileData.gems = ProfileData.BUY_STEP_5_MOVES;
+		Press("OutOfTimeWindow(Clone)/buy_more_time");
+		Assert.Equal("0:15", Text("Interface/interface_top/time_or_steps/value"));
+		Assert.True(Shown("OutOfTimeWindow(Clone)"));
 		Press("OutOfTimeWindow(Clone)/close_button");
 		Assert.Equal("lose", GameObject.Find("PreGame(Clone)").GetComponent<tk2dSprite>().spriteName);
 		Assert.True(Shown("LevelCompleteWindow"));
@@ -419,6 +432,9 @@ public class LegacyLevelTests
 		Play(1);
 		Press("Interface/pauseBtn");
 		Press("GamePauseWindow/buttons/resume_button");
+		Press("Interface/pauseBtn");
+		Press("GamePauseWindow/buttons/restart_button");
+		Press("GameExitWindow/buttons/exit_button");
 		Tap(0, 0);
 		Assert.Equal(90, Data.Instance.levelsData.currentScore);
 
@@ -445,5 +461,25 @@ public class LegacyLevelTests
 		Press("MessageWindow(Clone)/okButton");
 		Assert.True(Shown("LevelCompleteWindow"));
 		Assert.False(GameObject.Find("LevelCompleteWindow").GetComponent<LevCompleteWindowController>().levelWin);
+
+		Play(2);
+		Press("Interface/pauseBtn");
+		string clock = Text("Interface/interface_top/time_or_steps/value");
+		EngineHost.FrameTime = 1f;
+		EngineHost.RunFrames(130);
+		Assert.Equal(clock, Text("Interface/interface_top/time_or_steps/value"));
+	}
+
+	[Fact]
+	public void LastGroupRevealingATreasureWins()
+	{
+		Play(6, Board("target_type=\"3\" target_params=\"1\" score_stars=\"1,2,3\" click_limit=\"9\"", new string[] { "g.", "rr" },
+			"<block x=\"1\" y=\"1\" id=\"regular_block_red\" art=\"cup\"/>"));
+
+		Tap(0, 0);
+
+		Assert.True(Shown("PreGame(Clone)"));
+		Assert.Equal("win", GameObject.Find("PreGame(Clone)").GetComponent<tk2dSprite>().spriteName);
+		Assert.Equal(1, game.blocks_finish_info[0].treasures_collected);
 	}
 }

@@ -30,13 +30,35 @@ public class LevelPlayTests
 	}
 
 	[Fact]
-	public void TappingAGroupRemovesItScoresAndSpendsAMove()
+	public void TappingAGroupRemovesItScoresSpendsAMoveAndShowsItOnTheHud()
 	{
 		LevelScene.Open(0);
 		LevelScene.Settle();
 		BaseBlock tapped = LevelScene.Gpc.blocksData[new Position(1, 1)];
 
 		LevelScene.Tap(1, 1);
+		EngineHost.Frame();
+		Transform top = GameObject.Find("_Interface/interface_top").transform;
+		Assert.Equal("810", top.Find("levelScore").GetComponent<MySpriteFont>().text);
+		Assert.Equal("810/1000", top.Find("mission_title").GetComponent<MySpriteFont>().text);
+		Assert.Equal("icon_info_bg_point", top.Find("icon_mission").GetComponent<tk2dSprite>().spriteName);
+		Assert.Equal("19", top.Find("time_or_steps/value").GetComponent<MySpriteFont>().text);
+		Assert.Equal("moves", top.Find("time_or_steps/title").GetComponent<tk2dSprite>().spriteName);
+		Assert.Equal("icon_info_bg_star_filled", top.Find("score_stage1").GetComponent<tk2dSprite>().spriteName);
+		Assert.Equal("icon_info_bg_star_empty", top.Find("score_stage2").GetComponent<tk2dSprite>().spriteName);
+		Assert.Equal(130 + 157 * 500f / 1500f, top.Find("score_stage1").localPosition.x, 3);
+		Assert.Equal(810f / 1500f, top.Find("score_progress").GetComponent<tk2dClippedSprite>().ClipRect.width, 3);
+		List<string> popUps = new List<string>();
+		foreach (Transform child in GameObject.Find("GameField").transform)
+		{
+			if (child.name == "ScoreViewerPrefab(Clone)")
+				popUps.Add(child.GetComponent<tk2dTextMesh>().text);
+		}
+		Assert.Equal(9, popUps.Count);
+		Assert.All(popUps, delegate(string text) { Assert.Equal("90", text); });
+		Assert.NotNull(GameObject.Find("CFX_Hit_B RED"));
+		EngineHost.RunFrames(60);
+		Assert.Null(GameObject.Find("GameField/ScoreViewerPrefab(Clone)"));
 		LevelScene.Settle();
 
 		Assert.True(tapped == null);
@@ -233,37 +255,6 @@ public class LevelPlayTests
 		LevelScene.Press("GamePauseWindow/buttons/menu_button");
 		LevelScene.Press("GameExitWindow/buttons/close_button");
 		Assert.Equal("map", Application.loadedLevelName);
-	}
-
-	[Fact]
-	public void HudShowsScoreStarsMovesMissionAndPopUps()
-	{
-		LevelScene.Open(0);
-		LevelScene.Settle();
-		LevelScene.Tap(0, 0);
-		EngineHost.Frame();
-
-		Transform top = GameObject.Find("_Interface/interface_top").transform;
-		Assert.Equal("810", top.Find("levelScore").GetComponent<MySpriteFont>().text);
-		Assert.Equal("810/1000", top.Find("mission_title").GetComponent<MySpriteFont>().text);
-		Assert.Equal("icon_info_bg_point", top.Find("icon_mission").GetComponent<tk2dSprite>().spriteName);
-		Assert.Equal("19", top.Find("time_or_steps/value").GetComponent<MySpriteFont>().text);
-		Assert.Equal("moves", top.Find("time_or_steps/title").GetComponent<tk2dSprite>().spriteName);
-		Assert.Equal("icon_info_bg_star_filled", top.Find("score_stage1").GetComponent<tk2dSprite>().spriteName);
-		Assert.Equal("icon_info_bg_star_empty", top.Find("score_stage2").GetComponent<tk2dSprite>().spriteName);
-		Assert.Equal(130 + 157 * 500f / 1500f, top.Find("score_stage1").localPosition.x, 3);
-		Assert.Equal(810f / 1500f, top.Find("score_progress").GetComponent<tk2dClippedSprite>().ClipRect.width, 3);
-		List<string> popUps = new List<string>();
-		foreach (Transform child in GameObject.Find("GameField").transform)
-		{
-			if (child.name == "ScoreViewerPrefab(Clone)")
-				popUps.Add(child.GetComponent<tk2dTextMesh>().text);
-		}
-		Assert.Equal(9, popUps.Count);
-		Assert.All(popUps, delegate(string text) { Assert.Equal("90", text); });
-		Assert.NotNull(GameObject.Find("CFX_Hit_B RED"));
-		EngineHost.RunFrames(60);
-		Assert.Null(GameObject.Find("GameField/ScoreViewerPrefab(Clone)"));
 	}
 
 	[Fact]
