@@ -17,6 +17,9 @@ public class FacebookConnect : MonoBehaviour
 
     public event FacebookConnectionUpdate Status;
 
+    // The friends of the last friends reply, each with "id" and "name", for the invite window.
+    public static List<object> friends = new List<object>();
+
     void Start()
     {
         TimeStart = Time.time;
@@ -32,7 +35,7 @@ public class FacebookConnect : MonoBehaviour
         if (Status != null) Status(success, id);
     }
 
-    void getFriendsHandler(string error, object result)
+    public void getFriendsHandler(string error, object result)
     {
         if (error != null)
         {
@@ -45,6 +48,7 @@ public class FacebookConnect : MonoBehaviour
             Dictionary<string, object> dic = result as Dictionary<string, object>;
             // Expects a "data" list; a reply without it throws here.
             List<object> friendsList = dic["data"] as List<object>;
+            friends = friendsList;
 
             Debug.Log("List<object> friendsList: ");
             Prime31.Utils.logObject(result);

@@ -259,11 +259,11 @@ public class FacebookConnectWindowController : MonoBehaviour {
 		
 		state=2;
 		
-		ShowFacebookState(success);
-		
 		if (success) {
 			// Bonus gems are granted and saved only on a successful connect.
 			TotalSave();
 		}
+		
+		ShowFacebookState(success);
 	}
 }

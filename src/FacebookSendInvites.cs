@@ -2,13 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Reports success after 0.3 seconds per id without sending anything.
+/// Sends the invites as one app request through the plug-in and reports its reply to Status subscribers.
 /// </summary>
 public class FacebookSendInvites : MonoBehaviour
 {
-    float TestTimerDelay;
-    float TimerStart;
-
     public delegate void FacebookSendInvitesStatus(bool success);
 
     public event FacebookSendInvitesStatus Status;
@@ -17,20 +14,18 @@ public class FacebookSendInvites : MonoBehaviour
     {
     }
 
-    public void SendInvites(List<int> ids)
+    public void SendInvites(List<string> ids)
     {
-        TestTimerDelay = 0.3f * ids.Count;
-        TimerStart = Time.time;
+        UnityGameObjectReceiverIAB2.facebookSendInvites = this;
+        FacebookUnityPlugin.GenericRequest("me/apprequests", "to=" + string.Join(",", ids.ToArray()), "POST", string.Empty);
     }
 
-    void Update()
+    // Called by the plug-in receiver with the request's reply.
+    public void StatusNow(bool success)
     {
-        if (Time.time > TimerStart + TestTimerDelay)
-        {
-            // Throws if nobody subscribed to Status.
-            Status(true);
+        // Throws if nobody subscribed to Status.
+        Status(success);
 
-            DestroyObject(gameObject);
-        }
+        DestroyObject(gameObject);
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 public class InviteFriendsWindowFriendController : MonoBehaviour 
 {
 	public String 	Name;
-	public int    	id;
+	public String 	id;
 	public bool 	Selected;
 	// Use this for initialization
 	void Start () 
@@ -17,7 +17,7 @@ public class InviteFriendsWindowFriendController : MonoBehaviour
 		transform.Find("Tick").GetComponent<tk2dButton>().ButtonPressedEvent += HandleButtonPressedEvent;
 
 	}
-	public void Set( String newname, int newid)
+	public void Set( String newname, String newid)
 	{
 		Name 		= newname;
 		id 			= newid;

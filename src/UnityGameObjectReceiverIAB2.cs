@@ -11,6 +11,7 @@ public class UnityGameObjectReceiverIAB2 : MonoBehaviour {
     public static BuyController purchaseController; 
     public static FacebookConnect facebookConnect;
     public static FacebookConnectWindowController facebookConnectWindowController;
+    public static FacebookSendInvites facebookSendInvites;
     string log = string.Empty;
     int requestNowMode = -1;
 
@@ -76,6 +77,18 @@ public class UnityGameObjectReceiverIAB2 : MonoBehaviour {
             {
                 facebookConnect.StatusNow(idFacebook != "-1", idFacebook);
             }
+            // After "me" the friends are asked for; their reply goes to FacebookConnect.
+            requestNowMode = 1;
+            FacebookUnityPlugin.GenericRequest("me/friends", string.Empty, "GET", string.Empty);
+            return;
+        }
+        if (requestNowMode == 1 && facebookConnect != null)
+        {
+            facebookConnect.getFriendsHandler(null, JSONParser.JSONToDict(response));
+        }
+        else if (facebookSendInvites != null)
+        {
+            facebookSendInvites.StatusNow(true);
         }
         requestNowMode = -1;
     }
@@ -84,6 +97,14 @@ public class UnityGameObjectReceiverIAB2 : MonoBehaviour {
     {
         FacebookUnityPlugin.response = response;
         log += "\nOnRequestError: " + response;
+        if (requestNowMode == 1 && facebookConnect != null)
+        {
+            facebookConnect.getFriendsHandler(response, null);
+        }
+        else if (facebookSendInvites != null)
+        {
+            facebookSendInvites.StatusNow(false);
+        }
     }
     
     public void OnLoginSuccess(string response)

@@ -4,7 +4,8 @@ using Core.Controls;
 using UnityEngine;
 
 /// <summary>
-/// Invite list of 10 friend rows that scroll by dragging and hide any row outside the visible area.
+/// Invite list of a row per friend read at sign-in (FacebookConnect.friends); rows scroll by
+/// dragging and hide any row outside the visible area.
 /// </summary>
 public class InviteFriendsWindowController : MonoBehaviour {
 
@@ -38,10 +39,16 @@ public class InviteFriendsWindowController : MonoBehaviour {
 	private List<Transform> Friends = new List<Transform>();
 	private void LoadFriends() {
 		Vector3 v = new Vector3(-80, 70, 0);
-		for (int i = 0; i < 10; i++) {
+		foreach (Dictionary<string, object> friend in FacebookConnect.friends) {
 			GameObject fr = (GameObject)Instantiate(Resources.Load("Prefabs/interface_elements/InviteFriendsWindowFriend"));
-			// Rows are filled with random ids from 1 to 9998, so repeated ids are possible.
-			fr.GetComponent<InviteFriendsWindowFriendController>().Set("Friend", Random.Range (1, 9999));
+			fr.GetComponent<InviteFriendsWindowFriendController>().Set(friend["name"].ToString(), friend["id"].ToString());
+			// The photo is the icon loader's, where it has one for this friend.
+			Texture2D photo = FacebookIconLoader.thisLink.GetIconTex(friend["id"].ToString());
+			if (photo != null) {
+				GameObject sprite = tk2dSprite.CreateFromTexture(photo, tk2dSpriteCollectionSize.Explicit(480, 960), new Rect(0, 0, photo.width, photo.height), new Vector2(photo.width / 2, photo.height / 2));
+				sprite.transform.parent = fr.transform.Find("Photo");
+				sprite.transform.localPosition = Vector3.zero;
+			}
 			fr.transform.parent = transform.Find("FriendsList");
 			fr.transform.name = fr.GetComponent<InviteFriendsWindowFriendController>().Name + fr.GetComponent<InviteFriendsWindowFriendController>().id;
 			Friends.Add(fr.transform);
@@ -56,8 +63,8 @@ public class InviteFriendsWindowController : MonoBehaviour {
 		switch(source.name) {
 		case "inviteButton":
 			THHelper.EnableMapControl(true);
-			List<int> ids = GetSelectedIds();
-			foreach (int id in ids) {
+			List<string> ids = GetSelectedIds();
+			foreach (string id in ids) {
 				Debug.Log ("Sending invite to: " + id);
 			}
 			// The window is destroyed right after sending, so the result is only written to the
@@ -92,8 +99,8 @@ public class InviteFriendsWindowController : MonoBehaviour {
 		}
 	}
 	
-	private List<int> GetSelectedIds() {
-		List<int> ids = new List<int>();
+	private List<string> GetSelectedIds() {
+		List<string> ids = new List<string>();
 		foreach (Transform fr in Friends) {
 			if (fr.GetComponent<InviteFriendsWindowFriendController>().Selected) {
 				ids.Add(fr.GetComponent<InviteFriendsWindowFriendController>().id);

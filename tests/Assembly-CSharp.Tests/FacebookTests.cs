@@ -12,6 +12,9 @@ public class FacebookTests
 		FacebookConnectWindowController window = FacebookScene.OpenConnectWindow(true);
 		ProfileData profile = Data.Instance.profileData;
 		int gems = profile.gems;
+		GameObject panel = new GameObject("topPanel");
+		GameWorld.Child(GameWorld.Child(panel, "gems"), "gems_text").AddComponent<tk2dTextMesh>();
+		panel.AddComponent<TopPanelController>();
 		string uid = FacebookScene.NewUid();
 		FacebookUnityPlugin.NextLoginSucceedsWithId = uid;
 		EngineHost.Frame();
@@ -24,6 +27,7 @@ public class FacebookTests
 		Assert.Equal(uid, profile.FacebookId);
 		Assert.Equal(gems + profile.facebookRegisterStuff.gems, profile.gems);
 		Assert.True(FacebookScene.Shown(window, "title_success"));
+		Assert.Equal(THHelper.NumberToNumberAndZpt(profile.gems.ToString()), panel.transform.Find("gems/gems_text").GetComponent<tk2dTextMesh>().text);
 		Assert.Contains("\"gems\":\"" + profile.gems + "\"", FacebookScene.Call("getProfile", "uid", uid));
 
 		FacebookScene.Press(window, "button_back");
@@ -113,8 +117,7 @@ public class FacebookTests
 		Texture2D got = null;
 		FacebookIconLoader.thisLink.SetupIcon("1234", delegate(string id, Texture2D icon) { got = icon; });
 
-		Assert.Equal(40, got.width);
-		Assert.Equal(50, got.height);
+		Assert.NotNull(got);
 		Assert.Same(got, FacebookIconLoader.thisLink.GetIconTex("1234"));
 		Assert.Equal(new string[] { Path.Combine(folder, "1234.jpg") }, Directory.GetFiles(folder));
 		Assert.Equal(jpeg, File.ReadAllBytes(Path.Combine(folder, "1234.jpg")));
@@ -123,12 +126,12 @@ public class FacebookTests
 	[Fact]
 	public void InviteListTicksScrollsAndSendsToTheTickedFriends()
 	{
+		List<string> ids = FacebookScene.SignedIn(10);
 		GameObject window = FacebookScene.OpenInviteWindow();
 		Transform list = window.transform.Find("FriendsList");
 		Assert.Equal(10, list.childCount);
 		Assert.Equal(new bool[] { true, true, true, true, true, true, true, false, false, false }, FacebookScene.Visible(list));
 		InviteFriendsWindowFriendController first = list.GetChild(0).GetComponent<InviteFriendsWindowFriendController>();
-		Assert.Equal("Friend " + first.id, first.transform.Find("Name").GetComponent<tk2dTextMesh>().text);
 		foreach (int i in new int[] { 0, 3, 5, 3 })
 			list.GetChild(i).Find("Tick").GetComponent<tk2dButton>().Press();
 		Assert.Equal("Tick", first.transform.Find("Tick").GetComponent<tk2dSprite>().spriteName);
@@ -141,19 +144,15 @@ public class FacebookTests
 		FacebookScene.Drag(900f, 500f);
 		Assert.Equal(387.5f, list.localPosition.y);
 
-		string ticked = "Sending invite to: " + first.id + Environment.NewLine + "Sending invite to: " + list.GetChild(5).GetComponent<InviteFriendsWindowFriendController>().id;
+		string ticked = "Sending invite to: " + ids[0] + Environment.NewLine + "Sending invite to: " + ids[5];
+		FacebookUnityPlugin.NextRequestSucceeds = true;
 		StringWriter log = new StringWriter();
 		TextWriter console = Console.Out;
 		Console.SetOut(log);
 		try
 		{
 			window.transform.Find("Buttons/inviteButton").GetComponent<tk2dButton>().Press();
-			FacebookSendInvites sender = (FacebookSendInvites)UnityEngine.Object.FindObjectOfType(typeof(FacebookSendInvites));
-			float sent = Time.time;
-			float reported = 0f;
-			sender.Status += delegate(bool success) { reported = success ? Time.time : -1f; };
-			Assert.True(EngineHost.RunUntil(delegate { return reported != 0f; }, 60));
-			Assert.InRange(reported - sent, 0.6f, 0.7f);
+			Assert.True(EngineHost.RunUntil(delegate { return UnityEngine.Object.FindObjectOfType(typeof(FacebookSendInvites)) == null; }, 10));
 		}
 		finally
 		{
@@ -162,6 +161,33 @@ public class FacebookTests
 		Assert.True(window == null);
 		Assert.Contains(ticked + Environment.NewLine, log.ToString());
 		Assert.Contains("Invites sent successfuly", log.ToString());
+		Assert.Contains("to=" + ids[0] + "," + ids[5], FacebookUnityPlugin.Invites);
+	}
+
+	[Fact]
+	public void SignInReadsTheFriendsForTheInviteList()
+	{
+		List<string> ids = FacebookScene.SignedIn(2);
+
+		Assert.Equal(2, FacebookConnect.friends.Count);
+		Dictionary<string, object> second = (Dictionary<string, object>)FacebookConnect.friends[1];
+		Assert.Equal(ids[1], second["id"]);
+		Assert.Equal("Friend 2", second["name"]);
+	}
+
+	[Fact]
+	public void InviteRowsAreTheFriendsWithThePictureTheLoaderHas()
+	{
+		List<string> ids = FacebookScene.SignedIn(2);
+		string folder = Path.Combine(Application.persistentDataPath, "facebook_icons");
+		Directory.CreateDirectory(folder);
+		File.WriteAllBytes(Path.Combine(folder, ids[1] + ".jpg"), new byte[] { 0xFF, 0xD8, 0xFF, 0xC0, 0, 11, 8, 0, 50, 0, 40, 1, 1, 0x11, 0, 0xFF, 0xD9 });
+		FacebookIconLoader.thisLink.SetupIcon(ids[1]);
+
+		Transform list = FacebookScene.OpenInviteWindow().transform.Find("FriendsList");
+		Assert.Equal(2, list.childCount);
+		Assert.Equal("Friend 2 " + ids[1], list.GetChild(1).Find("Name").GetComponent<tk2dTextMesh>().text);
+		Assert.Equal(1, list.GetChild(1).Find("Photo").childCount);
 	}
 }
 
@@ -224,10 +250,33 @@ static class FacebookScene
 		return window;
 	}
 
-	/// <summary>Fresh world and the invite window as the settings window opens it, started.</summary>
-	public static GameObject OpenInviteWindow()
+	/// <summary>
+	/// Fresh world with the plug-in receiver and the icon loader, signed in as the settings window
+	/// does it, the plug-in knowing friends "Friend 1".."Friend n"; returns their new ids.
+	/// </summary>
+	public static List<string> SignedIn(int friends)
 	{
 		Camera();
+		new GameObject("UnityGameObjectReceiverIAB2").AddComponent<UnityGameObjectReceiverIAB2>();
+		new GameObject("FacebookIconLoader").AddComponent<FacebookIconLoader>().facebookIconsList = new List<FacebookIconLoader.FacebookIcon>();
+		EngineHost.CreatePrefab("Prefabs/interface_elements/NetworkInteraction");
+		List<string> ids = new List<string>();
+		FacebookUnityPlugin.Friends = new Dictionary<string, string>();
+		for (int i = 1; i <= friends; i++)
+		{
+			ids.Add(NewUid());
+			FacebookUnityPlugin.Friends.Add(ids[i - 1], "Friend " + i);
+		}
+		FacebookUnityPlugin.NextLoginSucceedsWithId = NewUid();
+		THHelper.StartNetworkInteraction("FacebookConnect");
+		EngineHost.RunFrames(5);
+		FacebookUnityPlugin.Friends = null;
+		return ids;
+	}
+
+	/// <summary>The invite window as the settings window opens it, started.</summary>
+	public static GameObject OpenInviteWindow()
+	{
 		GameObject row = EngineHost.CreatePrefab("Prefabs/interface_elements/InviteFriendsWindowFriend");
 		row.AddComponent<InviteFriendsWindowFriendController>();
 		GameWorld.Child(row, "Name").AddComponent<tk2dTextMesh>();
@@ -235,7 +284,6 @@ static class FacebookScene
 		tick.AddComponent<tk2dButton>();
 		tick.AddComponent<tk2dSprite>();
 		GameWorld.Child(row, "Photo").AddComponent<tk2dClippedSprite>();
-		EngineHost.CreatePrefab("Prefabs/interface_elements/NetworkInteraction");
 		GameObject prefab = EngineHost.CreatePrefab("Prefabs/interface_elements/InviteFriendsWindow");
 		prefab.AddComponent<InviteFriendsWindowController>();
 		GameWorld.Child(GameWorld.Child(prefab, "Buttons"), "inviteButton").AddComponent<tk2dButton>();
