@@ -108,6 +108,7 @@ public class MapSetupController : MonoBehaviour {
 				GameObject go = GameObject.Instantiate(Resources.Load("Prefabs/LevelIcon"), pos, new Quaternion()) as GameObject;
 				if(go != null)
 				{
+					go.name = "level"+ string.Format("{0:000}", index);
 					go.transform.parent = tfLevels;
 					go.GetComponent<LevelInfoController>().level_index = index;
 					go.GetComponent<LevelInfoController>().locked = loked;

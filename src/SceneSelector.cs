@@ -18,7 +18,7 @@ public class SceneSelector : MonoBehaviour
     }
 
     /// <summary>
-    /// Both game buttons open the same scene at level 0; map buttons are wired but do nothing.
+    /// Both game buttons open the same scene at level 0; both map buttons open the map.
     /// </summary>
     void HandleButtonPressedEvent (tk2dButton source)
     {
@@ -35,6 +35,10 @@ public class SceneSelector : MonoBehaviour
         else if (source.name == "button_scene_loading")
         {
             Application.LoadLevel("loading");
+        }
+        else if (source.name == "button_scene_map_with_news" || source.name == "button_scene_map_with_upgrade")
+        {
+            Application.LoadLevel("map");
         }
         else if (source.name == "button_scene_store")
         {

@@ -452,6 +452,7 @@ public class SlotMachineController : MonoBehaviour {
 				stop_counter = 0;
 
                 UpdateSpinsCountInfo();
+                UpdateSpinInfo();
 				UpdateTotalWin();
 
 

@@ -21,6 +21,7 @@ namespace GameServer
         private static readonly JsonSerializerOptions compact = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         private static readonly string[] requestFields = new string[] { "method", "format", "v", "api_id", "sig", "uid" };
         private static readonly string[] winFields = new string[] { "id", "combo", "gems", "coins", "lives", "spins" };
+        private static readonly string[] bonusFields = new string[] { "gems", "coins", "lives", "spins" };
 
         /// <summary>
         /// The game's own store ids of the gem packs begin with this; the data file holds only
@@ -28,9 +29,16 @@ namespace GameServer
         /// </summary>
         public string PriceIdPrefix = "";
 
+        /// <summary>
+        /// Days added to the machine's date for the daily bonus, so a test can move the server's day.
+        /// </summary>
+        public int DayOffset = 0;
+
         private JsonObject data;
         private string folder;
         private Dictionary<string, JsonObject> profiles = new Dictionary<string, JsonObject>();
+        private Dictionary<string, DateTime> bonusDates = new Dictionary<string, DateTime>();
+        private Dictionary<string, int> bonusDays = new Dictionary<string, int>();
         private Random winSpins = new Random(1);
         private HttpListener listener;
         private Thread thread;
@@ -204,7 +212,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Merges the posted fields into the uid's stored profile.
+        /// Merges the posted fields into the uid's stored profile; the day a uid is first stored
+        /// counts as its visit of that day (no daily bonus).
         /// </summary>
         private JsonObject SetProfile(Dictionary<string, string> form)
         {
@@ -218,6 +227,8 @@ namespace GameServer
             {
                 profile = new JsonObject();
                 profiles[uid] = profile;
+                bonusDates[uid] = DateTime.Today.AddDays(DayOffset);
+                bonusDays[uid] = -1;
             }
             foreach (KeyValuePair<string, string> field in form)
             {
@@ -233,7 +244,9 @@ namespace GameServer
 
         /// <summary>
         /// The stored profile of the uid; an unknown uid gets the error DB-0001 (no level_progress:
-        /// the game treats the player as new).
+        /// the game treats the player as new). The uid's first call on a new day takes the next row of
+        /// daily_bonuses (the first after the last or a missed day), adds its wallet values to the
+        /// stored profile and names the row's id in bonus_daily_id.
         /// </summary>
         private JsonObject GetProfile(Dictionary<string, string> form)
         {
@@ -241,7 +254,25 @@ namespace GameServer
             JsonObject profile;
             if (form.TryGetValue("uid", out uid) && profiles.TryGetValue(uid, out profile))
             {
-                return profile.DeepClone().AsObject();
+                DateTime today = DateTime.Today.AddDays(DayOffset);
+                if (bonusDates[uid] == today)
+                {
+                    return profile.DeepClone().AsObject();
+                }
+                JsonArray days = data["daily_bonuses"].AsArray();
+                int day = bonusDates[uid] == today.AddDays(-1) ? (bonusDays[uid] + 1) % days.Count : 0;
+                foreach (string field in bonusFields)
+                {
+                    int have, add;
+                    int.TryParse((string)profile[field], out have);
+                    int.TryParse((string)days[day][field], out add);
+                    profile[field] = (have + add).ToString();
+                }
+                bonusDates[uid] = today;
+                bonusDays[uid] = day;
+                JsonObject answer = profile.DeepClone().AsObject();
+                answer["bonus_daily_id"] = (string)days[day]["id"];
+                return answer;
             }
             return Error("DB-0001");
         }

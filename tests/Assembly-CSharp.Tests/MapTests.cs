@@ -169,6 +169,18 @@ public class MapTests
 	}
 
 	[Fact]
+	public void MapOpensAtTheCurrentLevel()
+	{
+		GameWorld.Fresh();
+		// Levels 1-3 won: the map opens at level003 (-100,700), x held to the move region's 0.
+		Data.Instance.levelsData.lastMaxCompletedLevel = 2;
+		MapScene.Load();
+		Data.Instance.levelsData.lastMaxCompletedLevel = -1;
+
+		Assert.Equal(new Vector2(0, 700), Camera.main.GetComponent<MapMoveController>().currentPosition);
+	}
+
+	[Fact]
 	public void LevelIconsShowTheirStateAndATapOpensTheLevelWindow()
 	{
 		GameWorld.Fresh();

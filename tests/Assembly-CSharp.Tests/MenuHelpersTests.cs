@@ -18,7 +18,7 @@ public class MenuHelpersTests
 				new GameObject(name).AddComponent<tk2dButton>();
 			}
 		});
-		string[] loads = { "level_new", "level_new", "loading", "scene_selector", "scene_selector", "store", "slot_machine" };
+		string[] loads = { "level_new", "level_new", "loading", "map", "map", "store", "slot_machine" };
 
 		for (int i = 0; i < selectorButtons.Length; i++)
 		{

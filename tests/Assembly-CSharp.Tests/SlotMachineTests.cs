@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -160,6 +161,19 @@ public class SlotMachineTests
 	}
 
 	[Fact]
+	public void WonSpinsShowOnTheCounterWhenTheReelsStop()
+	{
+		GameWorld.Fresh();
+		LoadSlotScreen(0, 10, OneSureWin.Replace("\"spins\":\"0\"", "\"spins\":\"2\""));
+
+		Button("button_spin").Press();
+		Assert.True(EngineHost.RunUntil(delegate { return GameObject.Find("youWonDialog") != null; }, 100));
+
+		Assert.Equal("2", GameObject.Find("freeSpinTable_value").GetComponent<tk2dTextMesh>().text);
+		Assert.Null(GameObject.Find("one_spin_cost_value"));
+	}
+
+	[Fact]
 	public void TooFewGemsOpensTheGemWindowInsteadOfSpinning()
 	{
 		GameWorld.Fresh();
@@ -177,30 +191,30 @@ public class SlotMachineTests
 	public void ConnectedSpinUsesAFreeSpinAndTakesTheServersResult()
 	{
 		GameWorld.Fresh();
-		GameServer.Server server = new GameServer.Server();
-		HTTPRequest.urlApi = server.Start();
+		// The server's only combo always wins, so its answer is 3,3,3: 15 gems and a life.
+		GameServer.Server server = GameWorld.ServerWith(Application.persistentDataPath, "win_combos", JsonNode.Parse(OneSureWin)["response"].DeepClone());
 		try
 		{
-			string combos = null;
-			new GameObject("request").AddComponent<HTTPRequest>().Request("getSpinTotalWinCombos", null, delegate(string text) { combos = text; });
-			EngineHost.RunUntil(delegate { return combos != null; }, 10);
-			LoadSlotScreen(1, 10, combos);
+			// Rolled here, the first combo would always win.
+			LoadSlotScreen(1, 10, OneSureWin.Replace("[", "[{\"id\":\"5\",\"combo\":\"5,5,5\",\"gems\":\"10\",\"coins\":\"0\",\"lives\":\"0\",\"spins\":\"0\",\"chance\":\"101\"},"));
 			Data.Instance.profileData.isFacebookConnected = true;
 			Data.Instance.profileData.FacebookId = "100";
+			int lives = Data.Instance.profileData.lives;
 
 			Button("button_spin").Press();
 			Assert.True(EngineHost.RunUntil(delegate { return !RotationShown(3); }, 100));
+			Assert.Equal(lives + 1, Data.Instance.profileData.lives);
 		}
 		finally
 		{
 			server.Stop();
+			HTTPRequest.urlApi = GameWorld.ServerUrl;
 			Data.Instance.profileData.isFacebookConnected = false;
 			Data.Instance.profileData.FacebookId = "-1";
 		}
 
-		// The first roll of a fresh server stand-in falls in the fifth combo's band: 5,5,5, 10 gems.
-		Assert.Equal("icon05", Reel(2, 2));
-		Assert.Equal(20, Data.Instance.profileData.gems);
+		Assert.Equal("icon03", Reel(2, 2));
+		Assert.Equal(25, Data.Instance.profileData.gems);
 		Assert.Equal(0, Data.Instance.profileData.spins);
 		Assert.NotNull(GameObject.Find("youWonDialog"));
 	}

@@ -16,10 +16,17 @@ public class StartUpDialogsTests
 		{
 			Data data = Data.Instance;
 			data.SetupDailyBonuses(THHelper.HttpAnswerToArray(Ask("getProgressiveDailyBonus", null)));
-			Dictionary<string, string> bonus = new Dictionary<string, string>();
-			bonus.Add("bonus_daily_id", "3");
-			Ask("setProfile", bonus);
+			Dictionary<string, string> profile = new Dictionary<string, string>();
+			profile.Add("spins", "2");
+			// Player 42 was stored three days ago and has taken the bonus of days 1 and 2 since: today's is day 3, a spin.
+			server.DayOffset = -3;
+			Ask("setProfile", profile);
+			for (server.DayOffset = -2; server.DayOffset < 0; server.DayOffset++)
+			{
+				Ask("getProfile", new Dictionary<string, string>());
+			}
 			data.profileData.FacebookId = "42";
+			data.profileData.spins = 2;
 			data.profileData.isFacebookConnected = false;
 			data.profileData.facebookInviteCounter = 0;
 			data.profileData.shopOffersData.Clear();
@@ -44,6 +51,7 @@ public class StartUpDialogsTests
 			gui.AddComponent<InitDialogsController>();
 
 			DailyBonusWindowController daily = Opened<DailyBonusWindowController>();
+			Assert.Equal(3, data.profileData.spins);
 			Assert.Equal(-106f, daily.transform.Find("cursor").localPosition.y);
 			List<DailyBonusDayLineController> days = new List<DailyBonusDayLineController>(daily.GetComponentsInChildren<DailyBonusDayLineController>());
 			Assert.Equal(7, days.Count);
