@@ -153,6 +153,7 @@ public class InitDialogsController : MonoBehaviour
 				if(wLUP != null)
 				{
 					wLUP.GetComponent<LevelsUnlockedWindowController>().firstUnlockedLevelIndex = Data.Instance.levelsData.firstNowUnlockedLevel;
+					wLUP.GetComponent<EventDispatcher>().AddListener(this.gameObject);
 				}
 				
 				Data.Instance.levelsData.firstNowUnlockedLevel = -1;
@@ -378,6 +379,11 @@ public class InitDialogsController : MonoBehaviour
 	void OnEvent_DailyBonusWindowOk(GameObject sender)
 	{
 		ShowNextWindow(state + 2);
+	}
+	
+	void OnEvent_LevelsUnlockedWindowOk(GameObject sender)
+	{
+		ShowNextWindow(state + 1);
 	}
 	
 	void OnEvent_NewsWindowOk(GameObject sender)

@@ -33,6 +33,7 @@ public class LevelsUnlockedWindowController : MonoBehaviour
 			{
 				Camera.main.GetComponent<MapMoveController>().GoToLevel(firstUnlockedLevelIndex);
 			}
+			GetComponent<EventDispatcher>().SendEvent("LevelsUnlockedWindowOk", gameObject);
 		}
 	}
 	

@@ -45,6 +45,32 @@ public class MapSetupController : MonoBehaviour {
 			}
 		}
 		
+		// A block after the first whose levels are all locked opens its first level once the level
+		// before it is won and the stars of the blocks before it reach its unlock_stars.
+		int starsBefore = 0;
+		for(int i = 0; i < Data.Instance.levelsData.map_data.level_blocks.Count; i++)
+		{
+			LevelsData.MapData.LevelsBlock lb = Data.Instance.levelsData.map_data.level_blocks[i];
+			bool locked = lb.levels.Count > 0;
+			for(int j = 0; j < lb.levels.Count; j++)
+			{
+				if(Data.Instance.levelsData.levels[lb.levels[j].index - 1][0]==1)
+				{
+					locked = false;
+					break;
+				}
+			}
+			if(i > 0 && locked && Data.Instance.levelsData.levels[lb.levels[0].index - 2][2] > 0 && starsBefore >= lb.unlock_stars)
+			{
+				Data.Instance.levelsData.levels[lb.levels[0].index - 1][0] = 1;
+				if(Data.Instance.levelsData.firstNowUnlockedLevel == -1)
+				{
+					Data.Instance.levelsData.firstNowUnlockedLevel = lb.levels[0].index - 1;
+				}
+			}
+			starsBefore += CountStarsInLevelBlock(lb);
+		}
+		
 		Data.Instance.Save();
 		
 		tk2dSpriteCollectionSize size = tk2dSpriteCollectionSize.Explicit(480, 960);

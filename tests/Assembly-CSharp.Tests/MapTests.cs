@@ -11,6 +11,14 @@ static class MapScene
 {
 	public static void Load()
 	{
+		Register(false);
+		EngineHost.LoadScene("map");
+		EngineHost.Frame();
+	}
+
+	/// <summary>The prefabs, images, progress and "map" scene, the start-up dialogs on its GuiCamera if asked; not loaded.</summary>
+	public static void Register(bool startUpDialogs)
+	{
 		LevelsData levels = Data.Instance.levelsData;
 		levels.levels = new LevelsData().levels;
 		levels.levels[0] = new int[] { 1, 900, 3, 0, 0 };
@@ -46,7 +54,9 @@ static class MapScene
 		}
 		GameWorld.Child(info, "image_text").AddComponent<tk2dTextMesh>();
 		Window("LevelLockedWindow", "button_ok").AddComponent<LevelLockedWindowController>();
-		Window("LevelsUnlockedWindow", "button_ok").AddComponent<LevelsUnlockedWindowController>();
+		GameObject unlocked = Window("LevelsUnlockedWindow", "button_ok");
+		unlocked.AddComponent<EventDispatcher>();
+		unlocked.AddComponent<LevelsUnlockedWindowController>();
 		// Windows whose own scripts other jobs cover: only what the map code touches.
 		foreach (string name in new string[] { "SettingsWindow", "HelpWindow", "GetMoreLiveWindow", "FacebookConnectWindow", "AddGemsWindow" })
 		{
@@ -70,6 +80,10 @@ static class MapScene
 			GameObject gui = GameWorld.Child(cam, "GuiCamera");
 			gui.AddComponent<MapInterfaceController>();
 			gui.AddComponent<HTTPRequest>();
+			if (startUpDialogs)
+			{
+				gui.AddComponent<InitDialogsController>();
+			}
 			GameObject buttons = GameWorld.Child(gui, "interfaceButtons");
 			GameObject up = GameWorld.Child(buttons, "up_group");
 			GameObject down = GameWorld.Child(buttons, "down_group");
@@ -90,8 +104,6 @@ static class MapScene
 				GameWorld.Child(group, "button_add").AddComponent<tk2dButton>();
 			}
 		});
-		EngineHost.LoadScene("map");
-		EngineHost.Frame();
 	}
 
 	/// <summary>A window prefab under Prefabs/interface_elements with its buttons.</summary>
@@ -166,6 +178,64 @@ public class MapTests
 		Assert.Equal(5, Data.Instance.levelsData.levels[60].Length);
 		Assert.Equal(2, GameObject.Find("map/levels").transform.childCount);
 		Data.Instance.levelsData.levels = new LevelsData().levels;
+	}
+
+	[Fact]
+	public void ANewBlockOpensWhenItsStarsAreReachedAndTheStartUpChainShowsItsNotice()
+	{
+		GameWorld.Fresh();
+		LoadWithANewBlock(180);
+
+		// Levels 1-60 won with 3 stars each reach the 180 of the block that adds 61-62.
+		Assert.Equal(1, Data.Instance.levelsData.levels[60][0]);
+		Assert.Equal(0, Data.Instance.levelsData.levels[61][0]);
+		Assert.Equal(THHelper.GetLevelStatesInString(Data.Instance.levelsData.levels), PlayerPrefsDict.GetValue("levels", "levels_data"));
+		Assert.Null(GameObject.Find("map/backs/fog01"));
+		Assert.False(GameObject.Find("level061").GetComponent<LevelInfoController>().locked);
+		Assert.True(EngineHost.RunUntil(delegate { return MapScene.Find<LevelsUnlockedWindowController>() != null; }, 30));
+		EngineHost.Frame();
+		MapScene.Press("LevelsUnlockedWindow(Clone)/button_ok");
+		Assert.True(EngineHost.RunUntil(delegate { return Camera.main.GetComponent<MoveToNextLevel>().enabled; }, 30));
+		EngineHost.RunFrames(150);
+		// From level060 at y 0 toward level061 at y 900.
+		Assert.InRange(Camera.main.transform.position.y, 800f, 900f);
+		Assert.Equal(-1, Data.Instance.levelsData.firstNowUnlockedLevel);
+
+		GameWorld.Fresh();
+		LoadWithANewBlock(181);
+
+		Assert.Equal(0, Data.Instance.levelsData.levels[60][0]);
+		Assert.NotNull(GameObject.Find("map/backs/fog01"));
+		Assert.True(EngineHost.RunUntil(delegate { return Camera.main.GetComponent<MoveToNextLevel>().enabled; }, 30));
+		Assert.Null(MapScene.Find<LevelsUnlockedWindowController>());
+		Data.Instance.levelsData.levels = new LevelsData().levels;
+	}
+
+	/// <summary>
+	/// The map scene with its start-up dialogs, levels 1-60 won with 3 stars, and a saved map whose
+	/// last block adds levels 61-62 behind unlockStars.
+	/// </summary>
+	static void LoadWithANewBlock(int unlockStars)
+	{
+		MapScene.Register(true);
+		string xml = "<map_data fog_img=\"map_fog\"><backs move_region=\"0,0,0,960\"></backs><levels><locked_block unlock_stars=\"0\" fog_x=\"0\" fog_y=\"0\" game_back=\"b\">";
+		for (int i = 0; i < 60; i++)
+		{
+			Data.Instance.levelsData.levels[i] = new int[] { 1, 900, 3, 0, 0 };
+			xml += "<level index=\"" + (i + 1) + "\" x=\"0\" y=\"0\"/>";
+		}
+		xml += "</locked_block><locked_block unlock_stars=\"" + unlockStars + "\" fog_x=\"0\" fog_y=\"900\" game_back=\"b\">"
+			+ "<level index=\"61\" x=\"0\" y=\"900\"/><level index=\"62\" x=\"0\" y=\"950\"/></locked_block></levels></map_data>";
+		File.WriteAllText(Path.Combine(EngineHost.PersistentDataPath, "maps", "map.xml"), xml);
+		Data.Instance.levelsData.lastMaxCompletedLevel = 59;
+		Data.Instance.levelsData.firstNowUnlockedLevel = -1;
+		Data.Instance.profileData.FacebookId = "-1";
+		Data.Instance.profileData.facebookInviteCounter = 1;
+		Data.Instance.saveNowToServer = false;
+		Data.Instance.firstShowNews = true;
+		EngineHost.LoadScene("map");
+		EngineHost.Frame();
+		Data.Instance.levelsData.lastMaxCompletedLevel = -1;
 	}
 
 	[Fact]

@@ -78,7 +78,7 @@ public class MapWindowsTests
 	}
 
 	[Fact]
-	public void LockedLevelOpensTheLockedWindowAndUnlockedLevelsWindowGlidesToTheFirst()
+	public void LockedLevelOpensTheLockedWindow()
 	{
 		GameWorld.Fresh();
 		MapScene.Load();
@@ -92,15 +92,6 @@ public class MapWindowsTests
 		EngineHost.Frame();
 		Assert.Null(MapScene.Find<LevelLockedWindowController>());
 		Assert.True(GameObject.Find("buttonConfig").GetComponent<tk2dButton>().enabled);
-
-		// As the start-up dialogs open it when levels were unlocked (0-based index).
-		GameObject unlocked = Object.Instantiate(Resources.Load("Prefabs/interface_elements/LevelsUnlockedWindow")) as GameObject;
-		unlocked.GetComponent<LevelsUnlockedWindowController>().firstUnlockedLevelIndex = 3;
-		EngineHost.Frame();
-		unlocked.transform.FindChild("button_ok").GetComponent<tk2dButton>().Press();
-		EngineHost.RunFrames(150);
-		// Level 4 sits at y 1000, above the region's top.
-		Assert.Equal(960f, Camera.main.transform.position.y);
 	}
 
 	[Fact]
