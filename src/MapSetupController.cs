@@ -51,16 +51,7 @@ public class MapSetupController : MonoBehaviour {
 		for(int i = 0; i < Data.Instance.levelsData.map_data.level_blocks.Count; i++)
 		{
 			LevelsData.MapData.LevelsBlock lb = Data.Instance.levelsData.map_data.level_blocks[i];
-			bool locked = lb.levels.Count > 0;
-			for(int j = 0; j < lb.levels.Count; j++)
-			{
-				if(Data.Instance.levelsData.levels[lb.levels[j].index - 1][0]==1)
-				{
-					locked = false;
-					break;
-				}
-			}
-			if(i > 0 && locked && Data.Instance.levelsData.levels[lb.levels[0].index - 2][2] > 0 && starsBefore >= lb.unlock_stars)
+			if(i > 0 && lb.levels.Count > 0 && IsBlockLocked(lb) && Data.Instance.levelsData.levels[lb.levels[0].index - 2][2] > 0 && starsBefore >= lb.unlock_stars)
 			{
 				Data.Instance.levelsData.levels[lb.levels[0].index - 1][0] = 1;
 				if(Data.Instance.levelsData.firstNowUnlockedLevel == -1)
@@ -99,15 +90,7 @@ public class MapSetupController : MonoBehaviour {
 		{
 			LevelsData.MapData.LevelsBlock lb = Data.Instance.levelsData.map_data.level_blocks[i];
 			// Fog covers a block only while none of its levels is unlocked.
-			bool show_fog = true;
-			for(int j = 0; j < lb.levels.Count; j++)
-			{
-				if(Data.Instance.levelsData.levels[lb.levels[j].index - 1][0]==1)
-				{
-					show_fog = false;
-					break;
-				}
-			}
+			bool show_fog = IsBlockLocked(lb);
 			if(show_fog)
 			{
 				Texture2D tex = THHelper.LoadTexture(Data.Instance.levelsData.map_data.fog_filename, Data.Instance.levelsData.map_data.fog_filename, true);
@@ -149,6 +132,18 @@ public class MapSetupController : MonoBehaviour {
 		}
 	}
 	
+	
+	bool IsBlockLocked(LevelsData.MapData.LevelsBlock lb)
+	{
+		for(int j = 0; j < lb.levels.Count; j++)
+		{
+			if(Data.Instance.levelsData.levels[lb.levels[j].index - 1][0]==1)
+			{
+				return false;
+			}
+		}
+		return true;
+	}
 	
 	int CountStarsInLevelBlock(LevelsData.MapData.LevelsBlock lb)
 	{
