@@ -62,7 +62,7 @@ public class InitDialogsController : MonoBehaviour
 		else
 		if(state == -3)
 		{
-			if(Data.Instance.lastDayLoadedShop != System.DateTime.Now.Day || Data.Instance.profileData.shopData.Count == 0)
+			if(Data.Instance.lastDayLoadedShop != (System.DateTime.Today - System.DateTime.MinValue).Days || Data.Instance.profileData.shopData.Count == 0)
 			{
 				Dictionary<string, string> parameters = new Dictionary<string, string>();
 				this.GetComponent<HTTPRequest>().Request("getShop",  parameters,  eventGetShop);
@@ -166,7 +166,7 @@ public class InitDialogsController : MonoBehaviour
 		else
 		if(state == 4)
 		{
-			if(Data.Instance.lastDayLoadedShop != System.DateTime.Now.Day || Data.Instance.profileData.shopOffersData.Count == 0)
+			if(Data.Instance.lastDayLoadedShop != (System.DateTime.Today - System.DateTime.MinValue).Days || Data.Instance.profileData.shopOffersData.Count == 0)
 			{
 				// sets
 				THHelper.SetEnableButtonSet(GameObject.Find("interfaceButtons"), false);
@@ -236,7 +236,7 @@ public class InitDialogsController : MonoBehaviour
 			List<Dictionary<string, object>> result = THHelper.HttpAnswerToArray(answer);
 			if(result != null && result.Count > 0)
 			{
-				Data.Instance.lastDayLoadedShop = System.DateTime.Now.Day;
+				Data.Instance.lastDayLoadedShop = (System.DateTime.Today - System.DateTime.MinValue).Days;
 				Data.Instance.profileData.shopOffersData = result;
 				Data.Instance.shopOffersDataUpdatedNow = true;
 			}
@@ -371,6 +371,10 @@ public class InitDialogsController : MonoBehaviour
 				}
 			}
 		}
+		else
+		{
+			ShowNextWindow(state + 1);
+		}
 	}
 	
 	
@@ -445,11 +449,6 @@ public class InitDialogsController : MonoBehaviour
 		
 		if(resp1 != null)
 		{
-			if(resp1.ContainsKey("error_code") && resp1["error_code"].ToString() == "DB-0001")
-			{
-				ShowNextWindow(state + 1);
-			}
-			
 			return true;
 		}
 		

@@ -34,6 +34,11 @@ namespace GameServer
         /// </summary>
         public int DayOffset = 0;
 
+        /// <summary>
+        /// Methods answered with an error code instead of their result, so a test can make a request fail.
+        /// </summary>
+        public Dictionary<string, string> Errors = new Dictionary<string, string>();
+
         private JsonObject data;
         private string folder;
         private Dictionary<string, JsonObject> profiles = new Dictionary<string, JsonObject>();
@@ -146,6 +151,7 @@ namespace GameServer
             JsonNode response;
             switch (method)
             {
+                case string failing when Errors.ContainsKey(failing): response = Error(Errors[failing]); break;
                 case "getProgressiveDailyBonus": response = data["daily_bonuses"].DeepClone(); break;
                 case "getSpinTotalWinCombos": response = data["win_combos"].DeepClone(); break;
                 case "getShop": response = Priced("shop"); break;

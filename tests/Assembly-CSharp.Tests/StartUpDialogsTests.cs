@@ -117,6 +117,40 @@ public class StartUpDialogsTests
 		}
 	}
 
+	[Fact]
+	public void UpdatesOrNewsAnsweredWithAnErrorHandTheChainOnOnce()
+	{
+		GameWorld.Fresh();
+		GameServer.Server server = UpdateServer("0");
+		server.Errors["getGameClientUpdates"] = "API-0001";
+		server.Errors["getNews"] = "DB-0001";
+		try
+		{
+			Data data = Data.Instance;
+			data.profileData.FacebookId = "-1";
+			data.profileData.isFacebookConnected = false;
+			data.profileData.facebookInviteCounter = 0;
+			data.levelsData.lastMaxCompletedLevel = 5;
+			data.levelsData.firstNowUnlockedLevel = -1;
+			data.saveNowToServer = false;
+			data.firstShowNews = false;
+			EngineHost.CreatePrefab("Prefabs/interface_elements/FacebookConnectWindow").AddComponent<EventDispatcher>();
+			GameObject gui = MapScene();
+			gui.AddComponent<InitDialogsController>();
+			tk2dButton button = GameObject.Find("interfaceButtons/button").GetComponent<tk2dButton>();
+
+			// Past both errors to the Facebook window, where the chain waits with the buttons off.
+			Assert.True(EngineHost.RunUntil(delegate { return GameObject.Find("FacebookConnectWindow(Clone)") != null; }, 30));
+			Assert.False(EngineHost.RunUntil(delegate { return button.enabled; }, 30));
+			GameObject.Find("FacebookConnectWindow(Clone)").GetComponent<EventDispatcher>().SendEvent("FacebookConnectOk", gui);
+			Assert.True(EngineHost.RunUntil(delegate { return button.enabled; }, 30));
+		}
+		finally
+		{
+			server.Stop();
+		}
+	}
+
 	/// <summary>The server stand-in with one client update (critical "1" or not), the API pointed at it.</summary>
 	static GameServer.Server UpdateServer(string critical)
 	{
