@@ -165,6 +165,7 @@ public class CameraController : MonoBehaviour
 				{
 					move_init_post_01 = t1.position;
 					move_init_mid = (t0_pos + t1.position) / 2;
+					initialCameraPosition = newPos;
 					init_t_2 = true;
 				}
 			}
@@ -173,6 +174,7 @@ public class CameraController : MonoBehaviour
 				if (!is_2ch_up)
 				{
 					move_init_pos_00 = t0_pos;
+					initialCameraPosition = newPos;
 					is_2ch_up = true;
 				}
 				init_t_2 = false;
@@ -204,7 +206,7 @@ public class CameraController : MonoBehaviour
 				Vector2 local_world_t_new = (Vector2)(camera.ScreenToWorldPoint(t_new) - camera.ScreenToWorldPoint(t_old));
 				Debug.Log((initialCameraPosition.x - (local_world_t_new.x)).ToString() + " : " + (initialCameraPosition.y - (local_world_t_new.y)).ToString());
 				
-				if (local_world_t_new.x != 0f && local_world_t_new.y != 0f)
+				if (local_world_t_new.x != 0f || local_world_t_new.y != 0f)
 				{
 					newPos = initialCameraPosition;
 					newPos.x -=local_world_t_new.x;

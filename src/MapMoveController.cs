@@ -179,9 +179,16 @@ public class MapMoveController : MonoBehaviour {
 		if(go != null)
 		{
 			levelPos = go.transform.position;
+			// Held to the move region like the camera, so the glide can come within 500 units of it.
+			levelPos.x = Mathf.Clamp(levelPos.x, map_move_range.x, map_move_range.x + map_move_range.width);
+			levelPos.y = Mathf.Clamp(levelPos.y, map_move_range.y, map_move_range.y + map_move_range.height);
 			// Starts at 5% of the camera-to-level offset per frame.
 			inertion_speed = (go.transform.position - Camera.main.transform.position)*0.05f;
 			inertion_k = 1;
+		}
+		else
+		{
+			moveToLevel = -1;
 		}
 	}
 	

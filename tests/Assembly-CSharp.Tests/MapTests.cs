@@ -304,6 +304,30 @@ public class MapTests
 		EngineHost.RunFrames(150);
 		// Level 1 sits below the region, so the glide stops at its bottom edge.
 		Assert.Equal(new Vector2(0, 0), move.currentPosition);
+
+		// An icon far above the region, or none, still leaves the map to the finger.
+		new GameObject("level010").transform.position = new Vector3(0, 3000, 0);
+		move.GoToLevel(9);
+		EngineHost.RunFrames(150);
+		Assert.Equal(new Vector2(0, 960), move.currentPosition);
+		Drag(3000);
+		Assert.Equal(new Vector2(0, 0), move.currentPosition);
+		move.GoToLevel(98);
+		Drag(-2000);
+		Assert.Equal(new Vector2(0, 960), move.currentPosition);
+	}
+
+	/// <summary>A mouse drag from y 600 to toY, let go and run out.</summary>
+	static void Drag(float toY)
+	{
+		EngineHost.SetMouse(new Vector3(330, 600, 0), true);
+		EngineHost.Frame();
+		EngineHost.SetMouse(new Vector3(330, 590, 0), true);
+		EngineHost.Frame();
+		EngineHost.SetMouse(new Vector3(330, toY, 0), true);
+		EngineHost.Frame();
+		EngineHost.SetMouse(new Vector3(330, toY, 0), false);
+		EngineHost.RunFrames(5);
 	}
 
 	[Fact]
@@ -341,6 +365,18 @@ public class MapTests
 		// 20 pixels at 1.25 world units each, against the finger.
 		Assert.Equal(25f, cam.transform.position.x, 1);
 		Assert.Equal(25f, cam.transform.position.y, 1);
+		// A second finger, then the one left, carry the pan on from where it is.
+		EngineHost.SetTouches(new Touch(0, new Vector2(300, 460), TouchPhase.Stationary), new Touch(1, new Vector2(340, 460), TouchPhase.Began));
+		EngineHost.Frame();
+		EngineHost.SetTouches(new Touch(0, new Vector2(280, 440), TouchPhase.Moved), new Touch(1, new Vector2(320, 440), TouchPhase.Moved));
+		EngineHost.RunFrames(60);
+		Assert.Equal(50f, cam.transform.position.x, 1);
+		EngineHost.SetTouches(new Touch(0, new Vector2(280, 440), TouchPhase.Stationary));
+		EngineHost.Frame();
+		EngineHost.SetTouches(new Touch(0, new Vector2(260, 420), TouchPhase.Moved));
+		EngineHost.RunFrames(60);
+		Assert.Equal(75f, cam.transform.position.x, 1);
+		Assert.Equal(75f, cam.transform.position.y, 1);
 
 		EngineHost.SetTouches(new Touch(0, new Vector2(-3000, -3000), TouchPhase.Moved));
 		EngineHost.RunFrames(60);
