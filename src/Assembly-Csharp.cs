@@ -268,8 +268,8 @@ public class HelperAudio : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Non-looping sounds destroy their whole object after one clip length, so a HelperAudio added
-	/// to a caller's AudioSource object removes that object too.
+	/// Non-looping sounds destroy their whole object after one clip length; on a caller's
+	/// AudioSource only this HelperAudio goes.
 	/// </summary>
 	IEnumerator logic()
 	{
@@ -291,7 +291,7 @@ public class HelperAudio : MonoBehaviour
 		{
 			if ( Audio.clip != null )
 				yield return new WaitForSeconds( Audio.clip.length );
-			DestroyObject( gameObject );
+			DestroyObject( audioSource != null ? (Object)this : gameObject );
 		}
 	}
 

@@ -20,11 +20,12 @@ public class AudioController : MonoBehaviour
 
     void Start()
     {
-        // Removes other tagged players so only the newest stays.
+        // Removes other tagged players so only the newest stays, unless menu music already plays:
+        // then this menu player goes instead.
         GameObject[] gameObjects = GameObject.FindGameObjectsWithTag("AudioController");
         foreach (GameObject go in gameObjects)
         {
-            if (go != gameObject)
+            if (go != gameObject && !(is_menu && ISMINE))
             {
                 DestroyObject(go);
             }
@@ -43,7 +44,7 @@ public class AudioController : MonoBehaviour
         {
             Play(game_clip, true);
         }
-        else if (ISMINE && !is_menu)
+        else if (ISMINE && is_menu)
         {
             Debug.Log("Del Sound: " + name);
             DestroyObject(gameObject);

@@ -74,6 +74,10 @@ public class FacebookIconLoader : MonoBehaviour
 		
 		WWW www = new WWW(url);
 		yield return www;
+		if (www.error != null)
+		{
+			yield break;
+		}
 
         Texture2D texIconWWW = new Texture2D(128, 128, TextureFormat.ARGB32, false);
         www.LoadImageIntoTexture(texIconWWW);

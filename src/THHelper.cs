@@ -318,6 +318,7 @@ public class THHelper : MonoBehaviour
                         break;
                     }
                 }
+                xmlTextReader.Close();
             }
             if (text != string.Empty && !dictionary.ContainsKey(text))
             {
@@ -442,6 +443,7 @@ public class THHelper : MonoBehaviour
                 }
             }
         }
+        xmlTextReader.Close();
         return result;
     }
 
@@ -535,6 +537,7 @@ public class THHelper : MonoBehaviour
                 {
                     long length = new FileInfo(filename).Length;
                     bytes = binaryReader.ReadBytes((int)length);
+                    binaryReader.Close();
                     // These size arguments are placeholders; LoadImage resizes the texture to the
                     // decoded image.
                     result = new Texture2D(1024, 2048, TextureFormat.RGBA32, false, true);
@@ -798,9 +801,9 @@ public class THHelper : MonoBehaviour
         string text = dictionary["levels_data"].ToString();
         text = text.Substring(1, text.Length - 2);
         string[] array = text.Split(']');
-        // Only whole groups of three entries are read; for 7 entries num is 6, so the seventh is
-        // dropped. Each group fills lvls[i], so lvls must hold at least num arrays.
-        for (int num = array.Length - array.Length % 3, i = 0; i < array.Length && i < num; i++)
+        // The last piece, after the final ']', is empty and skipped. Each piece fills lvls[i], so
+        // lvls must hold at least num arrays.
+        for (int num = array.Length - 1, i = 0; i < array.Length && i < num; i++)
         {
             // Each piece after the first begins with the ',' left by the split, which Substring(1)
             // drops; the first piece's leading '[' is handled by the checks below.

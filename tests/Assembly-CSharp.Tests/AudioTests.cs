@@ -83,7 +83,22 @@ public class AudioTests
 		Assert.Null(GameObject.Find("Music"));
 
 		LoadLevel("map", 2);
-		Assert.Same(menuClip, GameObject.Find("Music").GetComponent<AudioSource>().clip);
+		source = GameObject.Find("Music").GetComponent<AudioSource>();
+		Assert.Same(menuClip, source.clip);
+		// Menu music already plays: the next menu scene's player leaves and this one plays on.
+		LoadLevel("map", 2);
+		Assert.Same(source, GameObject.Find("Music").GetComponent<AudioSource>());
+	}
+
+	[Fact]
+	public void ASoundOnTheCallersPlayerLeavesThatPlayerWhenItEnds()
+	{
+		GameWorld.Fresh();
+		GameObject snd = new GameObject("soundLevelComplete");
+		HelperAudio helper = GameAudio.Play("HighScore", snd.AddComponent<AudioSource>());
+		EngineHost.RunFrames(40);
+		Assert.True(helper == null);
+		Assert.False(snd == null);
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -103,7 +104,7 @@ public class FacebookTests
 	}
 
 	[Fact]
-	public void CachedAvatarIsHandedToTheCallerWithoutTheNetwork()
+	public void CachedAvatarIsHandedToTheCallerWithoutTheNetworkAndAFailedDownloadIsNotCached()
 	{
 		GameWorld.Fresh();
 		string folder = Path.Combine(Application.persistentDataPath, "facebook_icons");
@@ -111,7 +112,12 @@ public class FacebookTests
 		byte[] jpeg = new byte[] { 0xFF, 0xD8, 0xFF, 0xC0, 0, 11, 8, 0, 50, 0, 40, 1, 1, 0x11, 0, 0xFF, 0xD9 };
 		File.WriteAllBytes(Path.Combine(folder, "1234.jpg"), jpeg);
 		Data.Instance.profileData.isFacebookConnected = false;
+		// A new process: no loader yet.
+		typeof(FacebookIconLoader).GetField("alreadyExist", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		new GameObject("FacebookIconLoader").AddComponent<FacebookIconLoader>().facebookIconsList = new List<FacebookIconLoader.FacebookIcon>();
+		EngineHost.Frame();
+		// Out of the stand-in's reach, so the download fails: nothing is cached.
+		FacebookIconLoader.thisLink.SetupIcon("5678");
 		EngineHost.Frame();
 
 		Texture2D got = null;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -56,5 +57,22 @@ public class SavedDataTests
 		Assert.Equal(new int[] { 1, 0, 0, 0, 0 }, levels.levels[0]);
 		Assert.Equal(-1, levels.lastMaxCompletedLevel);
 		Assert.Empty(levels.boost);
+	}
+
+	[Fact]
+	public void LevelStatesOfAnyCountComeBack()
+	{
+		foreach (int count in new int[] { 2, 4 })
+		{
+			List<int[]> saved = new List<int[]>();
+			List<int[]> loaded = new List<int[]>();
+			for (int i = 0; i < count; i++)
+			{
+				saved.Add(new int[] { 1, 100 * i, 3, 0, 1 });
+				loaded.Add(new int[5]);
+			}
+			THHelper.SetLevelStates(THHelper.GetLevelStatesInString(saved), loaded);
+			Assert.Equal(saved, loaded);
+		}
 	}
 }
