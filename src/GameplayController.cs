@@ -494,9 +494,9 @@ public class GameplayController : MonoBehaviour {
                     if (moves.Count > 0)
                     {
                         moveBoxes();
-                        // moveBoxes clears moves but does not touch freeze. The tween callbacks
-                        // manage iTweenCnt and release freeze again when the chain ends.
-                        freeze = false;
+                        // moveBoxes clears moves but does not touch freeze, so it is held here;
+                        // the tween callbacks manage iTweenCnt and release it when the chain ends.
+                        freeze = true;
                     }
                     return;
             }
@@ -516,7 +516,7 @@ public class GameplayController : MonoBehaviour {
                 if (moves.Count > 0)
                 {
                     moveBoxes();
-                    freeze = false;
+                    freeze = true;
                 }
                 return;
             }
@@ -1052,7 +1052,8 @@ public class GameplayController : MonoBehaviour {
         // Closing it calls back with outOfTimeOrSteps false to show the result.
         if (!outOfTimeOrSteps)
         {
-            GameAudio.Play("Loose");
+            if (!isWin)
+                GameAudio.Play("Loose");
             Transform prefab = (Resources.Load("Prefabs/PreGame") as GameObject).transform;
             if (showPostgame && prefab != null)
             {
@@ -1851,16 +1852,15 @@ public class GameplayController : MonoBehaviour {
 			return null;
 	}
     /// <summary>
-    /// Plays the target sound once per target as each one becomes met. When it reaches a target
-    /// that is already complete, the method returns and targets after it are not checked in that
-    /// call.
+    /// Plays the target sound once per target as each one becomes met; targets already complete
+    /// are skipped.
     /// </summary>
     void CheckComplead()
     {
         for (int i = 0; i < Data.Instance.levelsData.currentTarget.Count; i++)
         {
             if (complead.Contains(i))
-                return;
+                continue;
 
             bool is_next = false;
             if (Data.Instance.levelsData.currentTarget[i] == LevelsData.TARGET_SCORE)
@@ -2575,7 +2575,7 @@ public class GameplayController : MonoBehaviour {
         {
             cw0 = 0;
         }
-        pos1.x += cw0;
+        pos1.x = cw0;
         pos1.y += ch0;
         transform.position = pos1;
         // Unfreeze runs after the scroll finishes, so input stays blocked during the move.

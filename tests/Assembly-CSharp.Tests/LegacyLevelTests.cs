@@ -277,6 +277,20 @@ public class LegacyLevelTests
 	}
 
 	[Fact]
+	public void NarrowBoardStaysCentredAsItScrolls()
+	{
+		string[] rows = { "rrrrrrr", "bbbbbbb", "gygygyg", "ygygygy", "gygygyg", "ygygygy", "gygygyg", "ygygygy", "gygygyg", "ygygygy", "ybrbrbr" };
+		Play(5, Board("target_type=\"0\" target_params=\"100000\" score_stars=\"1,2,3\" click_limit=\"9\"", rows));
+
+		Tap(0, 9);
+		Assert.Equal(1, GameplayController.currentYLevel);
+		Assert.Equal(LevelsData.OFFSET_X, game.transform.position.x);
+		Tap(0, 9);
+		Assert.Equal(0, GameplayController.currentYLevel);
+		Assert.Equal(LevelsData.OFFSET_X, game.transform.position.x);
+	}
+
+	[Fact]
 	public void TileFeatures()
 	{
 		string[] rows = { "gpypy", ".ybyb", "b.p..", ".r...", ".r..." };
