@@ -5,6 +5,7 @@ using System.Collections.Generic;
 public class BoxController : MonoBehaviour
 {
 	int randmon;
+	static System.Random variants = new System.Random();
 
 	public UnityEngine.Transform art_icon;
 
@@ -327,7 +328,7 @@ public class BoxController : MonoBehaviour
 	/// </summary>
 	public BoxController()
 	{
-		randmon = new System.Random().Next( 0, 3 );
+		randmon = variants.Next( 0, 3 );
 	}
 
 	/// <summary>
@@ -387,7 +388,9 @@ public class BoxController : MonoBehaviour
 				icon.gameObject.SetActive( false );
 
 			
-				LoadArtefactIcon();
+				tk2dSprite spr = LoadArtefactIcon();
+				if ( spr != null )
+					spr.color = Color.white;
 				show_art = true;
 			}
 

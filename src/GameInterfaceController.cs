@@ -347,6 +347,12 @@ public class GameInterfaceController : MonoBehaviour
 		pauseNow = false;
 	}
 
+	void OnDestroy()
+	{
+		GameplayController.Event_Change_Current_Level -= ChangeValueY;
+		EventManager.UnlistenEvent("ResumeTimer", ResumeTimer);
+	}
+
 	public void UpdateInfo()
 	{
 		string str = string.Empty;
