@@ -68,15 +68,15 @@ public class AddGemsWindowController : MonoBehaviour
 		if (saleOldTime != tm)
 		{
 			Debug.Log("OnChangeSaleTimer :" + (float)obj);
-			// At zero the timer label is removed and the list is rebuilt. The old lines are
-			// cleared, dropping their sale references, before the SaleController object is
-			// destroyed.
+			// At zero the timer label is removed and the list is rebuilt, unless a purchase has
+			// removed it. The old lines are cleared, dropping their sale references, before the
+			// SaleController object is destroyed.
 			if (tm <= 0)
 			{
 				DestroyObject(transform.FindChild("saleTimer").gameObject);
 				ClearPriceList();
 				DestroyObject(SaleController.Instance.gameObject);
-				UpdatePriceList();
+				if (state == 0) UpdatePriceList();
 			}
 			else
 			{
@@ -136,6 +136,7 @@ public class AddGemsWindowController : MonoBehaviour
 		GameObject[] glist = GameObject.FindGameObjectsWithTag("AddGemsLine");
 		for (int i = 0; i < glist.Length; i++)
 			Destroy(glist[i]);
+		gemLines.Clear();
 
 		var sale = source.transform.parent.GetComponent<AddGemsLineController>().currentSale;
 
@@ -193,6 +194,8 @@ public class AddGemsWindowController : MonoBehaviour
 
 			if (GameObject.Find("GuiCamera"))
 				GameObject.Find("GuiCamera").GetComponent<InitDialogsController>().SaveProfileToServer(false);
+
+			THHelper.EnableMapControl(true);
 
 			if (Camera.main.GetComponent<SlotMachineController>())
 				Camera.main.GetComponent<SlotMachineController>().OnEnableButtons(true);

@@ -75,9 +75,9 @@ public class InterfaceHelper
 		{			
 			Transform okText = okButton.Find("btnText");
 			
-			// The OK label is only set when a Close text is given; with closeBtnText null the
+			// The OK label is only set when an OK text is given; with okBtnText null the
 			// prefab's own OK label stays.
-			if (okText != null && closeBtnText != null)
+			if (okText != null && okBtnText != null)
 			{
                 tk2dTextMesh tm = okText.GetComponent<tk2dTextMesh>();
 	

@@ -9,6 +9,7 @@ using SyveTor.FMWP.Core;
 public class MySpriteFontFake : MonoBehaviour {
 	
 	private string _text;
+	private bool shortShadow = false;
 	[SerializeField]
 	public string text{
 		get { return _text; }
@@ -26,17 +27,19 @@ public class MySpriteFontFake : MonoBehaviour {
 	private void UpdateText(){
 		
 		// A null text throws here, because the setter calls this at once.
-		for(int i = 0; i < text.Length; i++){
+		// Children past the text's end are emptied.
+		for(int i = 0; i < text.Length || transform.FindChild("sym" + (i+1)) != null; i++){
+			string sym = i < text.Length ? text[i].ToString() : "";
 			Transform symTransform = transform.FindChild("sym" + (i+1));
 			if(symTransform != null){
-				symTransform.GetComponent<tk2dTextMesh>().text = text[i].ToString();
+				symTransform.GetComponent<tk2dTextMesh>().text = sym;
 				symTransform.GetComponent<tk2dTextMesh>().Commit();
 			}
 			
 			//shadow:
 			Transform symTransformShadow = transform.FindChild("sym" + (i+1) + "_shadow");
 			if(symTransformShadow != null){
-				symTransformShadow.GetComponent<tk2dTextMesh>().text = text[i].ToString();
+				symTransformShadow.GetComponent<tk2dTextMesh>().text = sym;
 				symTransformShadow.GetComponent<tk2dTextMesh>().Commit();
 			}
 		}
@@ -48,11 +51,10 @@ public class MySpriteFontFake : MonoBehaviour {
 			}
 			transform.FindChild("back_shadow_for_numbers").GetComponent<tk2dSprite>().SetSprite(spriteName);
 			
-			// Scale and Translate build on what is already there, so repeated short values keep
-			// moving the shadow right by 10.
-			if(text.Length <= 2){
-				transform.FindChild("back_shadow_for_numbers").localScale = new Vector3(0.7f, 1f, 1f);
-				transform.FindChild("back_shadow_for_numbers").Translate(10f, 0f, 0f);
+			// Short values narrow the shadow and move it right by 10 once; longer ones undo that.
+			if((text.Length <= 2) != shortShadow){
+				transform.FindChild("back_shadow_for_numbers").localScale = new Vector3(shortShadow ? 1f : 0.7f, 1f, 1f);
+				transform.FindChild("back_shadow_for_numbers").Translate(shortShadow ? -10f : 10f, 0f, 0f);
 			}
 		}
 		
@@ -63,11 +65,12 @@ public class MySpriteFontFake : MonoBehaviour {
 			}
 			transform.FindChild("back_shadow_for_numbers_white").GetComponent<tk2dSprite>().SetSprite(spriteName);
 			
-			if(text.Length <= 2){
-				transform.FindChild("back_shadow_for_numbers_white").localScale = new Vector3(0.7f, 1f, 1f);
-				transform.FindChild("back_shadow_for_numbers_white").Translate(10f, 0f, 0f);
+			if((text.Length <= 2) != shortShadow){
+				transform.FindChild("back_shadow_for_numbers_white").localScale = new Vector3(shortShadow ? 1f : 0.7f, 1f, 1f);
+				transform.FindChild("back_shadow_for_numbers_white").Translate(shortShadow ? -10f : 10f, 0f, 0f);
 			}
 		}
+		shortShadow = text.Length <= 2;
 		
 	}
 }

@@ -44,7 +44,7 @@ public class SaleController : MonoBehaviour
 	void OnDestroy()
 	{
 		EventManager.UnlistenEvent("UpdateSaleData", OnSaleDataUpdate);
-		_instController = null;
+		if (_instController == this) _instController = null;
 	}
 
 	private static Dictionary<string, int> itemQuantities;
@@ -83,12 +83,12 @@ public class SaleController : MonoBehaviour
 				}
 			}
 			
-			// An entry missing a field ends the whole rebuild. Entries after it are not loaded.
+			// An entry missing a field is skipped. Entries after it are still loaded.
 			if ((id_item == null) || (id_price == null) || (id_item == string.Empty) || (id_price == string.Empty) || (stop_time == -1))
-				return;
+				continue;
 			InfoSale infoSale = new InfoSale(id_item, id_price, stop_time);
-			// Keyed by item id, so a second offer for the same item makes Add throw.
-			_sales.Add(infoSale.ID, infoSale);
+			// Keyed by item id, so a later offer for the same item replaces the earlier one.
+			_sales[infoSale.ID] = infoSale;
 			Debug.Log("End sale log");
 		}
 	}

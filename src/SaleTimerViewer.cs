@@ -20,6 +20,11 @@ public class SaleTimerViewer : MonoBehaviour
 		EventManager.ListenEvent("OnChangeTimerSale", OnChangeTimer);
 	}
 	
+	void OnDestroy()
+	{
+		EventManager.UnlistenEvent("OnChangeTimerSale", OnChangeTimer);
+	}
+	
 	private void OnChangeTimer(object obj)
 	{
 		if (obj == null) return;

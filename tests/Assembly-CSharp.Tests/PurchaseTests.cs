@@ -9,7 +9,7 @@ public class PurchaseTests
 		GameWorld.Fresh();
 		ShopScene.LoadShop();
 		Data.Instance.profileData.gems = gems;
-		ShopScene.Gui();
+		ShopScene.Button(ShopScene.Gui(), "buttonConfig");
 		ShopScene.AddGemsPrefabs();
 		GameObject window = Object.Instantiate(Resources.Load("Prefabs/interface_elements/AddGemsWindow")) as GameObject;
 		EngineHost.RunFrames(2);
@@ -50,6 +50,7 @@ public class PurchaseTests
 		Assert.Equal("117", PlayerPrefsDict.GetValue("profile", "gems"));
 		Assert.Equal("117", ShopScene.ServerGems());
 		Assert.True(window.transform.Find("image_success").renderer.enabled);
+		Assert.True(GameObject.Find("buttonConfig").GetComponent<tk2dButton>().enabled);
 	}
 
 	static NotEnoughGemsWindowController AskLivesForGems()

@@ -31,6 +31,12 @@ public class SaleTests
 		Assert.Equal("23:59:59", ShopScene.TextOf(panel, "saleTime"));
 		Assert.True(panel.renderer.enabled);
 
+		// The scene loaded again brings a second controller, which goes and leaves the first one.
+		SaleController sale = SaleController.Instance;
+		new GameObject("SaleController").AddComponent<SaleController>();
+		EngineHost.RunFrames(2);
+		Assert.Same(sale, SaleController.Instance);
+
 		// A later profile save (as after a purchase) ends the chain again and leaves the sale running.
 		SaleController.Instance.GetSale("3").Timer = 70;
 		gui.GetComponent<InitDialogsController>().SaveProfileToServer(false);

@@ -54,6 +54,13 @@ public class TextTests
 		Transform shadow = fake.transform.FindChild("back_shadow_for_numbers");
 		Assert.Equal("shadow_for_3numbers", shadow.GetComponent<tk2dSprite>().spriteName);
 		Assert.Equal(0.7f, shadow.localScale.x);
+		GameObjectHelper.SetText(fake, "1234");
+		Assert.Equal(1f, shadow.localScale.x);
+		Assert.Equal(0f, shadow.localPosition.x);
+		GameObjectHelper.SetText(fake, "7");
+		GameObjectHelper.SetText(fake, "8");
+		Assert.Equal("", Text(fake.transform, "sym3"));
+		Assert.Equal(10f, shadow.localPosition.x);
 		string digits = "";
 		for (int i = 5; i >= 0; i--)
 		{
