@@ -343,7 +343,7 @@ public abstract class BaseBlock : MonoBehaviour{
         SetStatus= BlockStatus.Moved;
         Vector3 pos = gameObject.transform.localPosition;
         // The z is set for the target row up front so the block draws correctly while falling.
-        pos.z = start_z - (Data.Y - offset * 0.1f + Data.X * 0.01f);
+        pos.z = start_z - (Data.Y * 0.1f + Data.X * 0.01f);
         gameObject.transform.localPosition = pos;
 
         float computing = ((1 + (8.0f - offset) + 7.0f) / 16.0f);

@@ -39,12 +39,12 @@ public static class EventManager
         }
 
         /// <summary>
-        /// Iterates the live list, so a listener adding or removing itself for the same event
-        /// during a call throws.
+        /// Iterates a copy, so a listener may add or remove itself for the same event during a
+        /// call; the change holds from the next call.
         /// </summary>
         public void Call(object parametrs)
         {
-            foreach (var a in actions)
+            foreach (var a in actions.ToArray())
             {
                 if (a == null)
                     continue;

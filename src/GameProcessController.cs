@@ -193,7 +193,8 @@ public class GameProcessController : MonoBehaviour {
                 BM.GPC = this;
             }
             // start_count_box counts every block except fixed and no-generation ones.
-            // DestroyObjectInMap lowers it, and the clear-all prize is paid when it reaches 0.
+            // DestroyObjectInMap lowers it for those blocks, and the clear-all prize is paid when it
+            // reaches 0 on a level without refilling (refilled blocks are not counted).
             foreach (var block in blocksData.Values) {
                 if (block != null) {
                     if (block.Data.type != BlockData.BLOCK_TYPE.FIXED_BLOCK && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION
@@ -209,9 +210,8 @@ public class GameProcessController : MonoBehaviour {
             setup = true;
 
             // The window starts at the top of the field: with a height of 20, CurrentLevel is 11
-            // and rows 11 to 19 are shown. A field shorter than 9 rows puts CurrentLevel at the
-            // height itself.
-            if (lvlSettings.field_height < ScreenSizeHeight) CurrentLevel = lvlSettings.field_height;
+            // and rows 11 to 19 are shown. A field shorter than 9 rows starts at row 0.
+            if (lvlSettings.field_height < ScreenSizeHeight) CurrentLevel = 0;
             else CurrentLevel = lvlSettings.field_height - ScreenSizeHeight;
 
             EventManager.ListenEvent("GnomeCollectComplead", this.OnGnomeCollect);
@@ -294,7 +294,8 @@ public class GameProcessController : MonoBehaviour {
             BaseBlock.BlockStatus status = block.GetStatus;
 
             if (status == BaseBlock.BlockStatus.Immediate_Destroy) { // Мгновенно удаляем
-                start_count_box--;
+                if (block.Data.type != BlockData.BLOCK_TYPE.FIXED_BLOCK && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION
+                    && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION2) start_count_box--;
                 blocksData.Remove(pb.Key);
                 currentmap.Remove(pb.Key);
                 GameObject.DestroyObject(pb.Value.gameObject);
@@ -305,7 +306,8 @@ public class GameProcessController : MonoBehaviour {
                 blocksData.Remove(pb.Key);
                 currentmap.Remove(pb.Key);
                 EventManager.CreateEvent("OnDelBlock", block);
-                start_count_box--;
+                if (block.Data.type != BlockData.BLOCK_TYPE.FIXED_BLOCK && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION
+                    && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION2) start_count_box--;
                 if (block.Data.type == BlockData.BLOCK_TYPE.FIXED_BLOCK) {
                     GameObject.DestroyObject(block.gameObject);
                 } else if (block.Data.type == BlockData.BLOCK_TYPE.REGULAR) {
@@ -330,7 +332,8 @@ public class GameProcessController : MonoBehaviour {
                     } else {
                         cash += ProfileData.PRIZE_GNOME_SAVED;
                     }
-                }else if (start_count_box == 0) {
+                }
+                if (start_count_box == 0 && !lvlSettings.Refiling) {
                     cash += ProfileData.PRIZE_CLEAR_ALL_LEVEL;
                 }
 

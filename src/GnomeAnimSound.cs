@@ -44,4 +44,11 @@ public class GnomeAnimSound : MonoBehaviour {
             soundActive = false;
 		}
 	}
+
+	// A miner removed on a digging frame frees the shared flag it set.
+	void OnDestroy () {
+		if (MineActive) {
+			soundActive = false;
+		}
+	}
 }

@@ -47,6 +47,7 @@ public class GrassObstacle : BaseObstacle
 
     void ComplMatch(object obj)
     {
+        EventManager.UnlistenEvent("CompleadMatch", ComplMatch);
         locker = false;
         Block.DestroySprite("grass");
     }

@@ -19,7 +19,7 @@ public class IceController : BaseBlock {
         skins = new List<string[]>();
         skins.Add(new string[]{"ice_0_2","ice_1_2","ice_2_2"});
         skins.Add(new string[]{"ice_0_1","ice_1_1","ice_2_1"});
-        skins.Add(new string[]{"ice_1_0","ice_0_0","ice_2_0"});
+        skins.Add(new string[]{"ice_0_0","ice_1_0","ice_2_0"});
     }
 
 	void Start () {

@@ -13,8 +13,8 @@ public class LevFailedWindowController : MonoBehaviour
 		Transform titleText = transform.Find("title");
 		if (titleText != null)
 		{
-			// Uses currentLevel as it stands, without the +1 used in the complete popup.
-			titleText.GetComponent<tk2dTextMesh>().text = "Level " + Data.Instance.levelsData.currentLevel + "\nfailed";
+			// currentLevel is zero-based, so the level played is shown as currentLevel + 1.
+			titleText.GetComponent<tk2dTextMesh>().text = "Level " + (Data.Instance.levelsData.currentLevel + 1) + "\nfailed";
             titleText.GetComponent<tk2dTextMesh>().ForceBuild();
 		}
 		Transform restartButton = transform.Find("restart_button");

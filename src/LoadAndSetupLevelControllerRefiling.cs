@@ -225,10 +225,10 @@ public class ReffilingGame : MonoBehaviour
 
 
                     int attempts = 0;
-                    while (true)
+                    while (attempts < 10000)
                     {
-                        // Pick a slot in the table. Empty slots yield null and are retried up to
-                        // 10000 times, after which the cell stays empty.
+                        // Pick a slot in the table. Empty slots and picks turned down below are
+                        // retried up to 10000 times in all, after which the cell stays empty.
                         int val = Random.Range(0, max_procent);
                         BlockData bdBlock = ReturnNewBlockData(random_range[val]);
                         attempts++;

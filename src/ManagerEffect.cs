@@ -100,7 +100,7 @@ public static class ManagerEffect
     {
         get
         {
-            effects_active.Remove(null);
+            effects_active.RemoveAll(eff => eff == null);
             return effects_active.ToArray();
         }
     }

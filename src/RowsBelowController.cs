@@ -41,4 +41,9 @@ public class RowsBelowController : MonoBehaviour {
 		}
     }
 
+    void OnDestroy()
+    {
+        EventManager.UnlistenEvent("ChangeGameLevel", OnChangeLevel);
+    }
+
 }

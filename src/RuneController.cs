@@ -27,6 +27,10 @@ public class RuneController : BaseBlock {
 	
 	}
 
+    void OnDestroy() {
+        EventManager.UnlistenEvent("GlobalCompleadMove", CompleadMove1);
+    }
+
     bool effect = false;
     /// <summary>
     /// The effect plays the first time the rune becomes active. Inactive runes are dimmed to alpha

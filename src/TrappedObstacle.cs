@@ -36,6 +36,7 @@ public class TrappedObstacle : BaseObstacle
 
     void ComplMatch(object obj)
     {
+        EventManager.UnlistenEvent("CompleadMatch", ComplMatch);
         if(!locker)
         {
             return;

@@ -27,6 +27,14 @@ public class LevelPlayTests
 				Assert.Contains(block.Data.color, gpc.lvlSettings.GenerationColor);
 		}
 		Assert.Equal(30, LevelScene.Moves);
+
+		LevelScene.Open(0, "<map_settings max_x=\"9\" max_y=\"5\" target_type=\"0\" target_params=\"1000\" use_generation_color=\"0,1\" score_stars=\"500,1000,1500\" click_limit=\"20\">\n</map_settings>");
+		LevelScene.Settle();
+		Assert.Equal(0, LevelScene.Gpc.CurrentLevel);
+		Assert.Null(GameObject.Find("LevelCompleteWindow(Clone)"));
+		LevelScene.Tap(LevelScene.Group(BlockData.BLOCK_COLOR.UNKNOWN));
+		LevelScene.Settle();
+		Assert.True(Data.Instance.levelsData.currentScore > 0);
 	}
 
 	[Fact]
@@ -96,6 +104,7 @@ public class LevelPlayTests
 
 		Assert.Same(blue, LevelScene.Gpc.blocksData[new Position(0, 0)]);
 		Assert.Equal(-4f * LevelsData.OFFSET_Y, blue.transform.localPosition.y);
+		Assert.Equal(0f, blue.transform.localPosition.z, 3);
 		BaseBlock green = LevelScene.Gpc.blocksData[new Position(3, 0)];
 
 		LevelScene.Tap(0, 0);
@@ -106,6 +115,16 @@ public class LevelPlayTests
 		Assert.Same(green, LevelScene.Gpc.blocksData[new Position(0, 0)]);
 		Assert.Equal(-4f * LevelsData.OFFSET_X, green.transform.localPosition.x);
 		Assert.False(LevelScene.Gpc.blocksData.ContainsKey(new Position(8, 0)));
+
+		int score = 0, last = 0;
+		while (LevelScene.Gpc.blocksData.Count > 0)
+		{
+			score = Data.Instance.levelsData.currentScore;
+			last = LevelScene.Gpc.blocksData.Count;
+			LevelScene.Tap(LevelScene.Group(BlockData.BLOCK_COLOR.UNKNOWN));
+			LevelScene.Settle();
+		}
+		Assert.Equal(score + 10 * last * last + ProfileData.PRIZE_CLEAR_ALL_LEVEL, Data.Instance.levelsData.currentScore);
 	}
 
 	[Fact]
@@ -142,6 +161,14 @@ public class LevelPlayTests
 		Assert.True(Data.Instance.levelsData.currentScore > 0);
 		foreach (KeyValuePair<Position, BaseBlock> cell in gpc.blocksData)
 			Assert.Equal(cell.Key, new Position(cell.Value));
+
+		LevelScene.Open(3, "<map_settings max_x=\"9\" max_y=\"9\" target_type=\"0\" target_params=\"1000\" use_generation_color=\"0,1\" score_stars=\"500,1000,1500\" click_limit=\"20\" refilling=\"true\">\n"
+			+ "<refiling_block type=\"1\" probability=\"100\"/>\n</map_settings>");
+		LevelScene.Settle();
+		LevelScene.Tap(LevelScene.Group(BlockData.BLOCK_COLOR.UNKNOWN));
+		LevelScene.Settle();
+		Assert.True(LevelScene.Gpc.blocksData.Count < 81);
+		Assert.Equal(0, LevelScene.Gpc.GetCountGnome());
 	}
 
 	[Fact]
@@ -212,6 +239,18 @@ public class LevelPlayTests
 		GameObject window = GameObject.Find("LevelCompleteWindow(Clone)");
 		Assert.False(window.GetComponent<LevCompleteWindowController>().levelWin);
 		Assert.Equal(0, Data.Instance.levelsData.levels[1][2]);
+	}
+
+	[Fact]
+	public void FailedWindowNamesTheLevelPlayed()
+	{
+		GameWorld.Fresh();
+		Data.Instance.levelsData.currentLevel = 4;
+		GameObject window = new GameObject("LevelFailedWindow");
+		tk2dTextMesh title = GameWorld.Child(window, "title").AddComponent<tk2dTextMesh>();
+		window.AddComponent<LevFailedWindowController>();
+		EngineHost.Frame();
+		Assert.Equal("Level 5\nfailed", title.text);
 	}
 
 	[Fact]
@@ -387,6 +426,15 @@ public class LevelPlayTests
 	[Fact]
 	public void IceCracksUnderADropLavaOnEachFallPlanksPerGroupGlassOnTheGroundRunesAlongTheirRow()
 	{
+		UnityEngine.Random.seed = 9;
+		LevelScene.Open(1);
+		LevelScene.Settle();
+		tk2dSprite look = LevelScene.Gpc.blocksData[new Position(2, 6)].GetSprite("background");
+		Assert.Equal("ice_0_0", look.spriteName);
+		LevelScene.Tap(2, 7);
+		LevelScene.Settle();
+		Assert.Equal("ice_1_0", look.spriteName);
+
 		UnityEngine.Random.seed = 20;
 		LevelScene.Open(1);
 		LevelScene.Settle();
@@ -429,11 +477,13 @@ public class LevelPlayTests
 		Assert.Equal(0.7f, vertical.GetSprite("background").color.a);
 		LevelScene.Tap(vertical);
 		LevelScene.Settle();
+		tk2dSprite runeLook = row[1].GetSprite("background");
 		LevelScene.Tap(row[1]);
 		LevelScene.Settle();
 
 		Assert.Same(vertical, gpc.blocksData[new Position(6, 3)]);
 		Assert.All(row, delegate(BaseBlock block) { Assert.True(block == null); });
+		Assert.Equal(1f, runeLook.color.a);
 		Assert.Equal(2 * 10 * 2, Data.Instance.levelsData.currentScore);
 	}
 
@@ -516,7 +566,7 @@ static class LevelScene
 		Open(level, null);
 	}
 
-	/// <summary>As Open(level), with a copy of a stored level file saved as that level's downloaded update.</summary>
+	/// <summary>As Open(level), with a copy of a stored level file (or the level text given) saved as that level's downloaded update.</summary>
 	public static void Open(int level, string updateFrom)
 	{
 		GameWorld.Fresh();
@@ -529,8 +579,11 @@ static class LevelScene
 		{
 			string folder = System.IO.Path.Combine(Application.persistentDataPath, "levels");
 			System.IO.Directory.CreateDirectory(folder);
-			System.IO.File.Copy(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources", "levels", updateFrom + ".xml"),
-				System.IO.Path.Combine(folder, string.Format("level_{0:000}.xml", level + 1)));
+			string file = System.IO.Path.Combine(folder, string.Format("level_{0:000}.xml", level + 1));
+			if (updateFrom.StartsWith("<"))
+				System.IO.File.WriteAllText(file, updateFrom);
+			else
+				System.IO.File.Copy(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources", "levels", updateFrom + ".xml"), file);
 		}
 		Prefabs();
 		EngineHost.RegisterScene("map", null);
