@@ -12,7 +12,7 @@ public class SaleTests
 		ShopScene.LoadShop();
 		Data.Instance.saveNowToServer = false;
 		Data.Instance.levelsData.firstNowUnlockedLevel = -1;
-		Data.Instance.lastDayLoadedShop = DateTime.Now.Day;
+		Data.Instance.lastDayLoadedShop = (DateTime.Today - DateTime.MinValue).Days;
 		Data.Instance.firstShowNews = true;
 		Data.Instance.profileData.facebookInviteCounter = 1;
 		Data.Instance.profileData.shopOffersData = new List<Dictionary<string, object>>();
