@@ -197,8 +197,7 @@ public class GameProcessController : MonoBehaviour {
             // reaches 0 on a level without refilling (refilled blocks are not counted).
             foreach (var block in blocksData.Values) {
                 if (block != null) {
-                    if (block.Data.type != BlockData.BLOCK_TYPE.FIXED_BLOCK && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION
-                        && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION2) start_count_box++;
+                    if (IsCounted(block)) start_count_box++;
                 }
             }
             foreach (var block in blocksData.Values)
@@ -223,6 +222,12 @@ public class GameProcessController : MonoBehaviour {
         // Queued blocks are dropped each time the component is enabled again.
         currentmap = new Dictionary<Position, BaseBlock>();
         Game_NextState();
+    }
+
+    // Fixed and no-generation blocks are left out of start_count_box.
+    private static bool IsCounted(BaseBlock block) {
+        return block.Data.type != BlockData.BLOCK_TYPE.FIXED_BLOCK && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION
+            && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION2;
     }
 
     private void OnPostEvent(object obj) {
@@ -294,8 +299,7 @@ public class GameProcessController : MonoBehaviour {
             BaseBlock.BlockStatus status = block.GetStatus;
 
             if (status == BaseBlock.BlockStatus.Immediate_Destroy) { // Мгновенно удаляем
-                if (block.Data.type != BlockData.BLOCK_TYPE.FIXED_BLOCK && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION
-                    && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION2) start_count_box--;
+                if (IsCounted(block)) start_count_box--;
                 blocksData.Remove(pb.Key);
                 currentmap.Remove(pb.Key);
                 GameObject.DestroyObject(pb.Value.gameObject);
@@ -306,8 +310,7 @@ public class GameProcessController : MonoBehaviour {
                 blocksData.Remove(pb.Key);
                 currentmap.Remove(pb.Key);
                 EventManager.CreateEvent("OnDelBlock", block);
-                if (block.Data.type != BlockData.BLOCK_TYPE.FIXED_BLOCK && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION
-                    && block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION2) start_count_box--;
+                if (IsCounted(block)) start_count_box--;
                 if (block.Data.type == BlockData.BLOCK_TYPE.FIXED_BLOCK) {
                     GameObject.DestroyObject(block.gameObject);
                 } else if (block.Data.type == BlockData.BLOCK_TYPE.REGULAR) {
