@@ -210,11 +210,11 @@ public class HelperAudio : MonoBehaviour
 			if ( audioSource != null )
 				return audioSource;
 
-			AudioSource as2 = GetComponent< AudioSource >();
-			if ( as2 == null ) 
-				as2 = gameObject.AddComponent< AudioSource >();
+			AudioSource source = GetComponent< AudioSource >();
+			if ( source == null ) 
+				source = gameObject.AddComponent< AudioSource >();
 			
-			return as2;
+			return source;
 		}
 	}
 
@@ -299,7 +299,7 @@ public class HelperAudio : MonoBehaviour
 	/// Both flags start false, so a setting that is already on sets volume to 1 on the first
 	/// Update. Any fade is overridden whenever the setting changes.
 	/// </summary>
-	bool t1, t2;
+	bool soundsEnabled, musicEnabled;
 	void Update()
 	{
 		if ( Audio == null )
@@ -307,19 +307,19 @@ public class HelperAudio : MonoBehaviour
 
 		if ( !backGround )
 		{
-			if ( t1 != Data.Instance.sounds_enabled )
+			if ( soundsEnabled != Data.Instance.sounds_enabled )
 			{
-				t1 = Data.Instance.sounds_enabled;
-				if ( t1 ) Audio.volume = 1;
+				soundsEnabled = Data.Instance.sounds_enabled;
+				if ( soundsEnabled ) Audio.volume = 1;
 				else Audio.volume = 0;
 			}
 		}
 		else
 		{
-			if ( t2 != Data.Instance.music_enabled )
+			if ( musicEnabled != Data.Instance.music_enabled )
 			{
-				t2 = Data.Instance.music_enabled;
-				if ( t2 ) Audio.volume = 1;
+				musicEnabled = Data.Instance.music_enabled;
+				if ( musicEnabled ) Audio.volume = 1;
 				else Audio.volume = 0;
 			}
 		}
