@@ -24,7 +24,7 @@ public class MapMoveController : MonoBehaviour {
 	private int moveToLevel = -1;
 	private Vector2 levelPos = new Vector2();
 	
-	private bool enabled = true;
+	private bool moveEnabled = true;
 	void Start () {
 		if(Data.Instance.levelsData.map_data != null)
 		{
@@ -144,7 +144,7 @@ public class MapMoveController : MonoBehaviour {
 	
 	void OnControlMessage_Move( ControlInfo ci ) 
 	{
-		if(!enabled) return;
+		if(!moveEnabled) return;
 		if(move_mode_now && moveToLevel == -1)
 		{
 			// The first move after touching down is dropped so the jump from the press point
@@ -194,7 +194,7 @@ public class MapMoveController : MonoBehaviour {
 	
 	public void SetEnable(bool enable_)
 	{
-		if(enabled == enable_) return;
-		enabled = enable_;
+		if(moveEnabled == enable_) return;
+		moveEnabled = enable_;
 	}
 }

@@ -14,7 +14,7 @@ public class TouchMoveController : MonoBehaviour
 
     int count_pressed_fingers = 0;
     bool move_mode_now = false;
-    bool enabled = true;
+    bool moveEnabled = true;
     float inertion_k;
 
 
@@ -63,9 +63,9 @@ public class TouchMoveController : MonoBehaviour
 
 	public void SetEnable(bool enable_)
 	{
-		if(enabled == enable_)
+		if(moveEnabled == enable_)
 			return;
-		enabled = enable_;
+		moveEnabled = enable_;
 	}
 
     void OnControlMessage_Down(ControlInfo ci)
@@ -79,7 +79,7 @@ public class TouchMoveController : MonoBehaviour
 
     void OnControlMessage_Move(ControlInfo ci)
     {
-        if (enabled == false)
+        if (moveEnabled == false)
             return;
 
         if (move_mode_now == true)
