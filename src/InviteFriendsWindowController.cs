@@ -10,7 +10,7 @@ using UnityEngine;
 public class InviteFriendsWindowController : MonoBehaviour {
 
 	private ControlsController cc;
-	private Transform List;
+	private Transform friendsList;
 
 	void Start(){					
 		
@@ -25,12 +25,12 @@ public class InviteFriendsWindowController : MonoBehaviour {
 		
 		cc = new ControlsController(Control.CONTROL_TOUCH);
 		
-		List = transform.Find("FriendsList");
+		friendsList = transform.Find("FriendsList");
 		
 		LoadFriends();
 		
-		foreach (Transform fud in Friends) {
-			Crop(fud);
+		foreach (Transform friend in Friends) {
+			Crop(friend);
 		}
 		
 		cc.AddListener(gameObject);
@@ -111,12 +111,12 @@ public class InviteFriendsWindowController : MonoBehaviour {
 	
 	private Rect CropArea = new Rect(-202.5f, -237.5f, 405, 455);
 	
-	void OnControlMessage_Move (ControlInfo cc)
+	void OnControlMessage_Move (ControlInfo ci)
 	{
 		if (FingerPressed) {
-			List.localPosition = new Vector3(List.localPosition.x, List.localPosition.y + AdjustPos(cc.deltaPos.y), List.localPosition.z);
-			foreach (Transform fud in Friends) {
-				Crop(fud);
+			friendsList.localPosition = new Vector3(friendsList.localPosition.x, friendsList.localPosition.y + AdjustPos(ci.deltaPos.y), friendsList.localPosition.z);
+			foreach (Transform friend in Friends) {
+				Crop(friend);
 			}
 		}
 	}
