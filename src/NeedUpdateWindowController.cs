@@ -43,20 +43,20 @@ public class NeedUpdateWindowController : MonoBehaviour {
         {
             // In critical mode the close button is hidden, so the player cannot dismiss the
             // notice.
-            Transform b = transform.FindChild("button_close");
+            Transform closeButton = transform.FindChild("button_close");
 
-            if(b != null)
+            if(closeButton != null)
             {
-                b.gameObject.SetActive(false);
+                closeButton.gameObject.SetActive(false);
             }
 
-            Transform b2 = transform.FindChild("button_ok");
+            Transform okButton = transform.FindChild("button_ok");
 
-            if(b2 != null)
+            if(okButton != null)
             {
                 // Shifts the lone update button by minus its world x, so it ends up at world x 0,
                 // centred under a camera at the origin.
-                b2.Translate(-b2.position.x, 0, 0);
+                okButton.Translate(-okButton.position.x, 0, 0);
             }
         }
     }
