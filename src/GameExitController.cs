@@ -32,9 +32,9 @@ public class GameExitController : MonoBehaviour {
 		EventManager.CreateEvent("SetStatusGnome", false);
 	}
 	
-	private void EnableButtons(bool flag) {
+	private void EnableButtons(bool enable) {
 		foreach (Transform t in transform.Find("buttons")) {
-			t.GetComponent<tk2dButton>().enabled = flag;		
+			t.GetComponent<tk2dButton>().enabled = enable;		
 		}
 	
 	}

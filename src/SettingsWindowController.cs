@@ -345,17 +345,17 @@ public class SettingsWindowController : MonoBehaviour
         SetEnableButtons(true);
     }
 
-    void SetEnableButtons(bool flag)
+    void SetEnableButtons(bool enable)
     {
         // enable false and true: buttons connection and disconnection facebook
         foreach (Transform b in transform.Find("buttons"))
         {
-            b.GetComponent<tk2dButton>().enabled = flag;
+            b.GetComponent<tk2dButton>().enabled = enable;
         }
 
         foreach (Transform b in transform.Find("switches"))
         {
-            b.GetComponent<tk2dButton>().enabled = flag;            
+            b.GetComponent<tk2dButton>().enabled = enable;            
         }
     }
 

@@ -62,14 +62,14 @@ public class TopPanelController : MonoBehaviour {
 	/// Paths are resolved scene-wide, so any matching object in the scene is toggled; a missing one
 	/// is skipped.
 	/// </summary>
-	public void Enable(bool flag) {
+	public void Enable(bool enable) {
 		GameObject btn = GameObject.Find("gems/button_add");
-		if(btn != null) { btn.GetComponent<tk2dButton>().enabled = flag; }
+		if(btn != null) { btn.GetComponent<tk2dButton>().enabled = enable; }
 		
 		btn = GameObject.Find("coins/button_add");
-		if(btn != null) { btn.GetComponent<tk2dButton>().enabled = flag; }
+		if(btn != null) { btn.GetComponent<tk2dButton>().enabled = enable; }
 		
 		btn = GameObject.Find("lives/button_add");
-		if(btn != null) { btn.GetComponent<tk2dButton>().enabled = flag; }
+		if(btn != null) { btn.GetComponent<tk2dButton>().enabled = enable; }
 	}
 }
