@@ -33,11 +33,11 @@ public class LivesRefilledWindowController : MonoBehaviour
 			
 			// The level after the last unlocked one, passed on as the one-based number the info
 			// popup expects.
-			int num = THHelper.GetLastUnlockedLevel() + 1;
+			int nextLevel = THHelper.GetLastUnlockedLevel() + 1;
 			
             GameObject guiCamera = GameObject.Find("GuiCamera");
             MapInterfaceController mapInterface = guiCamera.GetComponent<MapInterfaceController>();
-			mapInterface.ShowLevelInfo(num);
+			mapInterface.ShowLevelInfo(nextLevel);
 			
 			Object.Destroy(this.gameObject);
 		}
