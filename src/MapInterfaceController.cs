@@ -121,18 +121,18 @@ public class MapInterfaceController : MonoBehaviour {
 		if(THHelper.LevelOpened(level_index))
 		{
 			
-			GameObject obj = GameObject.Instantiate(Resources.Load("Prefabs/interface_elements/LevelInfoWindow")) as GameObject;
-			if(obj != null)
+			GameObject window = GameObject.Instantiate(Resources.Load("Prefabs/interface_elements/LevelInfoWindow")) as GameObject;
+			if(window != null)
 			{
-				obj.GetComponent<LevelInfoWindowController>().level_index = level_index;
-				obj.GetComponent<BoostInitializer>().level = level_index;
+				window.GetComponent<LevelInfoWindowController>().level_index = level_index;
+				window.GetComponent<BoostInitializer>().level = level_index;
 			}
 		}
 		else
 		{
 			
-			GameObject obj = GameObject.Instantiate(Resources.Load("Prefabs/interface_elements/LevelLockedWindow")) as GameObject;
-			if(obj != null)
+			GameObject window = GameObject.Instantiate(Resources.Load("Prefabs/interface_elements/LevelLockedWindow")) as GameObject;
+			if(window != null)
 			{		
 			}
 		}
