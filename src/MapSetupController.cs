@@ -40,8 +40,8 @@ public class MapSetupController : MonoBehaviour {
 			{
 				// New entries are five zeros, as LevelsData makes them; slot 0 is the unlocked
 				// flag and slot 2 the star count.
-				int[] stars = new int[5];
-				Data.Instance.levelsData.levels.Add(stars);
+				int[] levelEntry = new int[5];
+				Data.Instance.levelsData.levels.Add(levelEntry);
 			}
 		}
 		
