@@ -24,16 +24,16 @@ public class NewsWindowController : MonoBehaviour {
     {
         if(news_list != null) for(int i = 0; i < news_list.Count; ++i)
         {
-            Dictionary<string, object> si = news_list [i] as Dictionary<string, object>;
+            Dictionary<string, object> newsEntry = news_list [i] as Dictionary<string, object>;
             
-            if(si != null && si.Count > 0)
+            if(newsEntry != null && newsEntry.Count > 0)
             {
                 // Throws a cast or null error if the prefab is missing.
                 GameObject new_win_obj = (GameObject)Instantiate(Resources.Load("Prefabs/interface_elements/NewsLine"));
                 if(new_win_obj != null)
                 {
                     new_win_obj.GetComponent<NewsLineController>().index = i;
-                    new_win_obj.GetComponent<NewsLineController>().newLine = si;
+                    new_win_obj.GetComponent<NewsLineController>().newLine = newsEntry;
                     // The line is reparented before its own Start runs, so its local position is
                     // applied relative to the "news" container.
                     new_win_obj.transform.parent = transform.FindChild("news");
