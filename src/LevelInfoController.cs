@@ -60,21 +60,21 @@ public class LevelInfoController : MonoBehaviour {
 		}
 		else
 		{
-			string id = (fbId == Data.Instance.profileData.FacebookId ) ? "icon_other": "icon_you";
-			GameObject.Destroy( transform.FindChild(id).gameObject );
+			string removedFrame = (fbId == Data.Instance.profileData.FacebookId ) ? "icon_other": "icon_you";
+			GameObject.Destroy( transform.FindChild(removedFrame).gameObject );
 
-			string id2 = (fbId != Data.Instance.profileData.FacebookId ) ? "icon_other": "icon_you";
+			string keptFrame = (fbId != Data.Instance.profileData.FacebookId ) ? "icon_other": "icon_you";
 			// Icons near the left edge (world x below 160) get the avatar mirrored to the right
 			// side so it stays on screen.
 			if(transform.position.x < 160)
 			{
-				Transform tf = transform.FindChild(id2);
+				Transform tf = transform.FindChild(keptFrame);
 				if(tf!=null)
 				{
 					Vector3 pos = tf.transform.localPosition;
 					pos.x = -pos.x;
 					tf.transform.localPosition = pos;
-					tf.GetComponent<tk2dSprite>().SetSprite(id2 + "_right");
+					tf.GetComponent<tk2dSprite>().SetSprite(keptFrame + "_right");
 				}
 				
 				iconIsRight = true;
