@@ -10,7 +10,7 @@ public class RestoreLiveTimer : MonoBehaviour {
 	
 	Transform liveRestoreTime = null;
 	float timer = 0;
-	float disableTimer = 0;
+	float livesCheckTimer = 0;
 	int cur_lives_value = 0;
 	
 	void Start () {
@@ -64,9 +64,9 @@ public class RestoreLiveTimer : MonoBehaviour {
 		}
 		
 		// Lives are checked once a second even when no countdown is shown.
-		if(Time.time - disableTimer > 1)
+		if(Time.time - livesCheckTimer > 1)
 		{
-			disableTimer = Time.time;
+			livesCheckTimer = Time.time;
 			if(Data.Instance.profileData.TestIncreaseLives() > 0)
 			{
 				if(GameObject.Find("topPanel") != null)
