@@ -23,15 +23,15 @@ public class DailyBonusWindowController : MonoBehaviour
 
 		if(Data.Instance.dailyBonusesList != null && Data.Instance.dailyBonusesList.Count > 0)
 		{
-			foreach (KeyValuePair<int, Data.DailyBonusData> i in Data.Instance.dailyBonusesList) 
+			foreach (KeyValuePair<int, Data.DailyBonusData> entry in Data.Instance.dailyBonusesList) 
 			{
 				GameObject daily_bonus_day = Instantiate(Resources.Load("Prefabs/interface_elements/DailyBonusDayLine")) as GameObject;
 				if (daily_bonus_day != null)
 				{	
 					daily_bonus_day.transform.parent = transform;
 					// Days are 1-based, so day 1 becomes row index 0.
-					daily_bonus_day.GetComponent<DailyBonusDayLineController>().index = i.Value.day - 1;
-					daily_bonus_day.GetComponent<DailyBonusDayLineController>().dbd = i.Value;
+					daily_bonus_day.GetComponent<DailyBonusDayLineController>().index = entry.Value.day - 1;
+					daily_bonus_day.GetComponent<DailyBonusDayLineController>().dbd = entry.Value;
 				}
 			}
 		}

@@ -55,9 +55,9 @@ public class FacebookConnect : MonoBehaviour
 
             FacebookIconLoader loader = FacebookIconLoader.thisLink;
 
-            foreach (object obj in friendsList)
+            foreach (object friend in friendsList)
             {
-                Dictionary<string, object> dict = obj as Dictionary<string, object>;
+                Dictionary<string, object> dict = friend as Dictionary<string, object>;
                 if (dict != null)
                 {
                     string friendId = dict["id"].ToString();

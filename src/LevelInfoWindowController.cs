@@ -123,8 +123,8 @@ public class LevelInfoWindowController : MonoBehaviour
 					fields.Add("lives",Data.Instance.profileData.lives.ToString());
 
                     GameObject guiCamera = GameObject.Find("GuiCamera");
-                    HTTPRequest htt = guiCamera.GetComponent<HTTPRequest>();
-                    htt.Request("setProfile", fields, eventSetProfile);
+                    HTTPRequest httpRequest = guiCamera.GetComponent<HTTPRequest>();
+                    httpRequest.Request("setProfile", fields, eventSetProfile);
 					
 					// Buttons are disabled while the request is pending so play cannot be pressed
 					// twice.
