@@ -155,7 +155,7 @@ public class CameraController : MonoBehaviour
 		// Движение камеры рукой по экрану
 		if (Input.touchCount >= 1)
 		{
-			Vector2 t0_pos = (Vector2)Input.GetTouch(0).position; Touch t1 = new Touch();
+			Vector2 t0_pos = Input.GetTouch(0).position; Touch t1 = new Touch();
 			
 			if (Input.touchCount >= 2) 
 			{ 
@@ -190,14 +190,14 @@ public class CameraController : MonoBehaviour
 			{
 				
 				// Событие движения
-				Vector2 t_new = (Vector2)t0_pos;
+				Vector2 t_new = t0_pos;
 				
 				if (init_t_2)
 				{
-					t_new = (t0_pos + (Vector2)t1.position)/2;
+					t_new = (t0_pos + t1.position)/2;
 				}
 				
-				Vector2 t_old = (Vector2)move_init_pos_00;
+				Vector2 t_old = move_init_pos_00;
 				if (init_t_2)
 				{
 					t_old = move_init_mid;

@@ -314,7 +314,7 @@ public class SettingsWindowController : MonoBehaviour
         {
             // The map's connect button is hidden and disabled while connected.
             btnFacebook.renderer.enabled = !connected;
-            ((tk2dButton)btnFacebook.GetComponent<tk2dButton>()).enabled = btnFacebook.renderer.enabled;
+            btnFacebook.GetComponent<tk2dButton>().enabled = btnFacebook.renderer.enabled;
         }
 
         if (connected_)

@@ -86,7 +86,7 @@ public class TouchMoveController : MonoBehaviour
         {
             // Scales to a 960-high screen: at 1920 pixels, a 40-pixel drag moves 20 units.
             float s = Screen.height / 960.0f;
-            Vector2 d = (Vector2)(ci.deltaPos / s);
+            Vector2 d = ci.deltaPos / s;
             d.x = 0;
             currentPosition.x += d.x;
             currentPosition.y += d.y;
