@@ -63,9 +63,9 @@ public class CameraController : MonoBehaviour
 	{
 		Vector2 result = new Vector2();
 		
-		foreach (Touch x in Input.touches)
+		foreach (Touch touch in Input.touches)
 		{
-			result+=x.position;
+			result+=touch.position;
 		}
 		
 		return result;
@@ -245,9 +245,9 @@ public class CameraController : MonoBehaviour
 	{
 		if (Debug_Active)
 		{
-			foreach (Vector2 x in local_touch)
+			foreach (Vector2 touch in local_touch)
 			{
-				GUI.DrawTexture(new Rect(x.x - touch_icon.width / 2, Screen.height - x.y - touch_icon.height / 2, touch_icon.width, touch_icon.height), touch_icon);
+				GUI.DrawTexture(new Rect(touch.x - touch_icon.width / 2, Screen.height - touch.y - touch_icon.height / 2, touch_icon.width, touch_icon.height), touch_icon);
 			}
 			
 			if (zoom) // Если есть зум
