@@ -332,8 +332,8 @@ public class SettingsWindowController : MonoBehaviour
         else
         {
             // On disconnect the avatar created by CreateAvatar is removed.
-            Transform go = transform.Find("avatar_img");
-            if (go != null) DestroyObject(go.gameObject);
+            Transform avatar = transform.Find("avatar_img");
+            if (avatar != null) DestroyObject(avatar.gameObject);
         }
 
         if (connected_)
