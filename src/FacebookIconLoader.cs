@@ -102,11 +102,11 @@ public class FacebookIconLoader : MonoBehaviour
 	
 	void AddIcon(string fbId, Texture2D icon)
 	{
-		foreach(FacebookIcon icons in facebookIconsList)
+		foreach(FacebookIcon facebookIcon in facebookIconsList)
 		{
-			if(icons.id == fbId)
+			if(facebookIcon.id == fbId)
 			{
-				icons.icon = icon;
+				facebookIcon.icon = icon;
 				return;
 			}
 		}
@@ -119,11 +119,11 @@ public class FacebookIconLoader : MonoBehaviour
 	
 	public Texture2D GetIconTex(string fbId)
 	{
-		foreach(FacebookIcon icons in facebookIconsList)
+		foreach(FacebookIcon facebookIcon in facebookIconsList)
 		{
-			if(icons.id == fbId)
+			if(facebookIcon.id == fbId)
 			{
-				return icons.icon;
+				return facebookIcon.icon;
 			}
 		}
 		
