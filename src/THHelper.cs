@@ -593,8 +593,8 @@ public class THHelper : MonoBehaviour
     {
         // Seconds are counted from the start of 2013 in local time, which keeps the value inside
         // int range.
-        DateTime year3000 = new DateTime(2013, 1, 1);
-        TimeSpan timeSpan = new TimeSpan(year3000.Ticks);
+        DateTime startOf2013 = new DateTime(2013, 1, 1);
+        TimeSpan timeSpan = new TimeSpan(startOf2013.Ticks);
         return (int)(new TimeSpan(DateTime.Now.Ticks).TotalSeconds - timeSpan.TotalSeconds);
     }
 
