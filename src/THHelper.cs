@@ -192,24 +192,24 @@ public class THHelper : MonoBehaviour
         }
         // The prefab is created even for an unknown interaction, and in that case null is returned
         // with the object left in the scene.
-        GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/interface_elements/NetworkInteraction")) as GameObject;
+        GameObject interaction = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/interface_elements/NetworkInteraction")) as GameObject;
         if (Camera.main.transform.Find("GuiCamera"))
         {
             // The prefab is placed one unit in front of the GUI camera, when that camera exists,
             // so it is drawn over the interface.
-            gameObject.transform.position = Camera.main.transform.Find("GuiCamera").position + new Vector3(0f, 0f, 1f);
+            interaction.transform.position = Camera.main.transform.Find("GuiCamera").position + new Vector3(0f, 0f, 1f);
         }
         switch (Interaction)
         {
             case "FacebookConnect":
-                gameObject.AddComponent<FacebookConnect>();
-                return gameObject.GetComponent<FacebookConnect>();
+                interaction.AddComponent<FacebookConnect>();
+                return interaction.GetComponent<FacebookConnect>();
             case "FacebookSendInvites":
-                gameObject.AddComponent<FacebookSendInvites>();
-                return gameObject.GetComponent<FacebookSendInvites>();
+                interaction.AddComponent<FacebookSendInvites>();
+                return interaction.GetComponent<FacebookSendInvites>();
             case "StorePurchase":
-                gameObject.AddComponent<StorePurchase>();
-                return gameObject.GetComponent<StorePurchase>();
+                interaction.AddComponent<StorePurchase>();
+                return interaction.GetComponent<StorePurchase>();
             default:
                 return null;
         }
@@ -239,13 +239,13 @@ public class THHelper : MonoBehaviour
 
     public static void SetEnableButtonSet(GameObject go, bool enable)
     {
-        tk2dButton[] componentsInChildren = go.transform.GetComponentsInChildren<tk2dButton>();
-        foreach (tk2dButton tk2dButton in componentsInChildren)
+        tk2dButton[] buttons = go.transform.GetComponentsInChildren<tk2dButton>();
+        foreach (tk2dButton button in buttons)
         {
-            tk2dButton.enabled = enable;
-            if (tk2dButton.GetComponent<BoxCollider>() != null)
+            button.enabled = enable;
+            if (button.GetComponent<BoxCollider>() != null)
             {
-                tk2dButton.GetComponent<BoxCollider>().enabled = enable;
+                button.GetComponent<BoxCollider>().enabled = enable;
             }
         }
     }
@@ -264,40 +264,40 @@ public class THHelper : MonoBehaviour
         {
             return list;
         }
-        Dictionary<string, object> dictionary = JSONParser.JSONToDict(answer);
+        Dictionary<string, object> answerDict = JSONParser.JSONToDict(answer);
         // "response" may be a JSON array, a single object, or an object keyed "0", "1", ...; each
         // form is flattened into a list. The keyed form stops at the first missing index.
-        List<object> list2 = dictionary["response"] as List<object>;
-        if (list2 != null)
+        List<object> responseList = answerDict["response"] as List<object>;
+        if (responseList != null)
         {
-            foreach (object item in list2)
+            foreach (object item in responseList)
             {
                 list.Add(item as Dictionary<string, object>);
             }
             return list;
         }
-        Dictionary<string, object> dictionary2 = dictionary["response"] as Dictionary<string, object>;
+        Dictionary<string, object> responseDict = answerDict["response"] as Dictionary<string, object>;
         // With onlyResponse the whole object is returned as one entry, and it may be null if
         // "response" was neither an array nor an object.
         if (onlyResponse)
         {
-            list.Add(dictionary2);
+            list.Add(responseDict);
             return list;
         }
-        for (int num = 0; dictionary2 != null && dictionary2.ContainsKey(num.ToString()); num++)
+        for (int index = 0; responseDict != null && responseDict.ContainsKey(index.ToString()); index++)
         {
-            list.Add(dictionary2[num.ToString()] as Dictionary<string, object>);
+            list.Add(responseDict[index.ToString()] as Dictionary<string, object>);
         }
         return list;
     }
 
     public static Dictionary<string, bool> ParseFieldsFromLevels(List<string> lvls)
     {
-        Dictionary<string, bool> dictionary = new Dictionary<string, bool>();
+        Dictionary<string, bool> filenames = new Dictionary<string, bool>();
         for (int i = 0; i < lvls.Count; i++)
         {
             string name = lvls[i];
-            string text = string.Empty;
+            string fieldFilename = string.Empty;
             XmlTextReader xmlTextReader = new XmlTextReader(Application.persistentDataPath + Data.LEVELS_FOLDER + "/" + name);
             // The reader is opened lazily, so a missing level file throws on the first Read and
             // not here.
@@ -314,18 +314,18 @@ public class THHelper : MonoBehaviour
                     {
                         // The first map_settings element decides the field image, and repeated
                         // images are kept only once.
-                        text = xmlTextReader.GetAttribute("level_field_filename") + ".png";
+                        fieldFilename = xmlTextReader.GetAttribute("level_field_filename") + ".png";
                         break;
                     }
                 }
                 xmlTextReader.Close();
             }
-            if (text != string.Empty && !dictionary.ContainsKey(text))
+            if (fieldFilename != string.Empty && !filenames.ContainsKey(fieldFilename))
             {
-                dictionary.Add(text, false);
+                filenames.Add(fieldFilename, false);
             }
         }
-        return dictionary;
+        return filenames;
     }
 
     public static LevelsData.MapData ParseLastMap()
@@ -362,21 +362,21 @@ public class THHelper : MonoBehaviour
             }
             if (xmlTextReader.Name.Equals("map_data"))
             {
-                string attribute2 = xmlTextReader.GetAttribute("fog_img");
-                if (attribute2 != null && attribute2 != string.Empty)
+                string fogImage = xmlTextReader.GetAttribute("fog_img");
+                if (fogImage != null && fogImage != string.Empty)
                 {
-                    result.fog_filename = attribute2;
+                    result.fog_filename = fogImage;
                 }
             }
             if (xmlTextReader.Name.Equals("backs"))
             {
-                string attribute3 = xmlTextReader.GetAttribute("move_region");
-                if (attribute3 != null && attribute3 != string.Empty)
+                string moveRegion = xmlTextReader.GetAttribute("move_region");
+                if (moveRegion != null && moveRegion != string.Empty)
                 {
-                    string[] array = attribute3.Split(',');
+                    string[] values = moveRegion.Split(',');
                     // move_region is given as x, width, y, height, but Rect takes x, y, width,
                     // height, hence the index order 0, 2, 1, 3.
-                    result.move_region = new Rect(int.Parse(array[0]), int.Parse(array[2]), int.Parse(array[1]), int.Parse(array[3]));
+                    result.move_region = new Rect(int.Parse(values[0]), int.Parse(values[2]), int.Parse(values[1]), int.Parse(values[3]));
                 }
                 // This reads forward until the first end element, collecting every "back" element;
                 // it relies on backs being flat children with no nested closing tags.
@@ -384,13 +384,13 @@ public class THHelper : MonoBehaviour
                 {
                     if (xmlTextReader.Name.Equals("back"))
                     {
-                        LevelsData.MapData.Back item2 = new LevelsData.MapData.Back
+                        LevelsData.MapData.Back back = new LevelsData.MapData.Back
                         {
                             map_back_filename = xmlTextReader.GetAttribute("image"),
                             x = float.Parse(xmlTextReader.GetAttribute("x")),
                             y = float.Parse(xmlTextReader.GetAttribute("y"))
                         };
-                        result.backs.Add(item2);
+                        result.backs.Add(back);
                     }
                     else if (xmlTextReader.NodeType == XmlNodeType.EndElement)
                     {
@@ -408,7 +408,7 @@ public class THHelper : MonoBehaviour
             {
                 if (xmlTextReader.Name.Equals("locked_block"))
                 {
-                    LevelsData.MapData.LevelsBlock item3 = new LevelsData.MapData.LevelsBlock
+                    LevelsData.MapData.LevelsBlock block = new LevelsData.MapData.LevelsBlock
                     {
                         unlock_stars = int.Parse(xmlTextReader.GetAttribute("unlock_stars").ToString()),
                         fog_x = float.Parse(xmlTextReader.GetAttribute("fog_x").ToString()),
@@ -422,20 +422,20 @@ public class THHelper : MonoBehaviour
                     {
                         if (xmlTextReader.Name.Equals("level"))
                         {
-                            LevelsData.MapData.LevelsBlock.LevelInfo item4 = new LevelsData.MapData.LevelsBlock.LevelInfo
+                            LevelsData.MapData.LevelsBlock.LevelInfo level = new LevelsData.MapData.LevelsBlock.LevelInfo
                             {
                                 index = int.Parse(xmlTextReader.GetAttribute("index").ToString()),
                                 x = float.Parse(xmlTextReader.GetAttribute("x").ToString()),
                                 y = float.Parse(xmlTextReader.GetAttribute("y").ToString())
                             };
-                            item3.levels.Add(item4);
+                            block.levels.Add(level);
                         }
                         else if (xmlTextReader.NodeType == XmlNodeType.EndElement)
                         {
                             break;
                         }
                     }
-                    result.level_blocks.Add(item3);
+                    result.level_blocks.Add(block);
                 }
                 else if (xmlTextReader.NodeType == XmlNodeType.EndElement)
                 {
@@ -507,20 +507,20 @@ public class THHelper : MonoBehaviour
         return string.Empty;
     }
 
-    public static Texture2D LoadTexture(string path1, string path2, bool autoChangePaths)
+    public static Texture2D LoadTexture(string filePath, string resourcePath, bool autoChangePaths)
     {
-        Texture2D texture2D = null;
+        Texture2D texture = null;
         if (autoChangePaths)
         {
-            path1 = Application.persistentDataPath + Data.MAPS_FOLDER + "/" + path1;
-            path2 = Data.MAPS_FOLDER.Substring(1) + "/" + path2;
+            filePath = Application.persistentDataPath + Data.MAPS_FOLDER + "/" + filePath;
+            resourcePath = Data.MAPS_FOLDER.Substring(1) + "/" + resourcePath;
         }
-        texture2D = LoadFromFile(path1);
-        if (texture2D == null)
+        texture = LoadFromFile(filePath);
+        if (texture == null)
         {
-            texture2D = (Resources.Load(path2) as Texture2D);
+            texture = (Resources.Load(resourcePath) as Texture2D);
         }
-        return texture2D;
+        return texture;
     }
 
     public static Texture2D LoadFromFile(string filename)
@@ -548,17 +548,17 @@ public class THHelper : MonoBehaviour
         return result;
     }
 
-    public static string LoadXml(string path1, string path2, bool autoChangePaths)
+    public static string LoadXml(string filePath, string resourcePath, bool autoChangePaths)
     {
         if (autoChangePaths)
         {
-            path1 = Application.persistentDataPath + "/" + path1 + ".xml";
+            filePath = Application.persistentDataPath + "/" + filePath + ".xml";
         }
-        if (File.Exists(path1))
+        if (File.Exists(filePath))
         {
-            return File.ReadAllText(path1);
+            return File.ReadAllText(filePath);
         }
-        TextAsset textAsset = Resources.Load(path2) as TextAsset;
+        TextAsset textAsset = Resources.Load(resourcePath) as TextAsset;
         if (textAsset != null)
         {
             return textAsset.text;
@@ -574,17 +574,17 @@ public class THHelper : MonoBehaviour
     public static string NumberToNumberAndZpt(string n, string zpt_sym)
     {
         string text = string.Empty;
-        int num = 0;
-        for (int num2 = n.Length - 1; num2 >= 0; num2--)
+        int digitCount = 0;
+        for (int i = n.Length - 1; i >= 0; i--)
         {
             // A separator goes before every third digit counting from the right, so "1234567"
             // gives "1,234,567". The input is treated as raw digits, with no sign handling.
-            if (num > 0 && num % 3 == 0)
+            if (digitCount > 0 && digitCount % 3 == 0)
             {
                 text = ((zpt_sym != null) ? zpt_sym : ",") + text;
             }
-            text = n.Substring(num2, 1) + text;
-            num++;
+            text = n.Substring(i, 1) + text;
+            digitCount++;
         }
         return text;
     }
@@ -635,14 +635,14 @@ public class THHelper : MonoBehaviour
         {
             GameObject.Find("buttonTref").GetComponent<tk2dButton>().enabled = enable;
         }
-        GameObject gameObject = GameObject.Find("map");
-        if (gameObject != null)
+        GameObject map = GameObject.Find("map");
+        if (map != null)
         {
-            Transform transform = gameObject.transform.Find("levels");
-            if (transform != null)
+            Transform levels = map.transform.Find("levels");
+            if (levels != null)
             {
                 // Every child of "levels" must have a tk2dButton component, or this throws.
-                foreach (Transform item in transform)
+                foreach (Transform item in levels)
                 {
                     item.GetComponent<tk2dButton>().enabled = enable;
                 }
@@ -652,7 +652,7 @@ public class THHelper : MonoBehaviour
 
     public static BlockData.BLOCK_COLOR ParseColor(string id)
     {
-        string[] array = new string[6]
+        string[] colorNames = new string[6]
         {
             "red",
             "green",
@@ -661,11 +661,11 @@ public class THHelper : MonoBehaviour
             "deep_blue",
             "pink"
         };
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < colorNames.Length; i++)
         {
             // This compares the text after the "regular_block_" prefix without checking the prefix
             // itself. The length guard stops Substring from throwing on short ids.
-            if (id.Length >= "regular_block_".Length + array[i].Length && id.Substring("regular_block_".Length) == array[i])
+            if (id.Length >= "regular_block_".Length + colorNames[i].Length && id.Substring("regular_block_".Length) == colorNames[i])
             {
                 // The array order must match the BLOCK_COLOR enum values from RED to PINK.
                 return (BlockData.BLOCK_COLOR)i;
@@ -681,7 +681,7 @@ public class THHelper : MonoBehaviour
 
     public static InfoSprite GenSpriteName(BlockData.BLOCK_COLOR clr, int dir)
     {
-        string[] array = new string[6]
+        string[] spriteNames = new string[6]
         {
             "jewel_red",
             "jewel_green",
@@ -698,14 +698,14 @@ public class THHelper : MonoBehaviour
         // Sprite names are indexed by colour value, so this array must keep the enum order.
         // Random.Range with int arguments excludes the upper bound, so a random variant is 1 to 3,
         // formatted as "01" to "03".
-        string text = array[(int)clr];
-        int num = (dir != -1) ? dir : UnityEngine.Random.Range(1, 4);
+        string text = spriteNames[(int)clr];
+        int variant = (dir != -1) ? dir : UnityEngine.Random.Range(1, 4);
         text += "_";
-        text += string.Format("{0:00}", num);
+        text += string.Format("{0:00}", variant);
         return new InfoSprite
         {
             sprite_name = text,
-            sprite_add = num.ToString()
+            sprite_add = variant.ToString()
         };
     }
 
@@ -721,11 +721,11 @@ public class THHelper : MonoBehaviour
         return BlockData.BLOCK_COLOR.UNKNOWN;
     }
 
-    public static Type GetControllerType(BlockData.BLOCK_TYPE bb_)
+    public static Type GetControllerType(BlockData.BLOCK_TYPE blockType)
     {
-        if (dataclass.ContainsKey(bb_))
+        if (dataclass.ContainsKey(blockType))
         {
-            return dataclass[bb_];
+            return dataclass[blockType];
         }
         return null;
     }
@@ -745,19 +745,19 @@ public class THHelper : MonoBehaviour
         {
             return;
         }
-        string text = Application.persistentDataPath + Data.LEVELS_FOLDER + "/" + stex + ".png";
+        string filePath = Application.persistentDataPath + Data.LEVELS_FOLDER + "/" + stex + ".png";
         string path = Data.LEVELS_FOLDER.Substring(1) + "/" + stex;
-        Texture2D texture = THHelper.LoadTexture(text, path, false);
+        Texture2D texture = THHelper.LoadTexture(filePath, path, false);
         // The sprite is sized for a 480 by 960 reference screen and anchored at its centre.
         tk2dSpriteCollectionSize size = tk2dSpriteCollectionSize.Explicit(480f, 960f);
         if (texture != null)
         {
             Rect region = new Rect(0f, 0f, texture.width, texture.height);
             Vector2 anchor = new Vector2(region.width / 2f, region.height / 2f);
-            GameObject gameObject = tk2dSprite.CreateFromTexture(texture, size, region, anchor);
-            gameObject.name = "image";
-            gameObject.transform.parent = go.transform;
-            gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
+            GameObject sprite = tk2dSprite.CreateFromTexture(texture, size, region, anchor);
+            sprite.name = "image";
+            sprite.transform.parent = go.transform;
+            sprite.transform.localPosition = new Vector3(0f, 0f, 0f);
             // CreateFromTexture leaves a "SpriteCollection" object in the scene, which is moved
             // under go so it stays with the sprite.
             GameObject.Find("SpriteCollection").transform.parent = go.transform;
@@ -776,7 +776,7 @@ public class THHelper : MonoBehaviour
 
     public static string GetLevelStatesInString(List<int[]> lvls)
     {
-        string empty = string.Empty;
+        string result = string.Empty;
         List<string> list = new List<string>();
         for (int i = 0; i < lvls.Count; i++)
         {
@@ -784,8 +784,8 @@ public class THHelper : MonoBehaviour
             string item = JSONParser.ArrayIntToJSON(array);
             list.Add(item);
         }
-        empty = JSONParser.ListStringToJSON(list);
-        return empty;
+        result = JSONParser.ListStringToJSON(list);
+        return result;
     }
 
     public static void SetLevelStates(string lvlsInfo, List<int[]> lvls)
@@ -800,27 +800,27 @@ public class THHelper : MonoBehaviour
         Dictionary<string, object> dictionary = JSONParser.JSONToDict(lvlsInfo);
         string text = dictionary["levels_data"].ToString();
         text = text.Substring(1, text.Length - 2);
-        string[] array = text.Split(']');
+        string[] pieces = text.Split(']');
         // The last piece, after the final ']', is empty and skipped. Each piece fills lvls[i], so
-        // lvls must hold at least num arrays.
-        for (int num = array.Length - 1, i = 0; i < array.Length && i < num; i++)
+        // lvls must hold at least pieceCount arrays.
+        for (int pieceCount = pieces.Length - 1, i = 0; i < pieces.Length && i < pieceCount; i++)
         {
             // Each piece after the first begins with the ',' left by the split, which Substring(1)
             // drops; the first piece's leading '[' is handled by the checks below.
-            string[] array2 = array[i].Substring(1, array[i].Length - 1).Split(',');
-            if (array2[0].Substring(0, 1) == "[")
+            string[] values = pieces[i].Substring(1, pieces[i].Length - 1).Split(',');
+            if (values[0].Substring(0, 1) == "[")
             {
-                array2[0] = array2[0].Substring(1, array2[0].Length - 1);
+                values[0] = values[0].Substring(1, values[0].Length - 1);
             }
-            else if (array2[0].Length >= 2 && array2[0].Substring(0, 2) == " [")
+            else if (values[0].Length >= 2 && values[0].Substring(0, 2) == " [")
             {
-                array2[0] = array2[0].Substring(2, array2[0].Length - 2);
+                values[0] = values[0].Substring(2, values[0].Length - 2);
             }
-            for (int j = 0; j < array2.Length; j++)
+            for (int j = 0; j < values.Length; j++)
             {
                 // Values are written in order into lvls[i], so each inner array must be at least
                 // as long as the parsed list or this throws.
-                lvls[i][j] = int.Parse(array2[j]);
+                lvls[i][j] = int.Parse(values[j]);
             }
         }
     }
@@ -831,15 +831,15 @@ public class THHelper : MonoBehaviour
         {
             for (int i = 0; i < shopData.Count; i++)
             {
-                string a = shopData[i]["type"].ToString();
-                if (a != "gems")
+                string type = shopData[i]["type"].ToString();
+                if (type != "gems")
                 {
                     continue;
                 }
-                int num = int.Parse(shopData[i]["amount"].ToString());
-                if (num >= need_gems)
+                int amount = int.Parse(shopData[i]["amount"].ToString());
+                if (amount >= need_gems)
                 {
-                    gems = num;
+                    gems = amount;
                     price_id = shopData[i]["price_id"].ToString();
                     price = ProfileData.price_items_names[price_id];
                     return true;
@@ -856,8 +856,8 @@ public class THHelper : MonoBehaviour
     {
         foreach (Dictionary<string, object> shopDatum in shopData)
         {
-            string a = shopDatum["type"].ToString();
-            if (!(a != "deals"))
+            string itemType = shopDatum["type"].ToString();
+            if (!(itemType != "deals"))
             {
                 // boost_type must be boxed as an int; a value of any other type throws on this
                 // cast.
@@ -879,11 +879,11 @@ public class THHelper : MonoBehaviour
         // The roll is 0 to 100 in steps of 0.001, for example 42.517. Chances are read as
         // percentages stacked end to end, so a combo with chance 5 that follows chances summing to
         // 40 wins on rolls in [40, 45).
-        float num = (float)UnityEngine.Random.Range(0, 100001) / 1000f;
-        float num2 = 0f;
+        float roll = (float)UnityEngine.Random.Range(0, 100001) / 1000f;
+        float lowerBound = 0f;
         for (int i = 0; i < winCombos.Count; i++)
         {
-            if (num >= num2 && num < num2 + winCombos[i].chance)
+            if (roll >= lowerBound && roll < lowerBound + winCombos[i].chance)
             {
                 result = "{\"response\":{\"id\":\"";
                 result += winCombos[i].id;
@@ -909,19 +909,19 @@ public class THHelper : MonoBehaviour
             }
             // The running lower bound only advances past combos that did not match, so list order
             // decides which band each combo takes.
-            num2 += winCombos[i].chance;
+            lowerBound += winCombos[i].chance;
         }
         return result;
     }
 
     public static int GetLastUnlockedLevel()
     {
-        for (int num = Data.Instance.levelsData.levels.Count - 1; num >= 0; num--)
+        for (int level = Data.Instance.levelsData.levels.Count - 1; level >= 0; level--)
         {
             // Index 0 is returned both when level 0 is unlocked and when none are.
-            if (Data.Instance.levelsData.levels[num][0] == 1)
+            if (Data.Instance.levelsData.levels[level][0] == 1)
             {
-                return num;
+                return level;
             }
         }
         return 0;
