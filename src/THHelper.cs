@@ -457,9 +457,8 @@ public class THHelper : MonoBehaviour
         if (target == LevelsData.TARGET_BLOCKS_COUNT_OF_COLOR)
         {
             text += prms[0];
-            BoxController.BoxColor arg = (BoxController.BoxColor)prms[1];
-            string text2 = arg.ToString();
-            text = text + " color of " + text2;
+            BoxController.BoxColor color = (BoxController.BoxColor)prms[1];
+            text = text + " color of " + color.ToString();
         }
         if (target == LevelsData.TARGET_BLOCKS_PERCENT)
         {
@@ -780,9 +779,7 @@ public class THHelper : MonoBehaviour
         List<string> list = new List<string>();
         for (int i = 0; i < lvls.Count; i++)
         {
-            int[] array = lvls[i];
-            string item = JSONParser.ArrayIntToJSON(array);
-            list.Add(item);
+            list.Add(JSONParser.ArrayIntToJSON(lvls[i]));
         }
         result = JSONParser.ListStringToJSON(list);
         return result;
