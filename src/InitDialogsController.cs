@@ -148,12 +148,12 @@ public class InitDialogsController : MonoBehaviour
 		{
 			if(Data.Instance.levelsData.firstNowUnlockedLevel != -1)
 			{
-				GameObject wLUP = Instantiate(Resources.Load("Prefabs/interface_elements/LevelsUnlockedWindow")) as GameObject;
+				GameObject unlockedWindow = Instantiate(Resources.Load("Prefabs/interface_elements/LevelsUnlockedWindow")) as GameObject;
 				
-				if(wLUP != null)
+				if(unlockedWindow != null)
 				{
-					wLUP.GetComponent<LevelsUnlockedWindowController>().firstUnlockedLevelIndex = Data.Instance.levelsData.firstNowUnlockedLevel;
-					wLUP.GetComponent<EventDispatcher>().AddListener(this.gameObject);
+					unlockedWindow.GetComponent<LevelsUnlockedWindowController>().firstUnlockedLevelIndex = Data.Instance.levelsData.firstNowUnlockedLevel;
+					unlockedWindow.GetComponent<EventDispatcher>().AddListener(this.gameObject);
 				}
 				
 				Data.Instance.levelsData.firstNowUnlockedLevel = -1;
@@ -266,12 +266,12 @@ public class InitDialogsController : MonoBehaviour
 		{
 			Data.DailyBonusData bonus = Data.Instance.dailyBonusesList[Data.Instance.profileData.lastGettedDailyBonus];
 	
-			GameObject wMT = Instantiate(Resources.Load("Prefabs/interface_elements/DailyBonusWindow")) as GameObject;
-			if(wMT != null)
+			GameObject bonusWindow = Instantiate(Resources.Load("Prefabs/interface_elements/DailyBonusWindow")) as GameObject;
+			if(bonusWindow != null)
 			{
-				wMT.transform.parent = this.transform;
-				wMT.GetComponent<DailyBonusWindowController>().SetDailyBonusData(bonus);
-				wMT.GetComponent<EventDispatcher>().AddListener(this.gameObject);
+				bonusWindow.transform.parent = this.transform;
+				bonusWindow.GetComponent<DailyBonusWindowController>().SetDailyBonusData(bonus);
+				bonusWindow.GetComponent<EventDispatcher>().AddListener(this.gameObject);
 			}
 			
 			Data.Instance.profileData.lastGettedDailyBonus = -1;
@@ -411,21 +411,21 @@ public class InitDialogsController : MonoBehaviour
 	}
 
 	
-	bool ErrorHandler(object resp2)
+	bool ErrorHandler(object answer)
 	{
-		List<object> resp = null;
-		if(resp2 != null && !(resp2 is string))
+		List<object> responseList = null;
+		if(answer != null && !(answer is string))
 		{
-			resp = (resp2 as Dictionary<string, object>)["response"] as List<object>;
+			responseList = (answer as Dictionary<string, object>)["response"] as List<object>;
 		}
 		
-		Dictionary<string,object> resp1 = null;
+		Dictionary<string,object> responseDict = null;
 		
-		if(resp2 is string)
+		if(answer is string)
 		{
-			string resp3 = resp2 as string;
+			string answerText = answer as string;
 			
-			if(resp3.Length >= ("ERROR").Length && resp3.Substring(0, ("ERROR").Length) == "ERROR")
+			if(answerText.Length >= ("ERROR").Length && answerText.Substring(0, ("ERROR").Length) == "ERROR")
 			{
 				return true;
 			}
@@ -434,20 +434,20 @@ public class InitDialogsController : MonoBehaviour
 		}
 		
 		
-		if(resp == null)
+		if(responseList == null)
 		{
-			if(resp2 != null)
+			if(answer != null)
 			{
-				resp1 = resp2 as Dictionary<string,object>;
+				responseDict = answer as Dictionary<string,object>;
 			}
 			
-			if(resp1 != null && resp1.ContainsKey("response"))
+			if(responseDict != null && responseDict.ContainsKey("response"))
 			{
-				resp1 = resp1["response"] as Dictionary<string,object>;
+				responseDict = responseDict["response"] as Dictionary<string,object>;
 			}
 		}
 		
-		if(resp1 != null)
+		if(responseDict != null)
 		{
 			return true;
 		}
