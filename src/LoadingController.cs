@@ -115,7 +115,7 @@ public class LoadingController : MonoBehaviour {
     /// the chain stalls.
     /// </summary>
     static readonly int DAILY_BONUSES = 1;
-    static readonly int UPDATED_BONUSES = 2;
+    static readonly int UPDATED_LEVELS = 2;
     static readonly int DEFAULT_VALUES = 3;
     static readonly int SLOT_MACHINE_WIN_COMBOS = 4;
     #endregion
@@ -126,7 +126,7 @@ public class LoadingController : MonoBehaviour {
         if(type == DAILY_BONUSES) {
             GetComponent<HTTPRequest>().Request("getProgressiveDailyBonus", dict, eventHandler);
         }
-        else if(type == UPDATED_BONUSES) {
+        else if(type == UPDATED_LEVELS) {
             dict.Add("level_version", Data.Instance.levelsData.levels_update_version.ToString());
             GetComponent<HTTPRequest>().Request("getLevelUpdates", dict, eventHandler);
         }
@@ -151,7 +151,7 @@ public class LoadingController : MonoBehaviour {
 
         // On the first run all level and map downloads are skipped, and loadedLevels stays null.
         if(Data.Instance.notFirstRun) {
-            LoadData(UPDATED_BONUSES, eventGetUpdatedLevels);
+            LoadData(UPDATED_LEVELS, eventGetUpdatedLevels);
         }
         else {
             eventMapFilenamesUpdateOver();
@@ -165,17 +165,17 @@ public class LoadingController : MonoBehaviour {
             listResult = THHelper.HttpAnswerToArray(answer);
         }
 
-        String documentsPath = Application.persistentDataPath + Data.LEVELS_FOLDER;
-		if(!Directory.Exists(documentsPath)) {
-            Directory.CreateDirectory(documentsPath);
+        String levelsPath = Application.persistentDataPath + Data.LEVELS_FOLDER;
+		if(!Directory.Exists(levelsPath)) {
+            Directory.CreateDirectory(levelsPath);
         }
 
-        String documentsPath2 = Application.persistentDataPath + Data.MAPS_FOLDER;
-        if(!Directory.Exists(documentsPath2)) {
-            Directory.CreateDirectory(documentsPath2);
+        String mapsPath = Application.persistentDataPath + Data.MAPS_FOLDER;
+        if(!Directory.Exists(mapsPath)) {
+            Directory.CreateDirectory(mapsPath);
         }
 
-        List<Dictionary<string, object>> updateMaps = IsMapUpdate(listResult);
+        List<Dictionary<string, object>> updateMaps = GetMapUpdates(listResult);
         
         loadedLevels = new List<string>();
         Dictionary<int, string> loadFiles = Data.Instance.levelsData.SetupUpdatesLevels(listResult, updateMaps);
@@ -317,7 +317,7 @@ public class LoadingController : MonoBehaviour {
     /// Returns only the entries whose "level_list" value starts with "map:"; a null or empty input
     /// gives an empty list.
     /// </summary>
-    private List<Dictionary<string, object>> IsMapUpdate(List<Dictionary<string, object>> listUpdates) {
+    private List<Dictionary<string, object>> GetMapUpdates(List<Dictionary<string, object>> listUpdates) {
         List<Dictionary<string, object>> mapList = new List<Dictionary<string, object>>();
         if(listUpdates == null || listUpdates.Count == 0) {
             return mapList;
@@ -382,10 +382,10 @@ public class LoadingController : MonoBehaviour {
         // Fetches the files referenced by newly downloaded levels. This only happens when levels
         // were actually updated on a non-first run.
         if(Data.Instance.notFirstRun && loadedLevels != null && loadedLevels.Count > 0) {
-            Dictionary<string, bool> parseBackNames = THHelper.ParseFieldsFromLevels(loadedLevels);
+            Dictionary<string, bool> fieldFilenames = THHelper.ParseFieldsFromLevels(loadedLevels);
             multiloader.Clear();
 
-            foreach(KeyValuePair<string, bool> pair in parseBackNames) {
+            foreach(KeyValuePair<string, bool> pair in fieldFilenames) {
                 MultiLoader.LoadedFile loadedFile = new MultiLoader.LoadedFile();
                 loadedFile.load_filename = pair.Key;
                 loadedFile.url_downloading = Data.RESOURCES_URL + Data.LEVELS_FOLDER;
