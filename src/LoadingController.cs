@@ -56,7 +56,7 @@ public class LoadingController : MonoBehaviour {
 		back = GameObject.Find("back");
 		if(back != null) {
 			float aspect_640x1136 = 640f/1136f; // 0.5633
-			float aspect = (float)((float)Screen.width / (float)Screen.height);
+			float aspect = (float)Screen.width / (float)Screen.height;
 			float aspect_ratio_640x1136 = aspect_640x1136 / aspect;
 			
 			Debug.Log("Aspect1: "+Data.Instance.aspect_ratio_diff+" Aspect2: "+aspect_ratio_640x1136);
