@@ -35,8 +35,7 @@ internal sealed class BoostStatisticController : Statistic
 		// defaults.
 		parameters.Add(levelParam, BoostStatistics.level.ToString());
 		parameters.Add(insideLevelParam, BoostStatistics.insideLevel.ToString());
-        int level = THHelper.GetLastUncompletedLevel();
-        parameters.Add(lastUncompletedLevelParam, level.ToString());
+        parameters.Add(lastUncompletedLevelParam, THHelper.GetLastUncompletedLevel().ToString());
         parameters.Add(gemsPriceParam, BoostStatistics.gemsPrice.ToString());
         Send();
     }

@@ -57,8 +57,7 @@ internal sealed class IAPStatisticController : Statistic
 		{
 			parameters.Add(buyTimeParam, IAPStatistics.buyTime.ToString());
         }
-        int level = THHelper.GetLastUncompletedLevel();
-        parameters.Add(lastUncompletedLevel, level.ToString());
+        parameters.Add(lastUncompletedLevel, THHelper.GetLastUncompletedLevel().ToString());
 		parameters.Add(curLives, Data.Instance.profileData.lives.ToString());
         parameters.Add(curGems, Data.Instance.profileData.gems.ToString());
         parameters.Add(facebookId, Data.Instance.profileData.FacebookId);
