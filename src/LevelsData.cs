@@ -146,9 +146,9 @@ public sealed class LevelsData
             lastMaxCompletedLevel = int.Parse(str);
 
         // load levels data
-        string str2 = PlayerPrefsDict.GetValue("levels", "levels_data");
+        string levelStates = PlayerPrefsDict.GetValue("levels", "levels_data");
 
-        THHelper.SetLevelStates(str2, levels);
+        THHelper.SetLevelStates(levelStates, levels);
 
         str = PlayerPrefsDict.GetValue("levels", "boosts");
 
@@ -197,11 +197,11 @@ public sealed class LevelsData
 
         PlayerPrefsDict.SetValue("levels", "updated_levels", str);
 
-        string str2 = THHelper.GetLevelStatesInString(Data.Instance.levelsData.levels);
+        string levelStates = THHelper.GetLevelStatesInString(Data.Instance.levelsData.levels);
 
-        PlayerPrefsDict.SetValue("levels", "levels_data", str2);
+        PlayerPrefsDict.SetValue("levels", "levels_data", levelStates);
 
-        string str3 = string.Empty;
+        string boostsText = string.Empty;
 
         for (int i = 0; i < boost.Count; i++)
         {
@@ -211,15 +211,15 @@ public sealed class LevelsData
             if (boost[i].Count == 0)
                 continue;
 
-            str3 += "{" + (int)boost[i].type + "_" + boost[i].Count + "}";
+            boostsText += "{" + (int)boost[i].type + "_" + boost[i].Count + "}";
 
             if (i + 1 < boost.Count)
             {
-                str3 += ",";
+                boostsText += ",";
             }
         }
 
-        PlayerPrefsDict.SetValue("levels", "boosts", str3);
+        PlayerPrefsDict.SetValue("levels", "boosts", boostsText);
     }
 
     /// <summary>
