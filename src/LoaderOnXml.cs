@@ -86,7 +86,7 @@ public class LoaderOnXml {
                     if (attribute != null) {
                         // One InfoFindProp is reused for every element, so its target is pointed
                         // at the new instance before each write.
-                        c.val_1 = temp_load;
+                        c.target = temp_load;
                         string attribute_value = attribute.Value;
                         if (c.GetTypeProp == typeof(string)) c.SetValue = attribute_value;
                         else if (c.GetTypeProp == typeof(int)) c.SetValue = int.Parse(attribute_value);
@@ -124,16 +124,16 @@ public class LoaderOnXml {
     }
 
     private class InfoFindProp {
-        public object val_1;
+        public object target;
         private PropertyInfo prop_info;
 
         public InfoFindProp(object root_obj, PropertyInfo prop_info) {
             this.prop_info = prop_info;
-            val_1 = root_obj;
+            target = root_obj;
         }
 
-        public object SetValue { set { if (val_1 != null && prop_info != null) prop_info.SetValue(val_1, value, null); } }
-        public object GetValue { get { if (val_1 != null && prop_info != null) return prop_info.GetValue(val_1, null); return null; } }
+        public object SetValue { set { if (target != null && prop_info != null) prop_info.SetValue(target, value, null); } }
+        public object GetValue { get { if (target != null && prop_info != null) return prop_info.GetValue(target, null); return null; } }
 
         public string Name { get { if (prop_info != null) return prop_info.Name; return string.Empty; } }
 
