@@ -44,12 +44,12 @@ public static class EventManager
         /// </summary>
         public void Call(object parametrs)
         {
-            foreach (var a in actions.ToArray())
+            foreach (var action in actions.ToArray())
             {
-                if (a == null)
+                if (action == null)
                     continue;
 
-                a(parametrs);
+                action(parametrs);
             }
         }
 

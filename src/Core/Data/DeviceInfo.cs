@@ -57,15 +57,15 @@ namespace Core.Data
 
 			Dictionary <string, object> info = GetInfo ();
 			int infoCount = info.Count;
-			int key = 0;
-			foreach (KeyValuePair <string, object> i in info)
+			int index = 0;
+			foreach (KeyValuePair <string, object> pair in info)
 			{
-				result = result + i.Key + ": " + i.Value.ToString();
-				if (key + 1 < infoCount)
+				result = result + pair.Key + ": " + pair.Value.ToString();
+				if (index + 1 < infoCount)
 				{
 					result += "\n";
 				}
-				key ++;
+				index ++;
 			}
 
 			return result;
