@@ -14,28 +14,28 @@ namespace Assets.Scripts.Unity
         /// Conditional removes these calls, including evaluation of their arguments, wherever
         /// UNITY_EDITOR is not defined. Where the calls remain, output still needs a debug build.
         /// </summary>
-        [Conditional("UNITY_EDITOR")]
+        [Conditional(ConditionalSymbol)]
         public static void Log(string messageFormat, params object[] additionalParams)
         {
             if (UnityEngine.Debug.isDebugBuild)
                 UnityEngine.Debug.Log(string.Format(messageFormat, additionalParams));
         }
 
-        [Conditional("UNITY_EDITOR")]
+        [Conditional(ConditionalSymbol)]
         public static void Log(object obj)
         {
             if (UnityEngine.Debug.isDebugBuild)
                 UnityEngine.Debug.Log(obj);
         }
 
-        [Conditional("UNITY_EDITOR")]
+        [Conditional(ConditionalSymbol)]
         public static void LogWarning(string messageFormat, params object[] additionalParams)
         {
             if (UnityEngine.Debug.isDebugBuild)
                 UnityEngine.Debug.LogWarning(string.Format(messageFormat, additionalParams));
         }
 
-        [Conditional("UNITY_EDITOR")]
+        [Conditional(ConditionalSymbol)]
         public static void LogError(string messageFormat, params object[] additionalParams)
         {
             if (UnityEngine.Debug.isDebugBuild)
