@@ -223,8 +223,7 @@ public class THHelper : MonoBehaviour
     {
         Debug.Log("GetIntBundleVersion (string): " + sv);
         string text = string.Empty;
-        char[] array = sv.ToCharArray();
-        foreach (char c in array)
+        foreach (char c in sv.ToCharArray())
         {
             if (c != '.')
             {
