@@ -50,7 +50,7 @@ public class GameCameraController : MonoBehaviour
         // 9 - количество блоков по вертикали, полностью видимых на экране.
         // -1 - вычитаем 1, потому что индексы массива начинаются с нуля..
 
-        int temp = (GPC.CurrentLevel + 9) - 1;
+        int temp = (GPC.CurrentLevel + GameProcessController.ScreenSizeHeight) - 1;
         // Clamp to the top row of the field. For example, on level 3 with a field height of 10 the
         // value would be 11, which becomes 9.
         if (temp > GPC.lvlSettings.field_height - 1)
@@ -203,7 +203,7 @@ public class GameCameraController : MonoBehaviour
             bool release = false;
             // Rows from the new bottom level plus 9 (the visible rows) up to the top are
             // off-screen after the move, so their blocks are deleted.
-            for(int y = GPC.CurrentLevel - offset + 9; y < GPC.lvlSettings.field_height; y++)
+            for(int y = GPC.CurrentLevel - offset + GameProcessController.ScreenSizeHeight; y < GPC.lvlSettings.field_height; y++)
             {
                 for(int x = 0; x < GPC.lvlSettings.field_width; x++)
                 {

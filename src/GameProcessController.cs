@@ -97,7 +97,7 @@ public class GameProcessController : MonoBehaviour {
     public BaseBlock[] GetVerticalLine(int x) {
         List<BaseBlock> result = new List<BaseBlock>();
         // Only the 9 visible rows are scanned, starting at CurrentLevel.
-        for (int y = CurrentLevel; y < CurrentLevel + 9; ++y) {
+        for (int y = CurrentLevel; y < CurrentLevel + ScreenSizeHeight; ++y) {
             BaseBlock bb = GetBlock(x, y);
             if (bb != null)
                 result.Add(bb);
@@ -330,7 +330,7 @@ public class GameProcessController : MonoBehaviour {
                 } else if (block.Data.type == BlockData.BLOCK_TYPE.GNOME) { // Gnome
                     // Gnomes at or above the top of the visible window are removed without a
                     // prize.
-                    if (block.Data.Y >= (CurrentLevel + 9)) {
+                    if (block.Data.Y >= (CurrentLevel + ScreenSizeHeight)) {
                         GameObject.DestroyObject(block.gameObject);
                     } else {
                         cash += ProfileData.PRIZE_GNOME_SAVED;

@@ -59,7 +59,7 @@ public class MovementController : MonoBehaviour {
     void MoveLeft() {
         bloc_find.Clear();
 
-        for (int y = GPC.CurrentLevel; y < GPC.CurrentLevel + 9; ++y) {
+        for (int y = GPC.CurrentLevel; y < GPC.CurrentLevel + GameProcessController.ScreenSizeHeight; ++y) {
             for (int x = 0; x < GPC.lvlSettings.field_width; ++x) {
                 BaseBlock b = GPC.GetBlock(x, y);
                 if (b != null && b.CheckMove() && b.GetStatus == BaseBlock.BlockStatus.Awake) {
@@ -85,7 +85,7 @@ public class MovementController : MonoBehaviour {
 
         bloc_find.Clear();
 
-        for (int y = GPC.CurrentLevel; y < GPC.CurrentLevel + 9; ++y) {
+        for (int y = GPC.CurrentLevel; y < GPC.CurrentLevel + GameProcessController.ScreenSizeHeight; ++y) {
             for (int x = 0; x < GPC.lvlSettings.field_width; ++x) {
                 BaseBlock b = GPC.GetBlock(x, y);
                 if (b != null && b.CheckMove() && b.GetStatus == BaseBlock.BlockStatus.Awake) {

@@ -28,7 +28,7 @@ public class TNTController : BaseBlock {
 
         // Scans nine rows from CurrentLevel across the full width. It clears unlocked normal
         // blocks of the bomb's colour and advances their locks.
-        for (int i = GPC.CurrentLevel; i < GPC.CurrentLevel+9 ;i++) {
+        for (int i = GPC.CurrentLevel; i < GPC.CurrentLevel+GameProcessController.ScreenSizeHeight ;i++) {
             for (int j = 0; j < GPC.lvlSettings.field_width; j++) {
                 var block = GPC.GetBlock(j, i);
                 if (block != null && 
