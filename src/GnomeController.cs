@@ -121,7 +121,7 @@ public class GnomeController : BaseBlock {
 			anim_gnome.transform.parent = transform;
             anim_gnome.transform.localPosition = new Vector3(0, -(LevelsData.OFFSET_Y/2), 0);
 			anim_gnome.transform.localRotation = Quaternion.identity;
-			anim_sprite = (tk2dAnimatedSprite)anim_gnome.GetComponent<tk2dAnimatedSprite>();
+			anim_sprite = anim_gnome.GetComponent<tk2dAnimatedSprite>();
 		}
 		
         // Integer Range excludes the maximum, so this gives 1..3. Variant 1 uses the bare clip

@@ -53,8 +53,8 @@ public static class ManagerEffect
 
             // Normalises grid coordinates to 0..1 across the visible field; a visible size of 1
             // would divide by zero.
-            float x = ((float)position.x) / ((float)(LevelsData.GAME_FIELD_VISIBLE_WIDTH - 1));
-            float y = ((float)position.y) / ((float)(LevelsData.GAME_FIELD_VISIBLE_HEIGHT - 1));
+            float x = position.x / ((float)(LevelsData.GAME_FIELD_VISIBLE_WIDTH - 1));
+            float y = position.y / ((float)(LevelsData.GAME_FIELD_VISIBLE_HEIGHT - 1));
 
             float aspect_ratio_diff = Data.Instance.aspect_ratio_diff;
             // Half-width of the field in world units; y reuses the same range, e.g. with ratio 1

@@ -40,8 +40,7 @@ public class MovementController : MonoBehaviour {
     /// <summary>
     /// Each pass starts with falling; sideways sliding follows only when no blocks were destroyed.
     /// </summary>
-    public void OnActiveMove(GameProcessController obj) {
-        GameProcessController gpc = (GameProcessController)obj;
+    public void OnActiveMove(GameProcessController gpc) {
         GPC = gpc;
         Move();
     }
