@@ -57,8 +57,7 @@ public class FixGameFieldCameraView : MonoBehaviour {
 	}
 	
 	private void ChangeCamActive(object obj){
-		bool b = (bool)obj;
-		camera.enabled = b;
+		camera.enabled = (bool)obj;
 	}
 	
 	private void FixForiAd(){

@@ -82,8 +82,7 @@ public class GlassObstacles : BaseObstacle
         if (!play_sound)
         {
             play_sound = true;
-            GameObject go = GameObject.Find("GlassCubeBroke");
-            if (go == null)
+            if (GameObject.Find("GlassCubeBroke") == null)
             {
                 GameAudio.Play("GlassCubeBroke");
             }

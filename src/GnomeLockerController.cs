@@ -18,8 +18,7 @@ public class GnomeLockerController : MonoBehaviour {
     }
 
     void OnSetStatusGnome (object obj) {
-        bool status = (bool)obj;
-        statusGnome = status;
+        statusGnome = (bool)obj;
         UpdateStatusGnome(null);
     }
 

@@ -31,8 +31,7 @@ public class GrassObstacle : BaseObstacle
         if (!play_sound)
         {
             play_sound = true;
-            GameObject go = GameObject.Find("scissors");
-            if (go == null)
+            if (GameObject.Find("scissors") == null)
             {
                 GameAudio.Play("scissors");
             }

@@ -30,8 +30,7 @@ public class HelperMissionCollectGnome : MonoBehaviour {
 
     void OnGnomForward(object obj)
     {
-        BaseBlock gnome = (obj as BaseBlock);
-        forward_gnoms.Add(gnome);
+        forward_gnoms.Add(obj as BaseBlock);
     }
 
     void OnGnomeForwardEnd(object obj)

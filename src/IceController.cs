@@ -56,8 +56,7 @@ public class IceController : BaseBlock {
     /// </summary>
     protected override void BlockPreMove(MoveVert ver_move) {
         if (ver_move == MoveVert.Down) {
-            var b = GPC.GetBlock(Data.X, Data.Y + 1);
-            if (b == null) {
+            if (GPC.GetBlock(Data.X, Data.Y + 1) == null) {
                 del_ok = true;
             } else {
                 del_ok = false;
@@ -105,8 +104,7 @@ public class IceController : BaseBlock {
         }
 
         // Skips the sound while an object with that name exists, so the sounds don't stack.
-        GameObject go = GameObject.Find("IceBlockCrack");
-        if (go == null)
+        if (GameObject.Find("IceBlockCrack") == null)
             GameAudio.Play("IceBlockCrack");
     }
 

@@ -63,8 +63,7 @@ public class LavaController : BaseBlock {
         }
         ManagerEffect.ShowEffect("CFX_FlameC", new Position(this));
 
-        GameObject go = GameObject.Find("LavaGone");
-        if (go == null)
+        if (GameObject.Find("LavaGone") == null)
             GameAudio.Play("LavaGone");
 
     }

@@ -381,8 +381,7 @@ public class LevCompleteWindowController : MonoBehaviour
                 // Keeps the sound object alive across the scene load so the result sound is not
                 // cut off.
                 GameObject.DontDestroyOnLoad(snd);
-                AudioSource compl = snd.GetComponent<AudioSource>();
-                GameAudio.Play((highScoreFlag ? "HighScore" : "WithoutHighScore"), compl);
+                GameAudio.Play((highScoreFlag ? "HighScore" : "WithoutHighScore"), snd.GetComponent<AudioSource>());
             }
             else
             {

@@ -130,8 +130,7 @@ public class LoadAndSetupLevelController : MonoBehaviour
                 invalidPosition.Add(position);
                 continue;
             }
-            BaseBlock _object = BaseBlock.Create(gpc, bd);
-            gpc.blocksData.Add(position, _object);
+            gpc.blocksData.Add(position, BaseBlock.Create(gpc, bd));
         }
 
         // Fill every cell not described in the XML with a random regular block, but skip the cells
@@ -185,8 +184,7 @@ public class LoadAndSetupLevelController : MonoBehaviour
         bd.X = x;
         bd.Y = y;
 
-        BaseBlock _object = BaseBlock.Create(gpc, bd);
-        return _object;
+        return BaseBlock.Create(gpc, bd);
     }
 
 }

@@ -283,8 +283,7 @@ public class ReffilingGame : MonoBehaviour
                         // example, from 10 to 3 is 7 rows.
                         LSLC.gpc.blocksData.Add(pos, bl);
                         bl.Data.Y = pos.y;
-                        int vals = start_y - pos.y;
-                        bl.MoveObjectDown(vals);
+                        bl.MoveObjectDown(start_y - pos.y);
 
                         bl.SetStatus = BaseBlock.BlockStatus.Moved;
                         list.Add(bl);

@@ -112,8 +112,7 @@ public class ManagerMission : MonoBehaviour {
         if (compl > last_count)
         {
             // The sound is skipped while an object named SuccesfullTarget exists in the scene.
-            GameObject go = GameObject.Find("SuccesfullTarget");
-            if (go == null)
+            if (GameObject.Find("SuccesfullTarget") == null)
             {
                 GameAudio.Play("SuccesfullTarget");
             }

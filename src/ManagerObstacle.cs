@@ -26,26 +26,22 @@ public class ManagerObstacle
         _block = block;
         if(ISGlass() &&  CurrentBlock.Data.Glass)
         {
-            BaseObstacle b1 = new GlassObstacles(this);
-            obstacles.Add(b1);
+            obstacles.Add(new GlassObstacles(this));
         }
 
         if(ISGrass() && CurrentBlock.Data.Grass)
         {
-            BaseObstacle b2 = new GrassObstacle(this);
-            obstacles.Add(b2);
+            obstacles.Add(new GrassObstacle(this));
         }
 
         if(ISLock() && CurrentBlock.Data.Lock)
         {
-            BaseObstacle b3 = new LockObstacle(this);
-            obstacles.Add(b3);
+            obstacles.Add(new LockObstacle(this));
         }
 
         if(IsTrapped() && CurrentBlock.Data.ActiveTrapped)
         {
-            BaseObstacle b4 = new TrappedObstacle(this);
-            obstacles.Add(b4);
+            obstacles.Add(new TrappedObstacle(this));
         }
     }
 

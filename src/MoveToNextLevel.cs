@@ -22,16 +22,14 @@ public class MoveToNextLevel : MonoBehaviour {
 		int lastLevel = Data.Instance.levelsData.lastClickedLevel;
 		
 		// lastClickedLevel is used here as the 1-based icon number, and +1 is the next icon.
-		string lvlName = string.Format("level{0:000}", lastLevel);
-		GameObject go = GameObject.Find(lvlName);
+		GameObject go = GameObject.Find(string.Format("level{0:000}", lastLevel));
 		if(go != null)
 			startPos = go.transform.position;
 		else
 			startPos = this.transform.position;
 
 		moveToLevel = Data.Instance.levelsData.lastClickedLevel+1;
-		string lvl1Name = string.Format("level{0:000}", moveToLevel);
-		go = GameObject.Find(lvl1Name);
+		go = GameObject.Find(string.Format("level{0:000}", moveToLevel));
 		if(go == null)
 		{
 			FinishMove(-1);

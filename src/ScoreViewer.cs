@@ -51,8 +51,7 @@ public class ScoreViewer : MonoBehaviour
         obj.transform.localPosition = pos;
 
         ScoreViewer _sv = obj.GetComponent<ScoreViewer>();
-        Color _color = ConvertBlockColorToColor(block.Data.color);
-        _sv.Setup(score, _color);
+        _sv.Setup(score, ConvertBlockColorToColor(block.Data.color));
     }
 
 

@@ -54,8 +54,7 @@ public class TrappedObstacle : BaseObstacle
         {
             Debug.Log("1");
             play_sound = true;
-            GameObject go = GameObject.Find("FreeDwarf");
-            if (go == null)
+            if (GameObject.Find("FreeDwarf") == null)
             {
                 Debug.Log("2");
                 GameAudio.Play("FreeDwarf");

@@ -74,8 +74,7 @@ public class WoodPlankController : BaseBlock {
         ManagerEffect.ShowEffect("CFX_Flash", new Position(this));
 
         // Skips the sound while an object named WoodCracks exists.
-        GameObject go = GameObject.Find("WoodCracks");
-        if (go == null)
+        if (GameObject.Find("WoodCracks") == null)
             GameAudio.Play("WoodCracks");
     }
 
