@@ -288,40 +288,40 @@ public class GameInterfaceController2 : MonoBehaviour
 		UpdateInterface(tempClick);
 	}
 	
-	Transform tile_text1 = null;
-	MySpriteFont tile_text2 = null;
+	Transform tile_title = null;
+	MySpriteFont tile_value = null;
 	/// <summary>
 	/// The layout is set only on the first call, using that call's mode. Later calls only change
 	/// the value text.
 	/// </summary>
-	void ChangeTile(string t1, string t2)
+	void ChangeTile(string mode, string value)
 	{
-		bool moves = t1.ToLower() == "moves";
+		bool moves = mode.ToLower() == "moves";
 
-		if(tile_text1 == null)
+		if(tile_title == null)
 		{
-			tile_text1 = transform.Find("interface_top/time_or_steps/title");
-			if(tile_text1 != null)
+			tile_title = transform.Find("interface_top/time_or_steps/title");
+			if(tile_title != null)
 			{
-				tile_text1.GetComponent<tk2dSprite>().SetSprite(moves ? "moves" : "time");
-				tile_text1.renderer.enabled = moves;
+				tile_title.GetComponent<tk2dSprite>().SetSprite(moves ? "moves" : "time");
+				tile_title.renderer.enabled = moves;
 				// Time mode moves the block 20 units left and hides the title, making room for the
 				// wider centred value.
-				if(!moves) tile_text1.parent.Translate(-20,0,0);
+				if(!moves) tile_title.parent.Translate(-20,0,0);
 			}
 		}
-		if(tile_text2 == null)
+		if(tile_value == null)
 		{
 			Transform temp = transform.Find("interface_top/time_or_steps/value");
 			if(temp != null)
 			{
-				tile_text2 = temp.GetComponent<MySpriteFont>();
-				if(tile_text2 != null && !moves)
-					tile_text2.alignToCenter = true;
+				tile_value = temp.GetComponent<MySpriteFont>();
+				if(tile_value != null && !moves)
+					tile_value.alignToCenter = true;
 			}
 		}
 
-		if(tile_text2 != null)	tile_text2.text = t2;
+		if(tile_value != null)	tile_value.text = value;
 
 	}
 		

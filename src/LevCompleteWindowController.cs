@@ -244,19 +244,19 @@ public class LevCompleteWindowController : MonoBehaviour
 		}
 	}
 
-    void EnableButtons(bool flag)
+    void EnableButtons(bool enable)
     {
         if (transform.Find("button_close") != null)
         {
-            transform.Find("button_close").GetComponent<tk2dButton>().enabled = flag;
+            transform.Find("button_close").GetComponent<tk2dButton>().enabled = enable;
         }
         if (transform.Find("button_next") != null)
         {
-            transform.Find("button_next").GetComponent<tk2dButton>().enabled = flag;
+            transform.Find("button_next").GetComponent<tk2dButton>().enabled = enable;
         }
         if (transform.Find("button_replay") != null)
         {
-            transform.Find("button_replay").GetComponent<tk2dButton>().enabled = flag;
+            transform.Find("button_replay").GetComponent<tk2dButton>().enabled = enable;
         }
     }
 
@@ -310,9 +310,9 @@ public class LevCompleteWindowController : MonoBehaviour
 	}
     
     // no more moves
-    void EnableNoMoreMovesDialog(bool flag)
+    void EnableNoMoreMovesDialog(bool show)
     {
-        if (flag)
+        if (show)
         {
             OnHideObj();
         }
@@ -321,7 +321,7 @@ public class LevCompleteWindowController : MonoBehaviour
             OnVisibleObj();
         }
 
-        Core.Render.RenderHelper.EnableRenderer(transform.FindChild("noMoreMovesMessage"), flag, true);
+        Core.Render.RenderHelper.EnableRenderer(transform.FindChild("noMoreMovesMessage"), show, true);
     }
 
     /// <summary>
@@ -357,9 +357,9 @@ public class LevCompleteWindowController : MonoBehaviour
 
         Renderer[] objList = gameObject.GetComponentsInChildren<Renderer>();
 
-        foreach (Renderer obj in objList)
+        foreach (Renderer childRenderer in objList)
         {
-            obj.enabled = true;
+            childRenderer.enabled = true;
         }
 
         transform.FindChild("high_score").renderer.enabled = (highScoreFlag && levelWin); // show right title
@@ -402,9 +402,9 @@ public class LevCompleteWindowController : MonoBehaviour
         hiden = true;
         Renderer[] objList = gameObject.GetComponentsInChildren<Renderer>();
 
-        foreach (Renderer obj in objList)
+        foreach (Renderer childRenderer in objList)
         {
-            obj.enabled = false;
+            childRenderer.enabled = false;
         }
     }
 

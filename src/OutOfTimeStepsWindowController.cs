@@ -98,17 +98,17 @@ public class OutOfTimeStepsWindowController : MonoBehaviour {
         TimerPause(false);
     }
 
-    void EnableWindow(bool flag)
+    void EnableWindow(bool enable)
     {
-        transform.FindChild("close_button").GetComponent<tk2dButton>().enabled = flag;
-        transform.FindChild("buy_more_time").GetComponent<tk2dButton>().enabled = flag;
+        transform.FindChild("close_button").GetComponent<tk2dButton>().enabled = enable;
+        transform.FindChild("buy_more_time").GetComponent<tk2dButton>().enabled = enable;
     }
 
-    void TimerPause(bool flag)
+    void TimerPause(bool pause)
     {
-        pausedNow = flag;
+        pausedNow = pause;
 
-        if(flag)
+        if(pause)
         {
             // Pauses the countdown animation along with the timer so they stay in step.
             transform.FindChild("timer").GetComponent<tk2dAnimatedSprite>().Pause();

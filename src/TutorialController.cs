@@ -341,11 +341,11 @@ public class TutorialController : MonoBehaviour {
 
 			if (custShadowTapRegion != null) {
 				if (Input.GetMouseButtonDown(0)) {
-					Ray r = Camera.main.ScreenPointToRay(Input.mousePosition);
-					RaycastHit RH;
+					Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+					RaycastHit hit;
 
 					// Only taps inside the custom shadow's tap region advance the step.
-					if (custShadowTapRegion.Raycast(r, out RH, 100f)) {
+					if (custShadowTapRegion.Raycast(ray, out hit, 100f)) {
 						NextStep();
 					}
 				}
