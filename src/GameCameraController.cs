@@ -25,9 +25,9 @@ public class GameCameraController : MonoBehaviour
     /// Entry point: stores the controller and decides whether and how far the camera should move
     /// down. Every path that does not start a flight sends CompleadMoveCam instead.
     /// </summary>
-    public void OnMoveCam(GameProcessController obj)
+    public void OnMoveCam(GameProcessController gpc)
     {
-        GPC = obj;
+        GPC = gpc;
         CheckMoveCam();
     }
 
@@ -50,19 +50,19 @@ public class GameCameraController : MonoBehaviour
         // 9 - количество блоков по вертикали, полностью видимых на экране.
         // -1 - вычитаем 1, потому что индексы массива начинаются с нуля..
 
-        int temp = (GPC.CurrentLevel + GameProcessController.ScreenSizeHeight) - 1;
+        int topRow = (GPC.CurrentLevel + GameProcessController.ScreenSizeHeight) - 1;
         // Clamp to the top row of the field. For example, on level 3 with a field height of 10 the
         // value would be 11, which becomes 9.
-        if (temp > GPC.lvlSettings.field_height - 1)
-            temp = GPC.lvlSettings.field_height - 1;
+        if (topRow > GPC.lvlSettings.field_height - 1)
+            topRow = GPC.lvlSettings.field_height - 1;
 
         // Проверяем существование блоков в горизонтальном ряду.
         // Если блоков не существует, то сдвигаем камеру еще ниже.
         while (true)
         {
-            // Scan downward one row at a time from temp, counting empty rows in offset until a row
+            // Scan downward one row at a time from topRow, counting empty rows in offset until a row
             // holding a block is found.
-            Vector2 coord = new Vector2(0, temp - offset);
+            Vector2 coord = new Vector2(0, topRow - offset);
 
 
             // Stop at row 0 so the scan never reaches negative rows.

@@ -275,9 +275,9 @@ public class GameProcessController : MonoBehaviour {
         }
     }
 
-    public void OnActiveCollectBlockInColor(BlockData.BLOCK_COLOR obj) {
-        Debug.Log("Collect Color: " + obj);
-        _colorBlockCollect = obj;
+    public void OnActiveCollectBlockInColor(BlockData.BLOCK_COLOR color) {
+        Debug.Log("Collect Color: " + color);
+        _colorBlockCollect = color;
     }
 
     public bool DestroyObjectInMap() {

@@ -49,9 +49,9 @@ public class LevelSettingsData
             {
                 if (s != string.Empty)
                 {
-                    BlockData.BLOCK_COLOR a = (BlockData.BLOCK_COLOR)int.Parse(s);
-                    if (a != BlockData.BLOCK_COLOR.UNKNOWN)
-                        GenerationColor.Add(a);
+                    BlockData.BLOCK_COLOR color = (BlockData.BLOCK_COLOR)int.Parse(s);
+                    if (color != BlockData.BLOCK_COLOR.UNKNOWN)
+                        GenerationColor.Add(color);
 
                 }
             }

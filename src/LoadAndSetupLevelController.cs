@@ -143,10 +143,10 @@ public class LoadAndSetupLevelController : MonoBehaviour
                 if(invalidPosition.Contains(pos))
                     continue;
 
-                BaseBlock obj = gpc.blocksData.ContainsKey(pos) ? gpc.blocksData[pos] : null;
-                if(obj != null)
+                BaseBlock existing = gpc.blocksData.ContainsKey(pos) ? gpc.blocksData[pos] : null;
+                if(existing != null)
                 {
-                    if(obj.Data.type == BlockData.BLOCK_TYPE.NO_GENERATION)
+                    if(existing.Data.type == BlockData.BLOCK_TYPE.NO_GENERATION)
                     {
                         Debug.Log("No Gen Destroy");
                         gpc.blocksData.Remove(pos);
@@ -155,10 +155,10 @@ public class LoadAndSetupLevelController : MonoBehaviour
                 else
                 {
                     //create new object
-                    BaseBlock _object = GenerateObject(x, y);
+                    BaseBlock block = GenerateObject(x, y);
                     Position p = new Position(x, y);
 
-                    gpc.blocksData.Add(p, _object);
+                    gpc.blocksData.Add(p, block);
                 }
             }
         }

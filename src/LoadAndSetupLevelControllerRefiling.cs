@@ -175,15 +175,15 @@ public class ReffilingGame : MonoBehaviour
         if (LSLC == null || !LSLC.gpc.lvlSettings.Refiling)
             return;
         List<BaseBlock> list = obj as List<BaseBlock>;
-        int[] _use_jewel = new int[LSLC.gpc.lvlSettings.field_width];
+        int[] spawned_per_column = new int[LSLC.gpc.lvlSettings.field_width];
 
 
         // cache count total gnome
         int total_gnome = LSLC.gpc.GetCountGnome();
 
-        Dictionary<Position, int> empty_poschikli = new Dictionary<Position, int>();
+        Dictionary<Position, int> empty_cells = new Dictionary<Position, int>();
 
-        List<int> exposs = new List<int>();
+        List<int> closed_columns = new List<int>();
 
 
         // Scan the 9x9 visible area from top to bottom. A column is closed at its first block that
@@ -192,21 +192,21 @@ public class ReffilingGame : MonoBehaviour
         {
             for (int x = 0; x < 9; x++)
             {
-                if (exposs.Contains(x))
+                if (closed_columns.Contains(x))
                     continue;
 
-                BaseBlock _bb = LSLC.gpc.GetBlock(x, y);
+                BaseBlock block = LSLC.gpc.GetBlock(x, y);
 
-                if (_bb == null)
+                if (block == null)
                 {
                     Position v = new Position(x, y);
                     // Remove before Add so that a repeated position cannot throw.
-                    empty_poschikli.Remove(v);
-                    empty_poschikli.Add(v, 1);
+                    empty_cells.Remove(v);
+                    empty_cells.Add(v, 1);
                 }
-                else if (_bb.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION2)
+                else if (block.Data.type != BlockData.BLOCK_TYPE.NO_GENERATION2)
                 {
-                    exposs.Add(x);
+                    closed_columns.Add(x);
                 }
             }
         }
@@ -218,7 +218,7 @@ public class ReffilingGame : MonoBehaviour
             {
                 Position pos = new Position(val_x, val_y);
                 // Walk from the bottom row up so that lower cells take the earlier spawn heights.
-                if (empty_poschikli.ContainsKey(pos))
+                if (empty_cells.ContainsKey(pos))
                 {
                     if (LSLC.gpc.blocksData.ContainsKey(pos))
                         continue;
@@ -229,8 +229,8 @@ public class ReffilingGame : MonoBehaviour
                     {
                         // Pick a slot in the table. Empty slots and picks turned down below are
                         // retried up to 10000 times in all, after which the cell stays empty.
-                        int val = Random.Range(0, max_procent);
-                        BlockData bdBlock = ReturnNewBlockData(random_range[val]);
+                        int slot = Random.Range(0, max_procent);
+                        BlockData bdBlock = ReturnNewBlockData(random_range[slot]);
                         attempts++;
                         if (bdBlock == null)
                         {
@@ -267,7 +267,7 @@ public class ReffilingGame : MonoBehaviour
 
                         // New blocks start above the visible rows, stacked per column. For
                         // example, the second block in a column starts at row 10.
-                        int start_y = 9 + _use_jewel[val_x];
+                        int start_y = 9 + spawned_per_column[val_x];
                         bdBlock.Y = start_y;
                         bdBlock.X = val_x;
 
@@ -289,7 +289,7 @@ public class ReffilingGame : MonoBehaviour
                         list.Add(bl);
 
 
-                        _use_jewel[val_x]++;
+                        spawned_per_column[val_x]++;
                         break;
                     }
                 }

@@ -47,7 +47,7 @@ public static class ManagerEffect
 
         if (eff_prefab != null)
         {
-            GameObject obj = Object.Instantiate(eff_prefab) as GameObject;
+            GameObject effect = Object.Instantiate(eff_prefab) as GameObject;
 
             Vector3 pos = Vector3.zero;
 
@@ -74,8 +74,8 @@ public static class ManagerEffect
             pos.y = y_pos;
             pos.z = -10f;
 
-            obj.transform.position = pos;
-            obj.name = name;
+            effect.transform.position = pos;
+            effect.name = name;
 
             // Copies are removed after the new instance is named but before it is listed, so the
             // new one survives.
@@ -84,13 +84,13 @@ public static class ManagerEffect
                 DelDublicat(name);
             }
 
-            effects_active.Add(obj);
+            effects_active.Add(effect);
         }
     }
 
-    public static void Setup(GameProcessController _GPC)
+    public static void Setup(GameProcessController gpc)
     {
-        GPC = _GPC;
+        GPC = gpc;
     }
 
     /// <summary>
@@ -139,10 +139,10 @@ public static class ManagerEffect
 
     static GameObject LoadEffect(string name)
     {
-        object obj = Resources.Load("Prefabs/gameplay2/Effect/" + name);
+        object prefab = Resources.Load("Prefabs/gameplay2/Effect/" + name);
 
-        if (obj != null)
-            return obj as GameObject;
+        if (prefab != null)
+            return prefab as GameObject;
 
         return null;
     }

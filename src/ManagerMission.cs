@@ -36,13 +36,13 @@ public class ManagerMission : MonoBehaviour {
         if (lv.target_1_type != null
             && lv.target_1_params != null)
         {
-            System.Type m1 = GetTypeMission(lv.target_1_type);
-            if (m1 != null)
+            System.Type missionClass = GetTypeMission(lv.target_1_type);
+            if (missionClass != null)
             {
                 // The goal component is added to this object, so it lasts as long as this manager.
                 BaseMission.MissionType type = (BaseMission.MissionType)int.Parse(lv.target_1_type);
                 EventManager.CreateEvent("InitMission", type);
-                BaseMission mission = gameObject.AddComponent(m1) as BaseMission;
+                BaseMission mission = gameObject.AddComponent(missionClass) as BaseMission;
                 mission.TypeMission = type;
                 mission.Target_Params = lv.target_1_params;
                 mission.Setup(missionIcon);
