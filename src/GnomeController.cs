@@ -42,7 +42,7 @@ public class GnomeController : BaseBlock {
 	public static System.Object GnomeAnimation = null;
 
     bool locketGnome = false;
-    bool _SendPacket = false;
+    bool _leaveEventsSent = false;
 
     /// <summary>
     /// The payload must be a bool, or the cast throws. True freezes both the sprite and Update;
@@ -210,9 +210,9 @@ public class GnomeController : BaseBlock {
     {
         // GnomeDel and GnomStartForward fire once per gnome, even if deletion is reached again.
         // escapedgnome fires every time.
-        if (!_SendPacket)
+        if (!_leaveEventsSent)
         {
-            _SendPacket = true;
+            _leaveEventsSent = true;
             EventManager.CreateEvent("GnomeDel", this);
             EventManager.CreateEvent("GnomStartForward", this);
         }
@@ -302,14 +302,14 @@ public class GnomeController : BaseBlock {
         }
         BaseBlock[] neighors = GetNeighoringBlock();
 
-        bool f = false;
+        bool lockAdvanced = false;
         for (int i = 0; i < neighors.Length; i++) {
             if (neighors[i].CheckDestroy() && neighors[i].Data.color == Data.ColorTrapped) {
                 // The lock is advanced once, however many neighbours of the trap colour are
                 // removed.
-                if (!f) {
+                if (!lockAdvanced) {
                     GetObstacles.PreUnLock();
-                    f = true;
+                    lockAdvanced = true;
                 }
                 GPC.DelBlock(neighors[i]);
                 neighors[i].DestroyObject(true, true);

@@ -11,7 +11,7 @@ public class GrassObstacle : BaseObstacle
 
     public override void OnAction(ManagerObstacle.ActionType type, object parametrs)
     {
-        if(!locker)
+        if(!locked)
         {
             return;
         }
@@ -24,7 +24,7 @@ public class GrassObstacle : BaseObstacle
 
     void UnLock()
     {
-        if(!locker)
+        if(!locked)
         {
             return;
         }
@@ -47,17 +47,17 @@ public class GrassObstacle : BaseObstacle
     void ComplMatch(object obj)
     {
         EventManager.UnlistenEvent("CompleadMatch", ComplMatch);
-        locker = false;
+        locked = false;
         Block.DestroySprite("grass");
     }
 
-    bool locker = true;
+    bool locked = true;
 
     protected override bool IsLockMatch
     {
         get
         {
-            return locker;
+            return locked;
         }
     }
 

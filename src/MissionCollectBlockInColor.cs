@@ -30,15 +30,15 @@ public class MissionCollectBlockInColor : BaseMission {
         };
     public override void Setup(Transform missionIcon)
     {
-        string[] streamOut = Target_Params.Split(',');
+        string[] parts = Target_Params.Split(',');
         // With fewer than two fields the goal never subscribes to matches, so it can never be
         // completed.
-        if (streamOut.Length < 2)
+        if (parts.Length < 2)
         {
             return;
         }
-        int count = int.Parse(streamOut[0]);
-        BlockData.BLOCK_COLOR target_color = (BlockData.BLOCK_COLOR)(int.Parse(streamOut[1]));
+        int count = int.Parse(parts[0]);
+        BlockData.BLOCK_COLOR target_color = (BlockData.BLOCK_COLOR)(int.Parse(parts[1]));
         if (missionIcon != null)
         {
             THHelper.InfoSprite info = THHelper.GenSpriteName(target_color, 1);
@@ -58,13 +58,13 @@ public class MissionCollectBlockInColor : BaseMission {
             return;
         }
         // Target_Params is parsed again on every match; a field that is not a number throws here.
-        string[] streamOut = Target_Params.Split(',');
-        if (streamOut.Length < 2)
+        string[] parts = Target_Params.Split(',');
+        if (parts.Length < 2)
         {
             return;
         }
-        int count = int.Parse(streamOut[0]);
-        BlockData.BLOCK_COLOR target_color = (BlockData.BLOCK_COLOR)(int.Parse(streamOut[1]));
+        int count = int.Parse(parts[0]);
+        BlockData.BLOCK_COLOR target_color = (BlockData.BLOCK_COLOR)(int.Parse(parts[1]));
 
         if (!data.ContainsKey(target_color))
         {

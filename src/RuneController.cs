@@ -23,23 +23,23 @@ public class RuneController : BaseBlock {
         InitButton();
 
         // After every global move ends, the rune rechecks and updates its brightness.
-        EventManager.ListenEvent("GlobalCompleadMove", CompleadMove1);
+        EventManager.ListenEvent("GlobalCompleadMove", OnGlobalCompleadMove);
 	
 	}
 
     void OnDestroy() {
-        EventManager.UnlistenEvent("GlobalCompleadMove", CompleadMove1);
+        EventManager.UnlistenEvent("GlobalCompleadMove", OnGlobalCompleadMove);
     }
 
-    bool effect = false;
+    bool effectShown = false;
     /// <summary>
     /// The effect plays the first time the rune becomes active. Inactive runes are dimmed to alpha
     /// 0.7.
     /// </summary>
-    void CompleadMove1(System.Object obj) {
+    void OnGlobalCompleadMove(System.Object obj) {
         bool active = CheckRuneActive().Length > 0;
-        if (active && !effect) {
-            effect = true;
+        if (active && !effectShown) {
+            effectShown = true;
             ManagerEffect.ShowEffect("CFX_ElectricityBall_Alt",new Position(this));
         }
 

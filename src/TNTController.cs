@@ -28,9 +28,9 @@ public class TNTController : BaseBlock {
 
         // Scans nine rows from CurrentLevel across the full width. It clears unlocked normal
         // blocks of the bomb's colour and advances their locks.
-        for (int i = GPC.CurrentLevel; i < GPC.CurrentLevel+GameProcessController.ScreenSizeHeight ;i++) {
-            for (int j = 0; j < GPC.lvlSettings.field_width; j++) {
-                var block = GPC.GetBlock(j, i);
+        for (int y = GPC.CurrentLevel; y < GPC.CurrentLevel+GameProcessController.ScreenSizeHeight ;y++) {
+            for (int x = 0; x < GPC.lvlSettings.field_width; x++) {
+                var block = GPC.GetBlock(x, y);
                 if (block != null && 
                     block.CheckDestroy() && 
                     block.Data.type == BlockData.BLOCK_TYPE.NORMAL && 

@@ -12,7 +12,7 @@ public class TrappedObstacle : BaseObstacle
 
     public override void OnAction(ManagerObstacle.ActionType type, object parametrs)
     {
-        if(!locker)
+        if(!locked)
         {
             return;
         }
@@ -24,7 +24,7 @@ public class TrappedObstacle : BaseObstacle
 
     void UnLock()
     {
-        if(!locker)
+        if(!locked)
         {
             return;
         }
@@ -37,7 +37,7 @@ public class TrappedObstacle : BaseObstacle
     void ComplMatch(object obj)
     {
         EventManager.UnlistenEvent("CompleadMatch", ComplMatch);
-        if(!locker)
+        if(!locked)
         {
             return;
         }
@@ -47,7 +47,7 @@ public class TrappedObstacle : BaseObstacle
         {
             Block.GPC.DelBlock(Block);
         }
-        locker = false;
+        locked = false;
         // The effect is placed half a row below the block, shifted by the current scroll level.
         ManagerEffect.ShowEffect("CFX_GroundSmokeExplosionAlt", new PositionF(Block.Data.X, Block.Data.Y - Block.GPC.CurrentLevel - 0.5f));
         if (!play_sound)
@@ -67,7 +67,7 @@ public class TrappedObstacle : BaseObstacle
         EventManager.CreateEvent("CompleadMatchCounter", ProfileData.PRIZE_UNLOCK_TRAPPED);
     }
 
-    bool locker = true;
+    bool locked = true;
 
     public override void PreUnlock()
     {
@@ -78,7 +78,7 @@ public class TrappedObstacle : BaseObstacle
     {
         get
         {
-            return locker;
+            return locked;
         }
     }
 
