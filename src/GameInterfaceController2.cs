@@ -358,7 +358,7 @@ public class GameInterfaceController2 : MonoBehaviour
 	};
 	
 
-	MySpriteFont text_ms = null;
+	MySpriteFont mission_text = null;
 
 	void InitMission(object obj)
 	{
@@ -372,7 +372,7 @@ public class GameInterfaceController2 : MonoBehaviour
 
 		Transform temp = transform.Find("interface_top/mission_title");
 		if(temp != null)
-			text_ms = temp.GetComponent<MySpriteFont>();
+			mission_text = temp.GetComponent<MySpriteFont>();
 
 		if(success)
 			sprite_name = sprite_mission[type];
@@ -391,8 +391,8 @@ public class GameInterfaceController2 : MonoBehaviour
 	void ChangeMissionState(object obj)
 	{
 		string val = (string)obj;
-		if(text_ms != null)
-			text_ms.text = val;
+		if(mission_text != null)
+			mission_text.text = val;
 	}
 
     void LoadActualBack()

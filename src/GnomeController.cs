@@ -334,9 +334,9 @@ public class GnomeController : BaseBlock {
 
             int i = 0;
             while (true) {
-                var n = GPC.GetBlock(Data.X, Data.Y + 1 + i);
-                if (n != null && n.Data.type == BlockData.BLOCK_TYPE.GNOME && !n.GetObstacles.GetLockMatch) {
-                    GPC.DelBlock(n);
+                var above = GPC.GetBlock(Data.X, Data.Y + 1 + i);
+                if (above != null && above.Data.type == BlockData.BLOCK_TYPE.GNOME && !above.GetObstacles.GetLockMatch) {
+                    GPC.DelBlock(above);
                     i++;
                     continue;
                 }

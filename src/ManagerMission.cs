@@ -126,18 +126,18 @@ public class ManagerMission : MonoBehaviour {
         }
     }
 
-    bool compl = false;
+    bool resultSent = false;
 
     /// <summary>
     /// Guarded so CompleadGameRM is raised once, even if the end event comes more than once.
     /// </summary>
     void Complead()
     {
-        if (compl)
+        if (resultSent)
         {
             return;
         }
-        compl = true;
+        resultSent = true;
         int complead_mission = 0;
         foreach (BaseMission item in missions)
         {

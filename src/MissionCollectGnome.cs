@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class MissionCollectGnome : BaseMission {
     int collect_gnome = 0;
-    public override void Setup(Transform t)
+    public override void Setup(Transform missionIcon)
     {
         EventManager.CreateEvent("ChangeMissionStatus", "0/" + Target_Params);
     }

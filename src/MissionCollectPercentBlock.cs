@@ -7,7 +7,7 @@ public class MissionCollectPercentBlock : BaseMission {
     int count = 0;
     public float procent_1 = 0;
 
-    public override void Setup(Transform t)
+    public override void Setup(Transform missionIcon)
     {
         EventManager.CreateEvent("ChangeMissionStatus", "0/" + Target_Params + "%");
     }

@@ -6,7 +6,7 @@ using UnityEngine;
 public class MissionCollectPoint : BaseMission
 {
     int collect_point = 0;
-    public override void Setup(Transform t)
+    public override void Setup(Transform missionIcon)
     {
         EventManager.CreateEvent("ChangeMissionStatus", "0/" + Target_Params);
     }

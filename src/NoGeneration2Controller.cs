@@ -40,11 +40,11 @@ public class NoGeneration2Controller : BaseBlock {
     /// Only x, y and z of the quaternion are used, as Euler degrees, e.g. (0, 0, 180) flips the
     /// line to the bottom.
     /// </summary>
-    void createline(Quaternion rot, string name_s) {
-        var spr = CreateSprite(name_s, "nogen2_line", 100f);
+    void createline(Quaternion rot, string side) {
+        var spr = CreateSprite(side, "nogen2_line", 100f);
 
         spr.transform.Rotate(rot.x, rot.y, rot.z);
-        spr.name = name_s;
+        spr.name = side;
     }
 
 }
