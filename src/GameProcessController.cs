@@ -360,7 +360,7 @@ public class GameProcessController : MonoBehaviour {
 
 
         // Очки за поедание разноцветных блоков:
-        int regularBlocksPoints = countRegularBlock * 10;
+        int regularBlocksPoints = countRegularBlock * ProfileData.BOX_PRIZE;
 
         int totalPoints = regularBlocksPoints * countRegularBlock;
 

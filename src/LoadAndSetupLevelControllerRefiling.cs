@@ -190,7 +190,7 @@ public class ReffilingGame : MonoBehaviour
         // is not NO_GENERATION2, so only the empty cells above it are refilled.
         for (int y = 8; y >= 0; y--)
         {
-            for (int x = 0; x < 9; x++)
+            for (int x = 0; x < GameProcessController.ScreenSizeWidth; x++)
             {
                 if (closed_columns.Contains(x))
                     continue;
@@ -212,9 +212,9 @@ public class ReffilingGame : MonoBehaviour
         }
 
 
-        for (int val_y = 0; val_y < 9; val_y++)
+        for (int val_y = 0; val_y < GameProcessController.ScreenSizeHeight; val_y++)
         {
-            for (int val_x = 0; val_x < 9; val_x++)
+            for (int val_x = 0; val_x < GameProcessController.ScreenSizeWidth; val_x++)
             {
                 Position pos = new Position(val_x, val_y);
                 // Walk from the bottom row up so that lower cells take the earlier spawn heights.
@@ -267,7 +267,7 @@ public class ReffilingGame : MonoBehaviour
 
                         // New blocks start above the visible rows, stacked per column. For
                         // example, the second block in a column starts at row 10.
-                        int start_y = 9 + spawned_per_column[val_x];
+                        int start_y = GameProcessController.ScreenSizeHeight + spawned_per_column[val_x];
                         bdBlock.Y = start_y;
                         bdBlock.X = val_x;
 
