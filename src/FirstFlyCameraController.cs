@@ -94,8 +94,7 @@ public class FirstFlyCameraController : MonoBehaviour {
 			
 			curHeight = percent * diffHeight;
 			
-			float titY = GetCurY();
-			transform.position = new Vector3(0, titY, 0);
+			transform.position = new Vector3(0, GetCurY(), 0);
 			
 			if (partOver) {
 				FlyOver();

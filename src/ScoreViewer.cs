@@ -50,8 +50,7 @@ public class ScoreViewer : MonoBehaviour
         pos.z = -5f; // Просто так нужно. Чтоб не мешало зарывать
         obj.transform.localPosition = pos;
 
-        ScoreViewer _sv = obj.GetComponent<ScoreViewer>();
-        _sv.Setup(score, ConvertBlockColorToColor(block.Data.color));
+        obj.GetComponent<ScoreViewer>().Setup(score, ConvertBlockColorToColor(block.Data.color));
     }
 
 
