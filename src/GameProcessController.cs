@@ -97,7 +97,7 @@ public class GameProcessController : MonoBehaviour {
     public BaseBlock[] GetVerticalLine(int x) {
         List<BaseBlock> result = new List<BaseBlock>();
         // Only the 9 visible rows are scanned, starting at CurrentLevel.
-        for (int y = CurrentLevel; y < CurrentLevel + 9; ++y) {
+        for (int y = CurrentLevel; y < CurrentLevel + ScreenSizeHeight; ++y) {
             BaseBlock bb = GetBlock(x, y);
             if (bb != null)
                 result.Add(bb);
@@ -275,9 +275,9 @@ public class GameProcessController : MonoBehaviour {
         }
     }
 
-    public void OnActiveCollectBlockInColor(BlockData.BLOCK_COLOR obj) {
-        Debug.Log("Collect Color: " + obj);
-        _colorBlockCollect = obj;
+    public void OnActiveCollectBlockInColor(BlockData.BLOCK_COLOR color) {
+        Debug.Log("Collect Color: " + color);
+        _colorBlockCollect = color;
     }
 
     public bool DestroyObjectInMap() {
@@ -330,7 +330,7 @@ public class GameProcessController : MonoBehaviour {
                 } else if (block.Data.type == BlockData.BLOCK_TYPE.GNOME) { // Gnome
                     // Gnomes at or above the top of the visible window are removed without a
                     // prize.
-                    if (block.Data.Y >= (CurrentLevel + 9)) {
+                    if (block.Data.Y >= (CurrentLevel + ScreenSizeHeight)) {
                         GameObject.DestroyObject(block.gameObject);
                     } else {
                         cash += ProfileData.PRIZE_GNOME_SAVED;
@@ -360,7 +360,7 @@ public class GameProcessController : MonoBehaviour {
 
 
         // Очки за поедание разноцветных блоков:
-        int regularBlocksPoints = countRegularBlock * 10;
+        int regularBlocksPoints = countRegularBlock * ProfileData.BOX_PRIZE;
 
         int totalPoints = regularBlocksPoints * countRegularBlock;
 

@@ -11,7 +11,7 @@ public class GrassObstacle : BaseObstacle
 
     public override void OnAction(ManagerObstacle.ActionType type, object parametrs)
     {
-        if(!locker)
+        if(!locked)
         {
             return;
         }
@@ -24,15 +24,14 @@ public class GrassObstacle : BaseObstacle
 
     void UnLock()
     {
-        if(!locker)
+        if(!locked)
         {
             return;
         }
         if (!play_sound)
         {
             play_sound = true;
-            GameObject go = GameObject.Find("scissors");
-            if (go == null)
+            if (GameObject.Find("scissors") == null)
             {
                 GameAudio.Play("scissors");
             }
@@ -48,17 +47,17 @@ public class GrassObstacle : BaseObstacle
     void ComplMatch(object obj)
     {
         EventManager.UnlistenEvent("CompleadMatch", ComplMatch);
-        locker = false;
+        locked = false;
         Block.DestroySprite("grass");
     }
 
-    bool locker = true;
+    bool locked = true;
 
     protected override bool IsLockMatch
     {
         get
         {
-            return locker;
+            return locked;
         }
     }
 

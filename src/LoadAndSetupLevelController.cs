@@ -130,8 +130,7 @@ public class LoadAndSetupLevelController : MonoBehaviour
                 invalidPosition.Add(position);
                 continue;
             }
-            BaseBlock _object = BaseBlock.Create(gpc, bd);
-            gpc.blocksData.Add(position, _object);
+            gpc.blocksData.Add(position, BaseBlock.Create(gpc, bd));
         }
 
         // Fill every cell not described in the XML with a random regular block, but skip the cells
@@ -144,10 +143,10 @@ public class LoadAndSetupLevelController : MonoBehaviour
                 if(invalidPosition.Contains(pos))
                     continue;
 
-                BaseBlock obj = gpc.blocksData.ContainsKey(pos) ? gpc.blocksData[pos] : null;
-                if(obj != null)
+                BaseBlock existing = gpc.blocksData.ContainsKey(pos) ? gpc.blocksData[pos] : null;
+                if(existing != null)
                 {
-                    if(obj.Data.type == BlockData.BLOCK_TYPE.NO_GENERATION)
+                    if(existing.Data.type == BlockData.BLOCK_TYPE.NO_GENERATION)
                     {
                         Debug.Log("No Gen Destroy");
                         gpc.blocksData.Remove(pos);
@@ -156,10 +155,10 @@ public class LoadAndSetupLevelController : MonoBehaviour
                 else
                 {
                     //create new object
-                    BaseBlock _object = GenerateObject(x, y);
+                    BaseBlock block = GenerateObject(x, y);
                     Position p = new Position(x, y);
 
-                    gpc.blocksData.Add(p, _object);
+                    gpc.blocksData.Add(p, block);
                 }
             }
         }
@@ -185,8 +184,7 @@ public class LoadAndSetupLevelController : MonoBehaviour
         bd.X = x;
         bd.Y = y;
 
-        BaseBlock _object = BaseBlock.Create(gpc, bd);
-        return _object;
+        return BaseBlock.Create(gpc, bd);
     }
 
 }

@@ -36,13 +36,13 @@ public class ManagerMission : MonoBehaviour {
         if (lv.target_1_type != null
             && lv.target_1_params != null)
         {
-            System.Type m1 = GetTypeMission(lv.target_1_type);
-            if (m1 != null)
+            System.Type missionClass = GetTypeMission(lv.target_1_type);
+            if (missionClass != null)
             {
                 // The goal component is added to this object, so it lasts as long as this manager.
                 BaseMission.MissionType type = (BaseMission.MissionType)int.Parse(lv.target_1_type);
                 EventManager.CreateEvent("InitMission", type);
-                BaseMission mission = gameObject.AddComponent(m1) as BaseMission;
+                BaseMission mission = gameObject.AddComponent(missionClass) as BaseMission;
                 mission.TypeMission = type;
                 mission.Target_Params = lv.target_1_params;
                 mission.Setup(missionIcon);
@@ -112,8 +112,7 @@ public class ManagerMission : MonoBehaviour {
         if (compl > last_count)
         {
             // The sound is skipped while an object named SuccesfullTarget exists in the scene.
-            GameObject go = GameObject.Find("SuccesfullTarget");
-            if (go == null)
+            if (GameObject.Find("SuccesfullTarget") == null)
             {
                 GameAudio.Play("SuccesfullTarget");
             }
@@ -127,18 +126,18 @@ public class ManagerMission : MonoBehaviour {
         }
     }
 
-    bool compl = false;
+    bool resultSent = false;
 
     /// <summary>
     /// Guarded so CompleadGameRM is raised once, even if the end event comes more than once.
     /// </summary>
     void Complead()
     {
-        if (compl)
+        if (resultSent)
         {
             return;
         }
-        compl = true;
+        resultSent = true;
         int complead_mission = 0;
         foreach (BaseMission item in missions)
         {

@@ -40,8 +40,7 @@ public class MovementController : MonoBehaviour {
     /// <summary>
     /// Each pass starts with falling; sideways sliding follows only when no blocks were destroyed.
     /// </summary>
-    public void OnActiveMove(GameProcessController obj) {
-        GameProcessController gpc = (GameProcessController)obj;
+    public void OnActiveMove(GameProcessController gpc) {
         GPC = gpc;
         Move();
     }
@@ -59,7 +58,7 @@ public class MovementController : MonoBehaviour {
     void MoveLeft() {
         bloc_find.Clear();
 
-        for (int y = GPC.CurrentLevel; y < GPC.CurrentLevel + 9; ++y) {
+        for (int y = GPC.CurrentLevel; y < GPC.CurrentLevel + GameProcessController.ScreenSizeHeight; ++y) {
             for (int x = 0; x < GPC.lvlSettings.field_width; ++x) {
                 BaseBlock b = GPC.GetBlock(x, y);
                 if (b != null && b.CheckMove() && b.GetStatus == BaseBlock.BlockStatus.Awake) {
@@ -85,7 +84,7 @@ public class MovementController : MonoBehaviour {
 
         bloc_find.Clear();
 
-        for (int y = GPC.CurrentLevel; y < GPC.CurrentLevel + 9; ++y) {
+        for (int y = GPC.CurrentLevel; y < GPC.CurrentLevel + GameProcessController.ScreenSizeHeight; ++y) {
             for (int x = 0; x < GPC.lvlSettings.field_width; ++x) {
                 BaseBlock b = GPC.GetBlock(x, y);
                 if (b != null && b.CheckMove() && b.GetStatus == BaseBlock.BlockStatus.Awake) {
