@@ -39,11 +39,11 @@ public class GameplayController : MonoBehaviour {
 	/// </summary>
 	private int startYLevel = boxesYScreenSize < boxesYSize ? boxesYSize - boxesYScreenSize : 0;
     private List<int> use_color_generation = new List<int>(){0,1,2,3,4,5};
-    private static int currentYLevel1 = 0;
+    private static int currentYLevelValue = 0;
     public static int currentYLevel
     {
-        get { return currentYLevel1; }
-        set { currentYLevel1 = value; if (Event_Change_Current_Level != null) { Event_Change_Current_Level.Invoke(value); } }
+        get { return currentYLevelValue; }
+        set { currentYLevelValue = value; if (Event_Change_Current_Level != null) { Event_Change_Current_Level.Invoke(value); } }
     }
 
     /// <summary>
@@ -59,13 +59,13 @@ public class GameplayController : MonoBehaviour {
 	private float screenMoveDownSpeed = 400;
 
 	private int iTweenCnt = 0;
-    private bool freeze1;
+    private bool frozen;
     public bool freeze
     {
-        get { return freeze1; }
+        get { return frozen; }
         set
         {
-            freeze1 = value;
+            frozen = value;
         }
     }
 	private bool paused = false;
