@@ -1177,18 +1177,18 @@ public class GameplayController : MonoBehaviour {
         XAttribute refiling_active = root.Attribute("refilling");//Генерировать или использовать старую генераци
         XAttribute timer = root.Attribute("timer");
         XAttribute clickLimit = root.Attribute("click_limit");
-        XAttribute limit_x = root.Attribute("max_y");
-        XAttribute lim_x = root.Attribute("max_x");
+        XAttribute limit_y = root.Attribute("max_y");
+        XAttribute limit_x = root.Attribute("max_x");
         XAttribute gen_color = root.Attribute("use_generation_color");
-        string[] dfsdfsdfsdf = new string[0];
+        string[] values = new string[0];
         if (stars != null)
         {
-            dfsdfsdfsdf = stars.Value.Split(new char[] { ',' });
-            for (int i = 0; i < dfsdfsdfsdf.Length; i++)
+            values = stars.Value.Split(new char[] { ',' });
+            for (int i = 0; i < values.Length; i++)
             {
                 // Values are written by index into an existing array, so more comma-separated
                 // entries than the array holds throws.
-                Data.Instance.levelsData.scoreForStars[i] = int.Parse(dfsdfsdfsdf[i]);
+                Data.Instance.levelsData.scoreForStars[i] = int.Parse(values[i]);
             }
         }
         // A target counts only if both its type and its params are present. targetParams[i] always
@@ -1196,36 +1196,36 @@ public class GameplayController : MonoBehaviour {
         if(target != null && targetParams != null)
         {
             Data.Instance.levelsData.currentTarget.Add(int.Parse(target.Value));
-            dfsdfsdfsdf = targetParams.Value.Split(new char[] { ',' });
-            int sdfsdf = Data.Instance.levelsData.targetParams.Count;
+            values = targetParams.Value.Split(new char[] { ',' });
+            int target_index = Data.Instance.levelsData.targetParams.Count;
             Data.Instance.levelsData.targetParams.Add(new List<int>());
-            for (int i = 0; i < dfsdfsdfsdf.Length; i++)
+            for (int i = 0; i < values.Length; i++)
             {
-                Data.Instance.levelsData.targetParams[sdfsdf].Add(int.Parse(dfsdfsdfsdf[i]));
+                Data.Instance.levelsData.targetParams[target_index].Add(int.Parse(values[i]));
             }
         }
         if(secondTarget != null && secondTargetParams != null)
         {
 
             Data.Instance.levelsData.currentTarget.Add(int.Parse(secondTarget.Value));
-            dfsdfsdfsdf = secondTargetParams.Value.Split(new char[] { ',' });
-            int sdfsdf = Data.Instance.levelsData.targetParams.Count;
+            values = secondTargetParams.Value.Split(new char[] { ',' });
+            int target_index = Data.Instance.levelsData.targetParams.Count;
             Data.Instance.levelsData.targetParams.Add(new List<int>());
-            for (int i = 0; i < dfsdfsdfsdf.Length; i++)
+            for (int i = 0; i < values.Length; i++)
             {
-                Data.Instance.levelsData.targetParams[sdfsdf].Add(int.Parse(dfsdfsdfsdf[i]));
+                Data.Instance.levelsData.targetParams[target_index].Add(int.Parse(values[i]));
             }
         }
         if (thirdTarget != null && thirdTargetParams != null)
         {
 
             Data.Instance.levelsData.currentTarget.Add(int.Parse(thirdTarget.Value));
-            dfsdfsdfsdf = thirdTargetParams.Value.Split(new char[] { ',' });
-            int sdfsdf = Data.Instance.levelsData.targetParams.Count;
+            values = thirdTargetParams.Value.Split(new char[] { ',' });
+            int target_index = Data.Instance.levelsData.targetParams.Count;
             Data.Instance.levelsData.targetParams.Add(new List<int>());
-            for (int i = 0; i < dfsdfsdfsdf.Length; i++)
+            for (int i = 0; i < values.Length; i++)
             {
-                Data.Instance.levelsData.targetParams[sdfsdf].Add(int.Parse(dfsdfsdfsdf[i]));
+                Data.Instance.levelsData.targetParams[target_index].Add(int.Parse(values[i]));
             }
         }
         
@@ -1369,28 +1369,28 @@ public class GameplayController : MonoBehaviour {
         if(target_rocket != null)
         score_view_rocket = int.Parse(target_rocket.Value);
 
-        if (lim_x != null)
+        if (limit_x != null)
         {
-            boxesXSize = int.Parse(lim_x.Value);
+            boxesXSize = int.Parse(limit_x.Value);
             Debug.Log("Size X: "+boxesXSize);
         }
 
-        if (limit_x != null)
+        if (limit_y != null)
         {
-            boxesYSize = int.Parse(limit_x.Value);
-            Debug.Log("Size Y: " + boxesYSize+" : " + limit_x.Value);
+            boxesYSize = int.Parse(limit_y.Value);
+            Debug.Log("Size Y: " + boxesYSize+" : " + limit_y.Value);
         }
 
         // Empty items are skipped, so a trailing comma in the list is harmless.
         if (gen_color != null)
         {
             use_color_generation.Clear();
-            string[] syp = gen_color.Value.Split(new char[] { ',' });
-            foreach (string ss in syp)
+            string[] color_ids = gen_color.Value.Split(new char[] { ',' });
+            foreach (string color_id in color_ids)
             {
-                if (ss != string.Empty)
+                if (color_id != string.Empty)
                 {
-                    use_color_generation.Add(int.Parse(ss));
+                    use_color_generation.Add(int.Parse(color_id));
                 }
             }
         }
@@ -1409,7 +1409,7 @@ public class GameplayController : MonoBehaviour {
             {
                 int _x = int.Parse(x.Value.ToString());
                 int _y = int.Parse(y.Value.ToString());
-                int __id = 0;
+                int block_id = 0;
                 string name = id.Value;
                 // Granite is built as a solid wall flagged granit, which is what lets keys and TNT
                 // remove it later.
@@ -1418,10 +1418,10 @@ public class GameplayController : MonoBehaviour {
                     name = "wall_solid";
                     zone.granit = true;
                 }
-                __id = DataId.GetIdinName(name);
+                block_id = DataId.GetIdinName(name);
                 zone.X = _x;
                 zone.Y = _y;
-                zone.ID = __id;
+                zone.ID = block_id;
                 
                 // no_generation leaves the cell empty. no_generation2 places a hidden fixed filler
                 // (NoGen2) that gravity passes through.
@@ -1461,17 +1461,17 @@ public class GameplayController : MonoBehaviour {
                     {
                         // Glass is allowed only on IDs up to KEY_BOX_ID and on the bomb/TNT range
                         // below GNOME_ID.
-                        zone.Is_Glass = ((__id <= BoxController.KEY_BOX_ID || (__id >= BoxController.BOMBT_AND_TNT_ID && __id < BoxController.GNOME_ID)) && glass.Value == "true");
+                        zone.Is_Glass = ((block_id <= BoxController.KEY_BOX_ID || (block_id >= BoxController.BOMBT_AND_TNT_ID && block_id < BoxController.GNOME_ID)) && glass.Value == "true");
                     }
                     if (grass != null)
                     {
-                        zone.Is_Grass = __id < BoxController.COLORS_COUNT && grass.Value == "true";
+                        zone.Is_Grass = block_id < BoxController.COLORS_COUNT && grass.Value == "true";
                     }
                     if (_lock != null)
                     {
-                        zone.Is_Lock = (__id < BoxController.COLORS_COUNT || __id == BoxController.WALL_SOLID_ID) && _lock.Value == "true";
+                        zone.Is_Lock = (block_id < BoxController.COLORS_COUNT || block_id == BoxController.WALL_SOLID_ID) && _lock.Value == "true";
                     }
-                    if (boosters != null && __id < BoxController.COLORS_COUNT)
+                    if (boosters != null && block_id < BoxController.COLORS_COUNT)
                     {
                         zone.Boosters = int.Parse(boosters.Value);
                     }
@@ -1481,7 +1481,7 @@ public class GameplayController : MonoBehaviour {
                         zone.Visible = true;
                     }
 
-                    if (rune != null && vert != null && __id < BoxController.COLORS_COUNT)
+                    if (rune != null && vert != null && block_id < BoxController.COLORS_COUNT)
                     {
                         zone.Is_Rune = (rune.Value == "true");
                         zone.Vertec = InfoZone.state_vet.Horizontal;
@@ -1490,29 +1490,29 @@ public class GameplayController : MonoBehaviour {
                             zone.Vertec = InfoZone.state_vet.Vertival;
                         }
                     }
-                    if (wooden_planks_level != null && __id == BoxController.WOODEN_PLANK_ID)
+                    if (wooden_planks_level != null && block_id == BoxController.WOODEN_PLANK_ID)
                     {
                         zone.WoodePlank_Level = int.Parse(wooden_planks_level.Value);
                     }
                     if (destroy_level != null)
                     {
                         int lvl = int.Parse(destroy_level.Value);
-                        if (__id == BoxController.LAVA_ID)
+                        if (block_id == BoxController.LAVA_ID)
                         {
                             zone.lava_level = lvl;
                         }
-                        else if (__id == BoxController.GLASS_ID)
+                        else if (block_id == BoxController.GLASS_ID)
                         {
                             zone.GLASS_LEVEL = lvl;
                         }
                     }
                     zone.ID_TRAPED = -1;
-                    if (trapped_id != null && __id == BoxController.GNOME_ID)
+                    if (trapped_id != null && block_id == BoxController.GNOME_ID)
                     {
                         zone.ID_TRAPED = DataId.GetIdinName(trapped_id.Value);
                     }
 
-                    if (attach_id != null && __id == BoxController.BIG_ARTEFACT_ID)
+                    if (attach_id != null && block_id == BoxController.BIG_ARTEFACT_ID)
                     {
                         zone.Attach_ID = int.Parse(attach_id.Value);
                         if (bigart_level != null)
@@ -1525,7 +1525,7 @@ public class GameplayController : MonoBehaviour {
                     {
                         Debug.Log("Art: " + artefact.Value + " : " + DataId.Artefact_Data_Base.ContainsKey(artefact.Value));
                     }
-                    if (artefact != null && __id < BoxController.COLORS_COUNT && DataId.Artefact_Data_Base.ContainsKey(artefact.Value))
+                    if (artefact != null && block_id < BoxController.COLORS_COUNT && DataId.Artefact_Data_Base.ContainsKey(artefact.Value))
                     {
                         Info_Artefact name_art = DataId.Artefact_Data_Base[artefact.Value];
                         zone.Artefact_Info = name_art;
