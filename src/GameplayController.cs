@@ -179,9 +179,9 @@ public class GameplayController : MonoBehaviour {
 
     private void OnGUI()
     {
-        GUIStyle ghhh = new GUIStyle();
-        ghhh.active.textColor = Color.black;
-        GUI.skin.label = ghhh;
+        GUIStyle label_style = new GUIStyle();
+        label_style.active.textColor = Color.black;
+        GUI.skin.label = label_style;
         GUILayout.Label("Freze Status: " + freeze);
         GUILayout.Label("Start Y: " + startYLevel);
         GUILayout.Label("Current Y: " + currentYLevel);
@@ -868,14 +868,14 @@ public class GameplayController : MonoBehaviour {
             return;
         try
         {
-            foreach (BoxController encer in boxes.Values)
+            foreach (BoxController rune_box in boxes.Values)
             {
-                if (encer.Set_Get_Rune)
+                if (rune_box.Set_Get_Rune)
                 {
-                    List<BoxController> zone_color_select = encer.SameColorNeighbors_2();
+                    List<BoxController> zone_color_select = rune_box.SameColorNeighbors_2();
                     foreach (BoxController select in zone_color_select)
                     {
-                        if (IsRuneDestr(encer, select))
+                        if (IsRuneDestr(rune_box, select))
                         {
                             DelColorBoxes(select);
                             return;
@@ -893,11 +893,11 @@ public class GameplayController : MonoBehaviour {
         try
         {
             // Iterates over a copy because DelBox removes entries from boxes.
-            foreach (BoxController picnik in new List<BoxController>(boxes.Values))
+            foreach (BoxController box in new List<BoxController>(boxes.Values))
             {
-                if (picnik.show_art)
+                if (box.show_art)
                 {
-                    DelBox(picnik);
+                    DelBox(box);
                 }
             }
         }
@@ -1677,8 +1677,8 @@ public class GameplayController : MonoBehaviour {
                 BoxController.zone_box = zoneInfo;
                 if (zoneInfo == null)
                 {
-                    int cod = use_color_generation[UnityEngine.Random.Range(0, use_color_generation.Count)]; 
-                    BoxController.SetColor(cod);
+                    int color_id = use_color_generation[UnityEngine.Random.Range(0, use_color_generation.Count)]; 
+                    BoxController.SetColor(color_id);
                 }
                 else
                 {
@@ -1763,9 +1763,9 @@ public class GameplayController : MonoBehaviour {
         if (boxesYSize - 1 > 17)
         {
             Vector3 pos1 = transform.position;
-            int pos__ = boxesYSize - 1 - 17;
-            currentYLevel += pos__;
-            iTween.MoveTo(gameObject, iTween.Hash("y", pos1.y - distance * pos__, "oncomplete", "Unfreeze", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "speed", screenMoveDownSpeed));
+            int extra_rows = boxesYSize - 1 - 17;
+            currentYLevel += extra_rows;
+            iTween.MoveTo(gameObject, iTween.Hash("y", pos1.y - distance * extra_rows, "oncomplete", "Unfreeze", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "speed", screenMoveDownSpeed));
         }
         
         foreach (KeyValuePair<string, BoxController> items in FindAttach_Art)
@@ -1961,9 +1961,9 @@ public class GameplayController : MonoBehaviour {
         is_color_delete = true;
 
         List<BoxController> neighbors = box.SameColorNeighbors();
-        List<BoxController> grass_id = new List<BoxController>();
-        int viser = 0;
-        int sasa = 0;
+        List<BoxController> grass_boxes = new List<BoxController>();
+        int cleared_count = 0;
+        int multiplier_sum = 0;
         bool is_scissors = false;
         foreach (BoxController nebbox in neighbors)
         {
@@ -1995,14 +1995,14 @@ public class GameplayController : MonoBehaviour {
                                     GameAudio.Play("scissors");
                                 is_scissors = true;
                                 nebbox.Checked = false;
-                                grass_id.Add(nebbox);
+                                grass_boxes.Add(nebbox);
                             }
                             else
                             {
-                                viser++;
+                                cleared_count++;
                                 if (nebbox.boosters > 1)
                                 {
-                                    sasa += nebbox.boosters;
+                                    multiplier_sum += nebbox.boosters;
                                 }
                                 DelBox(nebbox);
                             }
@@ -2011,7 +2011,7 @@ public class GameplayController : MonoBehaviour {
                 }
             }
         }
-        if (viser > 6)
+        if (cleared_count > 6)
         {
             GameAudio.Play("ClickBigGroupCube");
         } else
@@ -2020,17 +2020,17 @@ public class GameplayController : MonoBehaviour {
         }
         // Grass is cleared after the loop, so grass tiles still count as part of this group while
         // the neighbours are being walked.
-        foreach (BoxController boxnode in grass_id)
+        foreach (BoxController boxnode in grass_boxes)
         {
             boxnode.Set_Get_Grass = false;
         }
-        // sasa is the sum of multipliers above 1, or 1 if there are none. Clearing 5 tiles where
+        // multiplier_sum is the sum of multipliers above 1, or 1 if there are none. Clearing 5 tiles where
         // two carry x2 and x3 scores 5 * BOX_PRIZE * 5.
-        if (sasa == 0)
+        if (multiplier_sum == 0)
         {
-            sasa = 1;
+            multiplier_sum = 1;
         }
-        Data.Instance.levelsData.AddScore(viser * ProfileData.BOX_PRIZE * sasa);
+        Data.Instance.levelsData.AddScore(cleared_count * ProfileData.BOX_PRIZE * multiplier_sum);
         gameInterfaceController.UpdateInfo();
         Debug.Log("Score: " + Data.Instance.levelsData.currentScore);
         is_color_delete = false;
@@ -2128,12 +2128,12 @@ public class GameplayController : MonoBehaviour {
     void checkVerticalMotions()
     {
         _movbox_veritcal_check.Clear();
-        foreach (KeyValuePair<Position,Position> chels in moves)
+        foreach (KeyValuePair<Position,Position> move in moves)
         {
-            int __x = chels.Key.x + chels.Value.x;
-            int __y = chels.Key.y + chels.Value.y;
-            Debug.Log("Move: " + chels.Value.x + ":"+ chels.Value.y + " > "+__x + ":" + __y);
-            _movbox_veritcal_check.Add(new Position(__x, __y));
+            int target_x = move.Key.x + move.Value.x;
+            int target_y = move.Key.y + move.Value.y;
+            Debug.Log("Move: " + move.Value.x + ":"+ move.Value.y + " > "+target_x + ":" + target_y);
+            _movbox_veritcal_check.Add(new Position(target_x, target_y));
         }
         
         for (int y = currentYLevel; y < currentYLevel + boxesYScreenSize; y++)
@@ -2272,15 +2272,15 @@ public class GameplayController : MonoBehaviour {
                     return a.boxPos.y.CompareTo(b.boxPos.y);
                 }
             });
-            int count__ = 0;
+            int movable_count = 0;
             foreach (BoxController box in box_search)
             {
                 if (boxIsMovableVertical(box, move_vector))
                 {
-                    count__++;
+                    movable_count++;
                 }
             }
-            if (count__ == atac[key].Count)
+            if (movable_count == atac[key].Count)
             {
                 foreach (BoxController box in box_search)
                 {
@@ -2453,14 +2453,14 @@ public class GameplayController : MonoBehaviour {
             // The box under the old spot is looked up before boxPos changes. With move.y = -2 from
             // y = 5 it checks y = 2, the cell the box lands on, so ice there loses one level per
             // impact.
-            BoxController box1 = GetBox((int)boxPos.x, (int)boxPos.y + (int)move.y - 1);
-            if (box1 != null)
+            BoxController box_below = GetBox((int)boxPos.x, (int)boxPos.y + (int)move.y - 1);
+            if (box_below != null)
             {
-                if (box1.color == BoxController.BoxColor.glass && box1.glass_level > 0)
+                if (box_below.color == BoxController.BoxColor.glass && box_below.glass_level > 0)
                 {
                     GameAudio.Play("IceBlockCrack");
-                    box1.glass_level--;
-                    box1.SetColor(box1.local_id);
+                    box_below.glass_level--;
+                    box_below.SetColor(box_below.local_id);
                 }
             }
         }
@@ -2539,29 +2539,29 @@ public class GameplayController : MonoBehaviour {
     /// </summary>
     bool MoveCam()
     {
-        int rmlens = 0;
-        int pos__ = currentYLevel + boxesYScreenSize - 1;
-        int sasat = 0;
+        int removed_rows = 0;
+        int top_row = currentYLevel + boxesYScreenSize - 1;
+        int scroll_rows = 0;
         // Stops before currentYLevel goes below 0, so the view never scrolls below the board
         // bottom.
-        while (HorizontalLineEmpty(pos__ - sasat) && ((currentYLevel - sasat) > 0))
+        while (HorizontalLineEmpty(top_row - scroll_rows) && ((currentYLevel - scroll_rows) > 0))
         {
-            if (RemoveLine(pos__ - sasat, rmlens == 0))
+            if (RemoveLine(top_row - scroll_rows, removed_rows == 0))
             {
-                rmlens++;
+                removed_rows++;
             }
-            sasat++;
+            scroll_rows++;
         }
-        if (sasat == 0 && !is_variation_warr())
+        if (scroll_rows == 0 && !is_variation_warr())
         {
-            sasat++;
+            scroll_rows++;
         }
-        if (sasat == 0)
+        if (scroll_rows == 0)
         {
             return false;
         }
         Vector3 pos1 = transform.position;
-        currentYLevel -= sasat;
+        currentYLevel -= scroll_rows;
         // Boards smaller than 9 are offset to stay centred. A 7-row board shifts by (9 - 7) *
         // OFFSET_Y / 2, which is one row's offset.
         float ch0 = (9 - boxesYSize)* LevelsData.OFFSET_Y/2;
@@ -2579,7 +2579,7 @@ public class GameplayController : MonoBehaviour {
         pos1.y += ch0;
         transform.position = pos1;
         // Unfreeze runs after the scroll finishes, so input stays blocked during the move.
-        iTween.MoveTo(gameObject, iTween.Hash("y", pos1.y + distance * sasat, "x", pos1.x, "oncomplete", "Unfreeze", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "speed", screenMoveDownSpeed));
+        iTween.MoveTo(gameObject, iTween.Hash("y", pos1.y + distance * scroll_rows, "x", pos1.x, "oncomplete", "Unfreeze", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "speed", screenMoveDownSpeed));
         return true;
     }
 
@@ -2666,7 +2666,7 @@ public class GameplayController : MonoBehaviour {
     void Unfreeze()
     {
         gameInterfaceController.StartTimer();
-        List<int> ddc = new List<int>();
+        List<int> groups_to_remove = new List<int>();
         foreach (int key in atac.Keys)
         {
             foreach (BoxController box in atac[key])
@@ -2674,16 +2674,16 @@ public class GameplayController : MonoBehaviour {
                 // Pieces inside the window are skipped; only pieces above it are checked.
                 if (box.boxPos.y > currentYLevel + boxesYScreenSize - 1)
                 {
-                    BoxController looker = GetBox((int)box.boxPos.x, (int)box.boxPos.y - 1);
-                    if (looker != null && looker.Attach_ID == box.Attach_ID)
+                    BoxController box_below = GetBox((int)box.boxPos.x, (int)box.boxPos.y - 1);
+                    if (box_below != null && box_below.Attach_ID == box.Attach_ID)
                     {
                         continue;
                     }
                     else
                     {
-                        if (!ddc.Contains(key))
+                        if (!groups_to_remove.Contains(key))
                         {
-                            ddc.Add(key);
+                            groups_to_remove.Add(key);
                         }
                     }
                 }
@@ -2693,7 +2693,7 @@ public class GameplayController : MonoBehaviour {
                 }
             }
         }
-        foreach (int key in ddc)
+        foreach (int key in groups_to_remove)
         {
             for (int i = atac[key].Count, p = 0; p < i; p++)
             {
@@ -2754,29 +2754,29 @@ public class GameplayController : MonoBehaviour {
         {
             return new List<BoxController>();
         }
-        List<BoxController> svv = new List<BoxController>();
+        List<BoxController> line_boxes = new List<BoxController>();
         for (int x = 0; x < boxesXSize; x++)
         {
             Position pos = new Position(x, y);
             if (boxes.ContainsKey(pos))
             {
-                svv.Add(boxes[pos]);
+                line_boxes.Add(boxes[pos]);
             }
         }
-        return svv;
+        return line_boxes;
     }
     List<BoxController> GetBoxLineX(int x)
     {
-        List<BoxController> svv = new List<BoxController>();
+        List<BoxController> line_boxes = new List<BoxController>();
         for (int y = currentYLevel; y < currentYLevel + boxesYScreenSize; y++)
         {
             BoxController box = GetBox(x,y);
             if (box != null)
             {
-                svv.Add(box);
+                line_boxes.Add(box);
             }
         }
-        return svv;
+        return line_boxes;
     }
 	int boxCount()
 	{
@@ -2946,15 +2946,15 @@ public class GameplayController : MonoBehaviour {
                     event_used_art(box.name);
                 }
                 Debug.Log("Used Big Art:" + box.name);
-                int __off = box.Attach_ID;
+                int attach_id = box.Attach_ID;
                 // atac must still contain this group's ID. If Unfreeze already removed the group,
                 // this indexer throws.
                 for (int i__ = atac[box.Attach_ID].Count, p = 0; p < i__; p++)
                 {
-                    DelBox(atac[__off][0]);
-                    atac[__off].RemoveAt(0);
+                    DelBox(atac[attach_id][0]);
+                    atac[attach_id].RemoveAt(0);
                 }
-                atac.Remove(__off);
+                atac.Remove(attach_id);
             }
 
         }
