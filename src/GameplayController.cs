@@ -2342,7 +2342,7 @@ public class GameplayController : MonoBehaviour {
                                 if (moves.ContainsKey(new Position(targetBoxCol.boxPos.x - 1, targetBoxCol.boxPos.y)))
                                 {
                                 }
-                                else if(GetBox((int)targetBoxCol.boxPos.x - 1, (int)targetBoxCol.boxPos.y) != null)
+                                else if(GetBox(targetBoxCol.boxPos.x - 1, targetBoxCol.boxPos.y) != null)
                                 {
                                     break;
                                 }
@@ -2453,7 +2453,7 @@ public class GameplayController : MonoBehaviour {
             // The box under the old spot is looked up before boxPos changes. With move.y = -2 from
             // y = 5 it checks y = 2, the cell the box lands on, so ice there loses one level per
             // impact.
-            BoxController box_below = GetBox((int)boxPos.x, (int)boxPos.y + (int)move.y - 1);
+            BoxController box_below = GetBox(boxPos.x, boxPos.y + move.y - 1);
             if (box_below != null)
             {
                 if (box_below.color == BoxController.BoxColor.glass && box_below.glass_level > 0)
@@ -2476,7 +2476,7 @@ public class GameplayController : MonoBehaviour {
 		else if (move.y != 0) //Гравитационное опускание вниз
 		{
 			boxPos.y += move.y;
-            BoxController downbox = GetBox((int)boxPos.x, (int)boxPos.y - 1);
+            BoxController downbox = GetBox(boxPos.x, boxPos.y - 1);
             if (downbox != null)
             {
                 if (downbox.type == BoxController.BoxType.FixElement || downbox.local_id == BoxController.WOODEN_PLANK_ID)
@@ -2674,7 +2674,7 @@ public class GameplayController : MonoBehaviour {
                 // Pieces inside the window are skipped; only pieces above it are checked.
                 if (box.boxPos.y > currentYLevel + boxesYScreenSize - 1)
                 {
-                    BoxController box_below = GetBox((int)box.boxPos.x, (int)box.boxPos.y - 1);
+                    BoxController box_below = GetBox(box.boxPos.x, box.boxPos.y - 1);
                     if (box_below != null && box_below.Attach_ID == box.Attach_ID)
                     {
                         continue;
