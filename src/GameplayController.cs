@@ -699,8 +699,7 @@ public class GameplayController : MonoBehaviour {
     public void On_Active_Visible_ART()
     {
         is_artefact_use = false;
-        List<BoxController> objs = GetListVisibleObject(BoxController.BoxType.ColorBox);
-        foreach (BoxController box in objs)
+        foreach (BoxController box in GetListVisibleObject(BoxController.BoxType.ColorBox))
         {
             if (box.artefact_use != null)
             {
@@ -872,8 +871,7 @@ public class GameplayController : MonoBehaviour {
             {
                 if (rune_box.Set_Get_Rune)
                 {
-                    List<BoxController> zone_color_select = rune_box.SameColorNeighbors_2();
-                    foreach (BoxController select in zone_color_select)
+                    foreach (BoxController select in rune_box.SameColorNeighbors_2())
                     {
                         if (IsRuneDestr(rune_box, select))
                         {
@@ -1058,8 +1056,7 @@ public class GameplayController : MonoBehaviour {
             if (showPostgame && prefab != null)
             {
                 prefab = Instantiate(prefab) as Transform;
-                string spriteName = (isWin ? "win" : "lose");
-                prefab.GetComponent<tk2dSprite>().SetSprite(spriteName);
+                prefab.GetComponent<tk2dSprite>().SetSprite(isWin ? "win" : "lose");
                 prefab.GetComponent<EventDispatcher>().AddListener(gameObject);
             }
             else
@@ -1349,14 +1346,12 @@ public class GameplayController : MonoBehaviour {
         // neither is given the level has no limit.
         if (timer != null)
         {
-            int timerValue = int.Parse(timer.Value);
-            gameInterfaceController.timeLimit = timerValue;
+            gameInterfaceController.timeLimit = int.Parse(timer.Value);
             gameInterfaceController.clickLimit = 0;
         }
         else if (clickLimit != null)
         {
-            int clickLimitValue = int.Parse(clickLimit.Value);
-            gameInterfaceController.clickLimit = clickLimitValue;
+            gameInterfaceController.clickLimit = int.Parse(clickLimit.Value);
             gameInterfaceController.timeLimit = 0;
         }
         else
@@ -2240,8 +2235,7 @@ public class GameplayController : MonoBehaviour {
 
     public bool Contairs(List<Position> _pos, Position find)
     {
-        List<Position> SessionData = new List<Position>(_pos);
-        foreach (Position o in SessionData)
+        foreach (Position o in new List<Position>(_pos))
         {
             if (o.x == find.x && o.y == find.y)
             {
