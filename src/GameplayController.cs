@@ -451,7 +451,7 @@ public class GameplayController : MonoBehaviour {
                         BoxController.start_glass_level = BoxController.glass_level = info_block.DestroyLevel;
                         break;
                     case RefilingGen_Info.type_reffeling.gnome:
-                        BoxController.set_get_trapped = info_block.Trapped ? (int)info_block.TrappedColor + 6 : -1;
+                        BoxController.set_get_trapped = info_block.Trapped ? (int)info_block.TrappedColor + BoxController.TRAPPED_ENTER_ID : -1;
                         break;
                     case RefilingGen_Info.type_reffeling.bomb:
                         BoxController.SetColor(BoxController.GNOME_ID - 1);
@@ -1542,9 +1542,9 @@ public class GameplayController : MonoBehaviour {
         }
         // In refilling mode the board is capped at one screen of rows, since new tiles enter
         // through the top visible row.
-        if (is_newmode && boxesYSize > 9)
+        if (is_newmode && boxesYSize > boxesYScreenSize)
         {
-            boxesYSize = 9;
+            boxesYSize = boxesYScreenSize;
         }
     }
     /// <summary>
