@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class BoxController : MonoBehaviour
 {
-	int randmon;
+	int sprite_variant;
 	static System.Random variants = new System.Random();
 
 	public UnityEngine.Transform art_icon;
@@ -119,10 +119,10 @@ public class BoxController : MonoBehaviour
 					{
 						primTransform.gameObject.SetActive( false );
 						multiTransform.gameObject.SetActive( true );
-						tk2dTextMesh tk2dTextMesh = multiTransform.GetComponent< tk2dTextMesh >();
-						tk2dTextMesh.text = "X" + value;
+						tk2dTextMesh text_mesh = multiTransform.GetComponent< tk2dTextMesh >();
+						text_mesh.text = "X" + value;
 
-						tk2dTextMesh.ForceBuild();
+						text_mesh.ForceBuild();
 					}
 				} 
 			}
@@ -215,19 +215,19 @@ public class BoxController : MonoBehaviour
 		}
 	}
 
-	bool Lock_Box;
+	bool is_grass;
 	public bool Set_Get_Grass{
-		get{ return Lock_Box; }
+		get{ return is_grass; }
 		set{ 
 			if ( type == BoxType.ColorBox ) 
 			{
-				Lock_Box = value;
+				is_grass = value;
 
 				Transform icon_grass = transform.Find( "box_picture_grass" );
 				if ( icon_grass != null )
 				{
 					if ( value )
-						icon_grass.GetComponent< tk2dSprite >().SetSprite( "grass_"+randmon );
+						icon_grass.GetComponent< tk2dSprite >().SetSprite( "grass_"+sprite_variant );
 					icon_grass.gameObject.SetActive( value );
 				}
 			}
@@ -249,7 +249,7 @@ public class BoxController : MonoBehaviour
 
 					if ( value )
 					{
-						string name = "lock_box_"+randmon;
+						string name = "lock_box_"+sprite_variant;
 						icon_lock.gameObject.GetComponent< tk2dSprite >().SetSprite( name );
 					}
 				}
@@ -328,7 +328,7 @@ public class BoxController : MonoBehaviour
 	/// </summary>
 	public BoxController()
 	{
-		randmon = variants.Next( 0, 3 );
+		sprite_variant = variants.Next( 0, 3 );
 	}
 
 	/// <summary>
@@ -337,7 +337,7 @@ public class BoxController : MonoBehaviour
 	/// </summary>
 	void Awake()
 	{
-		Set_Get_Grass = Lock_Box;
+		Set_Get_Grass = is_grass;
 		SetGlassActive = status_glass;
 		Set_Get_Lock = is_lock;
 		Set_Get_Rune = rune_box;
@@ -368,7 +368,7 @@ public class BoxController : MonoBehaviour
 			Transform icon_granite = transform.FindChild( "box_picture" );
 			if ( icon_granite != null )
 			{
-				string g_name = "obstackle_granite_"+randmon; 
+				string g_name = "obstackle_granite_"+sprite_variant; 
 				Debug.Log( g_name+" : "+boxPos.x+" : "+boxPos.y );
 				icon_granite.GetComponent< tk2dSprite >().SetSprite( g_name );
 			}
@@ -601,7 +601,7 @@ public class BoxController : MonoBehaviour
 
 				if ( lava_level_int < 0 )
 					lava_level_int = 0;
-				name = name + lava_level_int + "_" + randmon;
+				name = name + lava_level_int + "_" + sprite_variant;
 			}
 			else if ( color_id == GLASS_ID )
 			{
@@ -610,7 +610,7 @@ public class BoxController : MonoBehaviour
 			
 				if ( glass_level_int < 0 )
 					glass_level_int = 0;
-				name = name + glass_level_int + "_" + randmon;
+				name = name + glass_level_int + "_" + sprite_variant;
 			}
 			else if ( color_id == BIG_ARTEFACT_ID )
 			{
@@ -725,15 +725,15 @@ public class BoxController : MonoBehaviour
 		
 		List<BoxController> listBox = new List<BoxController>();
 		
-		foreach ( BoxController a in temparyBox ) 
+		foreach ( BoxController neighbor in temparyBox ) 
 		{
 			// Already taken in by an earlier neighbour's search; listing it again would count it twice.
-			if ( a.Checked )
+			if ( neighbor.Checked )
 				continue;
-			if ( !a.find_wooden_checker && !a.Set_Get_Grass )
-				listBox.AddRange( a.SameColorNeighbors() );
+			if ( !neighbor.find_wooden_checker && !neighbor.Set_Get_Grass )
+				listBox.AddRange( neighbor.SameColorNeighbors() );
 			else
-				listBox.Add( a );
+				listBox.Add( neighbor );
 		}
 		
 		listBox.Add( this );
