@@ -117,8 +117,8 @@ public class GameInterfaceController : MonoBehaviour
 			AddEventPressed("btn_group", GameInterfaceController_ButtonPressedEvent);
 			AddEventPressed("btn_rocket_drill_bonus",GameInterfaceController_ButtonPressedEvent);
 			// The bonus rocket button stays hidden until ActiveVertRocket shows it.
-			_transform_vert = root_btn.Find("btn_rocket_drill_bonus");
-			_transform_vert.gameObject.SetActive(false);
+			rocket_bonus_button = root_btn.Find("btn_rocket_drill_bonus");
+			rocket_bonus_button.gameObject.SetActive(false);
 
 		}
 
@@ -137,11 +137,11 @@ public class GameInterfaceController : MonoBehaviour
 			if(tex != null)
 			{
 				Vector3 pos_back = new Vector3(0f,0f,0f);
-				Transform targetto = Camera.main.transform.FindChild ("back");
-				if(targetto != null)
+				Transform old_back = Camera.main.transform.FindChild ("back");
+				if(old_back != null)
 				{
-					pos_back = targetto.transform.localPosition;
-					DestroyImmediate(targetto.gameObject);
+					pos_back = old_back.transform.localPosition;
+					DestroyImmediate(old_back.gameObject);
 				}
 
 				// The sprite is built with an explicit 480 by 960 collection size and centred on
@@ -161,11 +161,11 @@ public class GameInterfaceController : MonoBehaviour
 
 
 	/// <summary>
-	/// Assumes Start found interface_down; otherwise _transform_vert is unset and this throws.
+	/// Assumes Start found interface_down; otherwise rocket_bonus_button is unset and this throws.
 	/// </summary>
 	public void ActiveVertRocket()
 	{
-		_transform_vert.gameObject.SetActive(true);
+		rocket_bonus_button.gameObject.SetActive(true);
 	}
 
 	/// <summary>
@@ -519,6 +519,6 @@ public class GameInterfaceController : MonoBehaviour
 	private bool finish_start1 = false; 
 	private bool finish_start3 = false; 
 	private bool finish_start2 = false;
-	private Transform _transform_vert;
+	private Transform rocket_bonus_button;
 	private Transform root_btn;
 }
