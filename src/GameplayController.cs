@@ -338,18 +338,18 @@ public class GameplayController : MonoBehaviour {
         // The roll lies between 0.1 and 100.1, and another 0.1 is added when filtering. Every
         // entry whose value is at or below the roll is a candidate.
         float chance = UnityEngine.Random.Range(0.0f, 100.0f) + 0.1f;
-        List<RefilingGen_Info> id = GetRangerefigen(0, chance + 0.1f);  //Получим список всех возможных колб
-        if (id.Count == 0) //Возвращаем последний префаб из списка
+        List<RefilingGen_Info> candidates = GetRefillsInRange(0, chance + 0.1f);  //Получим список всех возможных колб
+        if (candidates.Count == 0) //Возвращаем последний префаб из списка
         {
             return refiling_obj[refiling_obj.Count-1];
         }
-        else if (id.Count == 1) //Возвращаем что есть
+        else if (candidates.Count == 1) //Возвращаем что есть
         {
-            return id[0];
+            return candidates[0];
         }
         else
         {
-            id.Sort(delegate(RefilingGen_Info a, RefilingGen_Info b)
+            candidates.Sort(delegate(RefilingGen_Info a, RefilingGen_Info b)
             {
                 return b.Probability_of_occurrence.CompareTo(a.Probability_of_occurrence);
             });
@@ -358,16 +358,16 @@ public class GameplayController : MonoBehaviour {
             // descending probability. Convert.ToInt32 rounds, so 5 candidates give 2.6, which
             // becomes 3 and indices 0 to 2; 4 give 2.1, which becomes 2 and indices 0 to 1; 2 give
             // 1 and always index 0.
-            int center = System.Convert.ToInt32(((float)id.Count / 2.0f) + 0.1f);
+            int center = System.Convert.ToInt32(((float)candidates.Count / 2.0f) + 0.1f);
 
             // The integer overload of Random.Range excludes its upper bound, so index center is
             // never returned.
             int rand = System.Convert.ToInt32(UnityEngine.Random.Range(0, center));
 
-            return id[rand];
+            return candidates[rand];
         }
     }
-    List<RefilingGen_Info> GetRangerefigen(float min, float max)
+    List<RefilingGen_Info> GetRefillsInRange(float min, float max)
     {
         List<RefilingGen_Info> lst = new List<RefilingGen_Info>();
         foreach (var c in refiling_obj)
@@ -728,7 +728,7 @@ public class GameplayController : MonoBehaviour {
         return lst;
     }
 
-    public void OnDrill(BoxController center_pos, tk2dButton btn)
+    public void OnDrill(BoxController center_box, tk2dButton btn)
     {
         GameObject rocket_ready = GameObject.Find("RocketReady");
         if (rocket_ready != null)
@@ -737,7 +737,7 @@ public class GameplayController : MonoBehaviour {
         }
         GameAudio.Play("Drill");
         Is_Drill_Active = false;
-        foreach (BoxController box in GetBoxLine(center_pos.boxPos.y))
+        foreach (BoxController box in GetBoxLine(center_box.boxPos.y))
         {
             if (box.type == BoxController.BoxType.ColorBox)
             {
@@ -747,7 +747,7 @@ public class GameplayController : MonoBehaviour {
         Debug.Log("Deactive Drill");
     }
 
-    public void ONRocketDrill(BoxController center_pos, tk2dButton btn)
+    public void ONRocketDrill(BoxController center_box, tk2dButton btn)
     {
         GameObject rocket_ready = GameObject.Find("RocketReady");
         if (rocket_ready != null)
@@ -756,7 +756,7 @@ public class GameplayController : MonoBehaviour {
         }
         GameAudio.Play("RocketStart");
         is_Rocket_Drill_Active = false;
-        foreach (BoxController box in GetBoxLineX(center_pos.boxPos.x))
+        foreach (BoxController box in GetBoxLineX(center_box.boxPos.x))
         {
             if (box.type == BoxController.BoxType.ColorBox)
             {
@@ -784,11 +784,11 @@ public class GameplayController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clears the cells in cent_pos.hand plus the four diagonals. A plain bomb takes any colour
+    /// Clears the cells in center_box.hand plus the four diagonals. A plain bomb takes any colour
     /// tile, while a coloured TNT takes only tiles of its own colour. Unlocked granite walls are
     /// removed in either case, and the TNT itself is always removed last.
     /// </summary>
-    public void OnTNT(BoxController cent_pos, BoxController.tnt_color _color)
+    public void OnTNT(BoxController center_box, BoxController.tnt_color _color)
     {
         BoxController.BoxColor color = (BoxController.BoxColor)_color;
 		// Skipped while tiles are still tweening, so an explosion cannot remove boxes whose
@@ -799,16 +799,16 @@ public class GameplayController : MonoBehaviour {
         Debug.Log("OnTNT");
 		freeze = true;
         GameAudio.Play("BombExplosion");
-        List<Vector2> pos_0 = new List<Vector2>(cent_pos.hand);
-        pos_0.Add(new Vector2(1, 1));
-        pos_0.Add(new Vector2(-1, 1));
-        pos_0.Add(new Vector2(1, -1));
-        pos_0.Add(new Vector2(-1, -1));
-		foreach (var c in pos_0)
+        List<Vector2> offsets = new List<Vector2>(center_box.hand);
+        offsets.Add(new Vector2(1, 1));
+        offsets.Add(new Vector2(-1, 1));
+        offsets.Add(new Vector2(1, -1));
+        offsets.Add(new Vector2(-1, -1));
+		foreach (var c in offsets)
         {
             Debug.Log(c.ToString());
             // Offsets are added to the centre's coordinates, so hand is read as relative offsets.
-            BoxController box = GetBox(cent_pos.boxPos.x + Convert.ToInt32(c.x), cent_pos.boxPos.y + Convert.ToInt32(c.y));
+            BoxController box = GetBox(center_box.boxPos.x + Convert.ToInt32(c.x), center_box.boxPos.y + Convert.ToInt32(c.y));
             if (box != null)
             {
                 if (box.type == BoxController.BoxType.ColorBox && box.local_id < BoxController.COLORS_COUNT)
@@ -825,11 +825,11 @@ public class GameplayController : MonoBehaviour {
                 DelBox(box);
             }
 		}
-        DelBox(cent_pos);
+        DelBox(center_box);
         freeze = false;
 		Debug.Log("Deactive TNT");
     }
-	public void OnColor(BoxController cent_pos, BoxController.BoxColor _color)
+	public void OnColor(BoxController center_box, BoxController.BoxColor _color)
 	{
         is_Color_Active = false;
 		foreach (var c in GetObjectVisible())
@@ -839,20 +839,20 @@ public class GameplayController : MonoBehaviour {
 				DelBox(c);
             }
 		}
-		if (cent_pos != null)
+		if (center_box != null)
         {
-			DelBox(cent_pos);
+			DelBox(center_box);
         }
 		Debug.Log("Deactive Color");
 	}
-    public void OnHammer(BoxController center_pos, tk2dButton btn)
+    public void OnHammer(BoxController center_box, tk2dButton btn)
     {
         if (freeze)
             return;
         freeze = true;
         GameAudio.Play("MolotokHit");
         is_Hammer_Active = false;
-        DelBox(center_pos);
+        DelBox(center_box);
         Debug.Log("Deactive Hammer");
         freeze = false;
     }
@@ -1522,15 +1522,15 @@ public class GameplayController : MonoBehaviour {
                     }
                     if (artefact != null && block_id < BoxController.COLORS_COUNT && DataId.Artefact_Data_Base.ContainsKey(artefact.Value))
                     {
-                        Info_Artefact name_art = DataId.Artefact_Data_Base[artefact.Value];
-                        zone.Artefact_Info = name_art;
+                        Info_Artefact artefact_info = DataId.Artefact_Data_Base[artefact.Value];
+                        zone.Artefact_Info = artefact_info;
                         
                         if (_visible != null)
                         {
                             Debug.Log(artefact.Value);
                             // This writes to the shared Info_Artefact in DataId, so the visibility
                             // setting applies to every cell that uses the same artefact name.
-                            name_art.Visible = (_visible.Value == "true");
+                            artefact_info.Visible = (_visible.Value == "true");
                         }
                     }
                     
@@ -2209,16 +2209,16 @@ public class GameplayController : MonoBehaviour {
                                         }
                                     }
                                     value.y -= real;
-                                    Position pot = new Position(box.boxPos.x + value.x, box.boxPos.y + value.y);
+                                    Position landing_pos = new Position(box.boxPos.x + value.x, box.boxPos.y + value.y);
                                     // If the landing cell is already reserved, the move stays in
                                     // moves with zero vertical travel.
-                                    if (Contairs(_movbox_veritcal_check, pot))
+                                    if (ContainsPosition(_movbox_veritcal_check, landing_pos))
                                     {
                                         value.y = 0;
                                     }
                                     else
                                     {
-                                        _movbox_veritcal_check.Add(pot);
+                                        _movbox_veritcal_check.Add(landing_pos);
                                     }
                                     // Dictionary.Add throws if this position is already in moves;
                                     // the removal above guarantees it is not.
@@ -2233,7 +2233,7 @@ public class GameplayController : MonoBehaviour {
         move_attach(new Position(0, -1));
     }
 
-    public bool Contairs(List<Position> _pos, Position find)
+    public bool ContainsPosition(List<Position> _pos, Position find)
     {
         foreach (Position o in new List<Position>(_pos))
         {
@@ -2405,15 +2405,15 @@ public class GameplayController : MonoBehaviour {
     /// A rune fires only on a neighbour in line with its direction: the same column for vertical
     /// runes and the same row for horizontal ones.
     /// </summary>
-    bool IsRuneDestr(BoxController cont, BoxController cont2)
+    bool IsRuneDestr(BoxController rune_box, BoxController neighbor)
     {
-        if (cont.Set_Get_Rune)
+        if (rune_box.Set_Get_Rune)
         {
-            if (cont.SetVerRune == InfoZone.state_vet.Vertival && cont2.boxPos.x == cont.boxPos.x)
+            if (rune_box.SetVerRune == InfoZone.state_vet.Vertival && neighbor.boxPos.x == rune_box.boxPos.x)
             {
                 return true;
             }
-            else if (cont.SetVerRune == InfoZone.state_vet.Horizontal && cont2.boxPos.y == cont.boxPos.y)
+            else if (rune_box.SetVerRune == InfoZone.state_vet.Horizontal && neighbor.boxPos.y == rune_box.boxPos.y)
             {
                 return true;
             }
@@ -2494,7 +2494,7 @@ public class GameplayController : MonoBehaviour {
 		box.boxPos = boxPos;
 		boxes.Add(boxPos, box);
 	}
-    bool is_variation_warr()
+    bool HasVisibleMove()
     {
         for (int y = currentYLevel; y < currentYLevel + boxesYScreenSize; y++)
             for (int x = 0; x < boxesXSize; x++)
@@ -2546,7 +2546,7 @@ public class GameplayController : MonoBehaviour {
             }
             scroll_rows++;
         }
-        if (scroll_rows == 0 && !is_variation_warr())
+        if (scroll_rows == 0 && !HasVisibleMove())
         {
             scroll_rows++;
         }
