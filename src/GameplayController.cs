@@ -188,7 +188,7 @@ public class GameplayController : MonoBehaviour {
     }
     private List<BoxController> box_glass = new List<BoxController>();
     private List<BoxController> box_lava = new List<BoxController>();
-    private Dictionary<int, List<BoxController>> atac = new Dictionary<int, List<BoxController>>();
+    private Dictionary<int, List<BoxController>> attached_groups = new Dictionary<int, List<BoxController>>();
     private List<Position> nogen2_pos = new List<Position>();
     private bool is_color_delete = false;
     private List<int> complead = new List<int>();
@@ -1712,11 +1712,11 @@ public class GameplayController : MonoBehaviour {
                                 // icon.
                                 FindAttach_Art.Add(zoneInfo.icon_gig_artefact, BoxController);
                             }
-                            if (!atac.ContainsKey(zoneInfo.Attach_ID))
+                            if (!attached_groups.ContainsKey(zoneInfo.Attach_ID))
                             {
-                                atac.Add(zoneInfo.Attach_ID, new List<BoxController>());
+                                attached_groups.Add(zoneInfo.Attach_ID, new List<BoxController>());
                             }
-                            atac[zoneInfo.Attach_ID].Add(BoxController);
+                            attached_groups[zoneInfo.Attach_ID].Add(BoxController);
                         }
                         BoxController.SetLevelWooden = zoneInfo.WoodePlank_Level;
                         if (BoxController.color == BoxController.BoxColor.glass)
@@ -1781,7 +1781,7 @@ public class GameplayController : MonoBehaviour {
             }
             // Only the cell that holds the icon keeps a visible sprite. The other cells of the
             // same attached group are hidden so the artefact draws as one picture.
-            foreach (BoxController obj in atac[items.Value.Attach_ID])
+            foreach (BoxController obj in attached_groups[items.Value.Attach_ID])
             {
                 if (obj != items.Value)
                 {
@@ -2251,9 +2251,9 @@ public class GameplayController : MonoBehaviour {
     /// </summary>
     void move_attach(Position move_vector)
     {
-        foreach (int key in atac.Keys)
+        foreach (int key in attached_groups.Keys)
         {
-            List<BoxController> box_search = atac[key];
+            List<BoxController> box_search = attached_groups[key];
             box_search.Sort(delegate(BoxController a, BoxController b)
             {
                 int val = a.boxPos.x.CompareTo(b.boxPos.x);
@@ -2274,7 +2274,7 @@ public class GameplayController : MonoBehaviour {
                     movable_count++;
                 }
             }
-            if (movable_count == atac[key].Count)
+            if (movable_count == attached_groups[key].Count)
             {
                 foreach (BoxController box in box_search)
                 {
@@ -2661,9 +2661,9 @@ public class GameplayController : MonoBehaviour {
     {
         gameInterfaceController.StartTimer();
         List<int> groups_to_remove = new List<int>();
-        foreach (int key in atac.Keys)
+        foreach (int key in attached_groups.Keys)
         {
-            foreach (BoxController box in atac[key])
+            foreach (BoxController box in attached_groups[key])
             {
                 // Pieces inside the window are skipped; only pieces above it are checked.
                 if (box.boxPos.y > currentYLevel + boxesYScreenSize - 1)
@@ -2689,12 +2689,12 @@ public class GameplayController : MonoBehaviour {
         }
         foreach (int key in groups_to_remove)
         {
-            for (int i = atac[key].Count, p = 0; p < i; p++)
+            for (int i = attached_groups[key].Count, p = 0; p < i; p++)
             {
-                DelBox(atac[key][0]);
-                atac[key].RemoveAt(0);
+                DelBox(attached_groups[key][0]);
+                attached_groups[key].RemoveAt(0);
             }
-            atac.Remove(key);
+            attached_groups.Remove(key);
         }
 		freeze = false;
 	}
@@ -2941,14 +2941,14 @@ public class GameplayController : MonoBehaviour {
                 }
                 Debug.Log("Used Big Art:" + box.name);
                 int attach_id = box.Attach_ID;
-                // atac must still contain this group's ID. If Unfreeze already removed the group,
-                // this indexer throws.
-                for (int i__ = atac[box.Attach_ID].Count, p = 0; p < i__; p++)
+                // attached_groups must still contain this group's ID. If Unfreeze already removed the
+                // group, this indexer throws.
+                for (int i__ = attached_groups[box.Attach_ID].Count, p = 0; p < i__; p++)
                 {
-                    DelBox(atac[attach_id][0]);
-                    atac[attach_id].RemoveAt(0);
+                    DelBox(attached_groups[attach_id][0]);
+                    attached_groups[attach_id].RemoveAt(0);
                 }
-                atac.Remove(attach_id);
+                attached_groups.Remove(attach_id);
             }
 
         }
