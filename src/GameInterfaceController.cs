@@ -107,15 +107,15 @@ public class GameInterfaceController : MonoBehaviour
 		root_btn = transform.Find("interface_down");
 		if(root_btn != null)
 		{
-			AddEventPressed("btn_tnt", GameInterfaceController_ButtonPressedEvent);
-			AddEventPressed("btn_drill", GameInterfaceController_ButtonPressedEvent);
-			AddEventPressed("btn_rocket_drill", GameInterfaceController_ButtonPressedEvent);
-			AddEventPressed("btn_color", GameInterfaceController_ButtonPressedEvent);
-			AddEventPressed("btn_hammer", GameInterfaceController_ButtonPressedEvent);
-			AddEventPressed("btn_color_replace", GameInterfaceController_ButtonPressedEvent);
-			AddEventPressed("btn_visible", GameInterfaceController_ButtonPressedEvent);
-			AddEventPressed("btn_group", GameInterfaceController_ButtonPressedEvent);
-			AddEventPressed("btn_rocket_drill_bonus",GameInterfaceController_ButtonPressedEvent);
+			AddEventPressed("btn_tnt", OnBoostButtonPressed);
+			AddEventPressed("btn_drill", OnBoostButtonPressed);
+			AddEventPressed("btn_rocket_drill", OnBoostButtonPressed);
+			AddEventPressed("btn_color", OnBoostButtonPressed);
+			AddEventPressed("btn_hammer", OnBoostButtonPressed);
+			AddEventPressed("btn_color_replace", OnBoostButtonPressed);
+			AddEventPressed("btn_visible", OnBoostButtonPressed);
+			AddEventPressed("btn_group", OnBoostButtonPressed);
+			AddEventPressed("btn_rocket_drill_bonus",OnBoostButtonPressed);
 			// The bonus rocket button stays hidden until ActiveVertRocket shows it.
 			rocket_bonus_button = root_btn.Find("btn_rocket_drill_bonus");
 			rocket_bonus_button.gameObject.SetActive(false);
@@ -186,7 +186,7 @@ public class GameInterfaceController : MonoBehaviour
 	}
 
 
-	void GameInterfaceController_ButtonPressedEvent (tk2dButton source)
+	void OnBoostButtonPressed (tk2dButton source)
 	{
 		if(source.name == "btn_tnt")
 		{
