@@ -427,45 +427,45 @@ public class GameplayController : MonoBehaviour {
 				// same board space the scrolled transform is showing.
 				pos0.y = this.pos0.y + distance * (i - startYLevel);
 				thisBox.localPosition = pos0;
-				BoxController BoxController = thisBox.GetComponent<BoxController>();
+				BoxController box = thisBox.GetComponent<BoxController>();
 				var newPos = new Position(k, i);
-				BoxController.boxPos = newPos;
-                BoxController.start_position = newPos;
+				box.boxPos = newPos;
+                box.start_position = newPos;
                 switch (res)
                 {
                     case RefilingGen_Info.type_reffeling.regular_block:
-                        BoxController.SetColor((int)info_block.Color);
-                        BoxController.SetGlassActive = info_block.Glass;
-                        BoxController.Set_Get_Grass = info_block.Grass;
-                        BoxController.Set_Get_Lock = info_block.Locker;
-                        BoxController.boosters = info_block.Multiplier;
-                        BoxController.Set_Get_Rune = info_block.Rune;
-                        BoxController.SetVerRune = ((int)info_block.TypeRune == 0 ? InfoZone.state_vet.Vertival : InfoZone.state_vet.Horizontal);
+                        box.SetColor((int)info_block.Color);
+                        box.SetGlassActive = info_block.Glass;
+                        box.Set_Get_Grass = info_block.Grass;
+                        box.Set_Get_Lock = info_block.Locker;
+                        box.boosters = info_block.Multiplier;
+                        box.Set_Get_Rune = info_block.Rune;
+                        box.SetVerRune = ((int)info_block.TypeRune == 0 ? InfoZone.state_vet.Vertival : InfoZone.state_vet.Horizontal);
                         break;
                     case RefilingGen_Info.type_reffeling.lava:
-                        BoxController.SetColor(BoxController.LAVA_ID);
-                        BoxController.start_laval_level = BoxController.lava_level = info_block.DestroyLevel;
+                        box.SetColor(BoxController.LAVA_ID);
+                        box.start_laval_level = box.lava_level = info_block.DestroyLevel;
                         break;
                     case RefilingGen_Info.type_reffeling.ice:
-                        BoxController.SetColor(BoxController.GLASS_ID);
-                        BoxController.start_glass_level = BoxController.glass_level = info_block.DestroyLevel;
+                        box.SetColor(BoxController.GLASS_ID);
+                        box.start_glass_level = box.glass_level = info_block.DestroyLevel;
                         break;
                     case RefilingGen_Info.type_reffeling.gnome:
-                        BoxController.set_get_trapped = info_block.Trapped ? (int)info_block.TrappedColor + BoxController.TRAPPED_ENTER_ID : -1;
+                        box.set_get_trapped = info_block.Trapped ? (int)info_block.TrappedColor + BoxController.TRAPPED_ENTER_ID : -1;
                         break;
                     case RefilingGen_Info.type_reffeling.bomb:
-                        BoxController.SetColor(BoxController.GNOME_ID - 1);
-                        BoxController.SetGlassActive = info_block.Glass;
+                        box.SetColor(BoxController.GNOME_ID - 1);
+                        box.SetGlassActive = info_block.Glass;
                         break;
                     case RefilingGen_Info.type_reffeling.tnt:
-                        BoxController.SetColor(BoxController.BOMBT_AND_TNT_ID + (int)info_block.Color);
-                        BoxController.SetGlassActive = info_block.Glass;
+                        box.SetColor(BoxController.BOMBT_AND_TNT_ID + (int)info_block.Color);
+                        box.SetGlassActive = info_block.Glass;
                         break;
                     default:
                         break;
                 }
 
-				BoxController.game = this;
+				box.game = this;
 
                 // The key stored here is a different object from boxPos. Lookups still match
                 // through PosEqualityComparer.
@@ -1665,75 +1665,75 @@ public class GameplayController : MonoBehaviour {
 				pos0.y = this.pos0.y + distance * (j - startYLevel);
 				NewBox.position = pos0;
 				NewBox.parent = transform; 
-				BoxController BoxController = NewBox.GetComponent<BoxController>();
+				BoxController box = NewBox.GetComponent<BoxController>();
 				var newPos = new Position(i, j);
-				BoxController.boxPos = newPos;
-                BoxController.start_position = newPos;
-                BoxController.zone_box = zoneInfo;
+				box.boxPos = newPos;
+                box.start_position = newPos;
+                box.zone_box = zoneInfo;
                 if (zoneInfo == null)
                 {
                     int color_id = use_color_generation[UnityEngine.Random.Range(0, use_color_generation.Count)]; 
-                    BoxController.SetColor(color_id);
+                    box.SetColor(color_id);
                 }
                 else
                 {
                     if (!zoneInfo.no_gen2)
                     {
-                        BoxController.start_laval_level = BoxController.lava_level = zoneInfo.lava_level;
-                        BoxController.start_glass_level = BoxController.glass_level = zoneInfo.GLASS_LEVEL;
+                        box.start_laval_level = box.lava_level = zoneInfo.lava_level;
+                        box.start_glass_level = box.glass_level = zoneInfo.GLASS_LEVEL;
                         if (zoneInfo.ID != BoxController.WALL_SOLID_ID && zoneInfo.ID != BoxController.GNOME_ID && zoneInfo.ID != BoxController.WOODEN_PLANK_ID)
                         {
-                            BoxController.SetColor(zoneInfo.ID);
+                            box.SetColor(zoneInfo.ID);
                         }
                         else
                         {
                             if (zoneInfo.ID == BoxController.WOODEN_PLANK_ID)
                             {
-                                BoxController.color = BoxController.BoxColor.hamer;
-                                BoxController.local_id = zoneInfo.ID;
-                                BoxController.transform.Find("box_picture").gameObject.SetActive(false);
+                                box.color = BoxController.BoxColor.hamer;
+                                box.local_id = zoneInfo.ID;
+                                box.transform.Find("box_picture").gameObject.SetActive(false);
                             }
                         }
-                        BoxController.artefact_use = zoneInfo.Artefact_Info;
-                        BoxController.set_get_trapped = zoneInfo.ID_TRAPED;
-                        BoxController.Set_Get_Grass = zoneInfo.Is_Grass;
-                        BoxController.SetGlassActive = zoneInfo.Is_Glass;
-                        BoxController.granite = zoneInfo.granit;
-                        BoxController.Set_Get_Lock = zoneInfo.Is_Lock;
-                        BoxController.Set_Get_Rune = zoneInfo.Is_Rune;
-                        BoxController.SetVerRune = zoneInfo.Vertec;
-                        BoxController.boosters = zoneInfo.Boosters;
+                        box.artefact_use = zoneInfo.Artefact_Info;
+                        box.set_get_trapped = zoneInfo.ID_TRAPED;
+                        box.Set_Get_Grass = zoneInfo.Is_Grass;
+                        box.SetGlassActive = zoneInfo.Is_Glass;
+                        box.granite = zoneInfo.granit;
+                        box.Set_Get_Lock = zoneInfo.Is_Lock;
+                        box.Set_Get_Rune = zoneInfo.Is_Rune;
+                        box.SetVerRune = zoneInfo.Vertec;
+                        box.boosters = zoneInfo.Boosters;
                         if (zoneInfo.ID == BoxController.BIG_ARTEFACT_ID)
                         {
-                            BoxController.Attach_ID = zoneInfo.Attach_ID;
+                            box.Attach_ID = zoneInfo.Attach_ID;
                             if (zoneInfo.icon_gig_artefact != string.Empty)
                             {
                                 // Dictionary.Add throws if two big-artefact cells name the same
                                 // icon.
-                                FindAttach_Art.Add(zoneInfo.icon_gig_artefact, BoxController);
+                                FindAttach_Art.Add(zoneInfo.icon_gig_artefact, box);
                             }
                             if (!attached_groups.ContainsKey(zoneInfo.Attach_ID))
                             {
                                 attached_groups.Add(zoneInfo.Attach_ID, new List<BoxController>());
                             }
-                            attached_groups[zoneInfo.Attach_ID].Add(BoxController);
+                            attached_groups[zoneInfo.Attach_ID].Add(box);
                         }
-                        BoxController.SetLevelWooden = zoneInfo.WoodePlank_Level;
-                        if (BoxController.color == BoxController.BoxColor.glass)
+                        box.SetLevelWooden = zoneInfo.WoodePlank_Level;
+                        if (box.color == BoxController.BoxColor.glass)
                         {
-                            box_glass.Add(BoxController);
+                            box_glass.Add(box);
                         }
-                        if (BoxController.color == BoxController.BoxColor.lava)
+                        if (box.color == BoxController.BoxColor.lava)
                         {
-                            box_lava.Add(BoxController);
+                            box_lava.Add(box);
                         }
                         if ((zoneInfo.Artefact_Info != null) && zoneInfo.Artefact_Info.Visible)
                         {
-                            BoxController.ShowArtefact_Optic();
+                            box.ShowArtefact_Optic();
                         }
                     }
                 }
-                BoxController.game = this;
+                box.game = this;
 				boxes.Add(newPos, NewBox.GetComponent<BoxController>());
 			}
 
