@@ -24,7 +24,7 @@ public class GameplayController : MonoBehaviour {
 	/// <summary>
 	/// Прибавка координат поля относительно экрана
 	/// </summary>
-	private Vector2 pos0 = new Vector2(-260f, -260f);
+	private Vector2 fieldOffset = new Vector2(-260f, -260f);
     public Transform boxPrefab;
 	public Transform fixElPrefab;
     public Transform gnomePrefab;
@@ -420,13 +420,13 @@ public class GameplayController : MonoBehaviour {
                 }
                 Transform thisBox = Instantiate(sel_box) as Transform;
 				thisBox.parent = transform;
-				Vector3 pos0 = thisBox.localPosition;
+				Vector3 pos = thisBox.localPosition;
 				thisBox.name = k + ":" + i;
-				pos0.x = this.pos0.x + distance * k;
+				pos.x = this.fieldOffset.x + distance * k;
 				// Placement uses startYLevel like every other tile, so a new tile appears in the
 				// same board space the scrolled transform is showing.
-				pos0.y = this.pos0.y + distance * (i - startYLevel);
-				thisBox.localPosition = pos0;
+				pos.y = this.fieldOffset.y + distance * (i - startYLevel);
+				thisBox.localPosition = pos;
 				BoxController box = thisBox.GetComponent<BoxController>();
 				var newPos = new Position(k, i);
 				box.boxPos = newPos;
@@ -622,13 +622,13 @@ public class GameplayController : MonoBehaviour {
                     Debug.Log("Moved: " + box.name + " : " + box.color + " : " + box.boxPos + " To: " + sel_box.name + " : " + sel_box.color + " : " + sel_box.boxPos);
 
                     //Меняем позиции
-                    Position pos0 = box.boxPos;
+                    Position old_pos = box.boxPos;
                     box.boxPos = sel_box.boxPos;
-                    sel_box.boxPos = pos0;
+                    sel_box.boxPos = old_pos;
 
-                    // pos0 still holds box's old Position object, so sel_box is stored under the
+                    // old_pos still holds box's old Position object, so sel_box is stored under the
                     // old key and box is stored under its new one.
-                    boxes[pos0] = sel_box;
+                    boxes[old_pos] = sel_box;
                     boxes[box.boxPos] = box;
                     //Меняем положение объектов
                     Vector3 pos1 = sel_box.transform.position;
@@ -959,7 +959,7 @@ public class GameplayController : MonoBehaviour {
 	/// </summary>
 	bool WinOrNotWin()
 	{
-        int exit_clear = 0;
+        int met_targets = 0;
 		for (int i = 0; i < Data.Instance.levelsData.currentTarget.Count; i++)
         {
             bool is_next = false;
@@ -999,10 +999,10 @@ public class GameplayController : MonoBehaviour {
             }
             if (is_next)
             {
-                exit_clear++;
+                met_targets++;
             }
         }
-		return exit_clear == Data.Instance.levelsData.currentTarget.Count;
+		return met_targets == Data.Instance.levelsData.currentTarget.Count;
 	}
     /// <summary>
     /// The isWin parameter is replaced by WinOrNotWin below, so callers cannot force a result.
@@ -1659,11 +1659,11 @@ public class GameplayController : MonoBehaviour {
                         }
 					}
 				}
-				Vector3 pos0 = NewBox.position;
+				Vector3 pos = NewBox.position;
 				NewBox.name = i + ":" + j;
-				pos0.x = this.pos0.x + distance * i;
-				pos0.y = this.pos0.y + distance * (j - startYLevel);
-				NewBox.position = pos0;
+				pos.x = this.fieldOffset.x + distance * i;
+				pos.y = this.fieldOffset.y + distance * (j - startYLevel);
+				NewBox.position = pos;
 				NewBox.parent = transform; 
 				BoxController box = NewBox.GetComponent<BoxController>();
 				var newPos = new Position(i, j);
@@ -2094,20 +2094,20 @@ public class GameplayController : MonoBehaviour {
             {
                 _movbox_veritcal_check.Add(box.boxPos);
             }
-            BoxController box2 = GetBox(x, y - iter_offset - 1);
-            if (box2 == null)
+            BoxController box_below = GetBox(x, y - iter_offset - 1);
+            if (box_below == null)
             {
                 off_set++;
                 break;
             }
-            if (box2.color != BoxController.BoxColor.NoGen2)
+            if (box_below.color != BoxController.BoxColor.NoGen2)
             {
                 off_set = 0;
                 break;
             }
-            if (!_movbox_veritcal_check.Contains(box2.boxPos))
+            if (!_movbox_veritcal_check.Contains(box_below.boxPos))
             {
-                _movbox_veritcal_check.Add(box2.boxPos);
+                _movbox_veritcal_check.Add(box_below.boxPos);
             }
             off_set++;
             iter_offset++;
@@ -2465,7 +2465,7 @@ public class GameplayController : MonoBehaviour {
 			// is re-added under the changed value at the end.
 			boxPos.x += move.x;
             iTweenCnt++;
-			iTween.MoveTo(box.gameObject, iTween.Hash("x", pos0.x + distance * boxPos.x,"oncomplete","onHorMoveComplete", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "isLocal", true, "speed", slidingSpeed));
+			iTween.MoveTo(box.gameObject, iTween.Hash("x", fieldOffset.x + distance * boxPos.x,"oncomplete","onHorMoveComplete", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "isLocal", true, "speed", slidingSpeed));
 		}
 		else if (move.y != 0) //Гравитационное опускание вниз
 		{
@@ -2487,7 +2487,7 @@ public class GameplayController : MonoBehaviour {
 			// The target y is measured from startYLevel, not from currentYLevel. Scrolling is done
 			// by moving this whole transform, so tile local positions stay fixed in board
 			// coordinates.
-			iTween.MoveTo(box.gameObject, iTween.Hash("y", pos0.y + distance * (boxPos.y - startYLevel), "oncomplete", "onVertMoveComplete", "oncompletetarget", gameObject, "easetype", "easeOutBounce", "isLocal", true, "speed", fallingSpeed));
+			iTween.MoveTo(box.gameObject, iTween.Hash("y", fieldOffset.y + distance * (boxPos.y - startYLevel), "oncomplete", "onVertMoveComplete", "oncompletetarget", gameObject, "easetype", "easeOutBounce", "isLocal", true, "speed", fallingSpeed));
 		}
 		// Both the dictionary key and boxPos end up as the same Position instance. Any later
 		// in-place change to it must follow the same remove, change, re-add order.
