@@ -2943,7 +2943,7 @@ public class GameplayController : MonoBehaviour {
                 int attach_id = box.Attach_ID;
                 // attached_groups must still contain this group's ID. If Unfreeze already removed the
                 // group, this indexer throws.
-                for (int i__ = attached_groups[box.Attach_ID].Count, p = 0; p < i__; p++)
+                for (int count = attached_groups[box.Attach_ID].Count, p = 0; p < count; p++)
                 {
                     DelBox(attached_groups[attach_id][0]);
                     attached_groups[attach_id].RemoveAt(0);
