@@ -24,7 +24,7 @@ public class GameplayController : MonoBehaviour {
 	/// <summary>
 	/// Прибавка координат поля относительно экрана
 	/// </summary>
-	private Vector2 pos0 = new Vector2(-260f, -260f);
+	private Vector2 fieldOffset = new Vector2(-260f, -260f);
     public Transform boxPrefab;
 	public Transform fixElPrefab;
     public Transform gnomePrefab;
@@ -39,11 +39,11 @@ public class GameplayController : MonoBehaviour {
 	/// </summary>
 	private int startYLevel = boxesYScreenSize < boxesYSize ? boxesYSize - boxesYScreenSize : 0;
     private List<int> use_color_generation = new List<int>(){0,1,2,3,4,5};
-    private static int currentYLevel1 = 0;
+    private static int currentYLevelValue = 0;
     public static int currentYLevel
     {
-        get { return currentYLevel1; }
-        set { currentYLevel1 = value; if (Event_Change_Current_Level != null) { Event_Change_Current_Level.Invoke(value); } }
+        get { return currentYLevelValue; }
+        set { currentYLevelValue = value; if (Event_Change_Current_Level != null) { Event_Change_Current_Level.Invoke(value); } }
     }
 
     /// <summary>
@@ -59,13 +59,13 @@ public class GameplayController : MonoBehaviour {
 	private float screenMoveDownSpeed = 400;
 
 	private int iTweenCnt = 0;
-    private bool freeze1;
+    private bool frozen;
     public bool freeze
     {
-        get { return freeze1; }
+        get { return frozen; }
         set
         {
-            freeze1 = value;
+            frozen = value;
         }
     }
 	private bool paused = false;
@@ -179,16 +179,16 @@ public class GameplayController : MonoBehaviour {
 
     private void OnGUI()
     {
-        GUIStyle ghhh = new GUIStyle();
-        ghhh.active.textColor = Color.black;
-        GUI.skin.label = ghhh;
+        GUIStyle label_style = new GUIStyle();
+        label_style.active.textColor = Color.black;
+        GUI.skin.label = label_style;
         GUILayout.Label("Freze Status: " + freeze);
         GUILayout.Label("Start Y: " + startYLevel);
         GUILayout.Label("Current Y: " + currentYLevel);
     }
     private List<BoxController> box_glass = new List<BoxController>();
     private List<BoxController> box_lava = new List<BoxController>();
-    private Dictionary<int, List<BoxController>> atac = new Dictionary<int, List<BoxController>>();
+    private Dictionary<int, List<BoxController>> attached_groups = new Dictionary<int, List<BoxController>>();
     private List<Position> nogen2_pos = new List<Position>();
     private bool is_color_delete = false;
     private List<int> complead = new List<int>();
@@ -338,18 +338,18 @@ public class GameplayController : MonoBehaviour {
         // The roll lies between 0.1 and 100.1, and another 0.1 is added when filtering. Every
         // entry whose value is at or below the roll is a candidate.
         float chance = UnityEngine.Random.Range(0.0f, 100.0f) + 0.1f;
-        List<RefilingGen_Info> id = GetRangerefigen(0, chance + 0.1f);  //Получим список всех возможных колб
-        if (id.Count == 0) //Возвращаем последний префаб из списка
+        List<RefilingGen_Info> candidates = GetRefillsInRange(0, chance + 0.1f);  //Получим список всех возможных колб
+        if (candidates.Count == 0) //Возвращаем последний префаб из списка
         {
             return refiling_obj[refiling_obj.Count-1];
         }
-        else if (id.Count == 1) //Возвращаем что есть
+        else if (candidates.Count == 1) //Возвращаем что есть
         {
-            return id[0];
+            return candidates[0];
         }
         else
         {
-            id.Sort(delegate(RefilingGen_Info a, RefilingGen_Info b)
+            candidates.Sort(delegate(RefilingGen_Info a, RefilingGen_Info b)
             {
                 return b.Probability_of_occurrence.CompareTo(a.Probability_of_occurrence);
             });
@@ -358,16 +358,16 @@ public class GameplayController : MonoBehaviour {
             // descending probability. Convert.ToInt32 rounds, so 5 candidates give 2.6, which
             // becomes 3 and indices 0 to 2; 4 give 2.1, which becomes 2 and indices 0 to 1; 2 give
             // 1 and always index 0.
-            int center = System.Convert.ToInt32(((float)id.Count / 2.0f) + 0.1f);
+            int center = System.Convert.ToInt32(((float)candidates.Count / 2.0f) + 0.1f);
 
             // The integer overload of Random.Range excludes its upper bound, so index center is
             // never returned.
             int rand = System.Convert.ToInt32(UnityEngine.Random.Range(0, center));
 
-            return id[rand];
+            return candidates[rand];
         }
     }
-    List<RefilingGen_Info> GetRangerefigen(float min, float max)
+    List<RefilingGen_Info> GetRefillsInRange(float min, float max)
     {
         List<RefilingGen_Info> lst = new List<RefilingGen_Info>();
         foreach (var c in refiling_obj)
@@ -420,52 +420,52 @@ public class GameplayController : MonoBehaviour {
                 }
                 Transform thisBox = Instantiate(sel_box) as Transform;
 				thisBox.parent = transform;
-				Vector3 pos0 = thisBox.localPosition;
+				Vector3 pos = thisBox.localPosition;
 				thisBox.name = k + ":" + i;
-				pos0.x = this.pos0.x + distance * k;
+				pos.x = this.fieldOffset.x + distance * k;
 				// Placement uses startYLevel like every other tile, so a new tile appears in the
 				// same board space the scrolled transform is showing.
-				pos0.y = this.pos0.y + distance * (i - startYLevel);
-				thisBox.localPosition = pos0;
-				BoxController BoxController = thisBox.GetComponent<BoxController>();
+				pos.y = this.fieldOffset.y + distance * (i - startYLevel);
+				thisBox.localPosition = pos;
+				BoxController box = thisBox.GetComponent<BoxController>();
 				var newPos = new Position(k, i);
-				BoxController.boxPos = newPos;
-                BoxController.start_position = newPos;
+				box.boxPos = newPos;
+                box.start_position = newPos;
                 switch (res)
                 {
                     case RefilingGen_Info.type_reffeling.regular_block:
-                        BoxController.SetColor((int)info_block.Color);
-                        BoxController.SetGlassActive = info_block.Glass;
-                        BoxController.Set_Get_Grass = info_block.Grass;
-                        BoxController.Set_Get_Lock = info_block.Locker;
-                        BoxController.boosters = info_block.Multiplier;
-                        BoxController.Set_Get_Rune = info_block.Rune;
-                        BoxController.SetVerRune = ((int)info_block.TypeRune == 0 ? InfoZone.state_vet.Vertival : InfoZone.state_vet.Horizontal);
+                        box.SetColor((int)info_block.Color);
+                        box.SetGlassActive = info_block.Glass;
+                        box.Set_Get_Grass = info_block.Grass;
+                        box.Set_Get_Lock = info_block.Locker;
+                        box.boosters = info_block.Multiplier;
+                        box.Set_Get_Rune = info_block.Rune;
+                        box.SetVerRune = ((int)info_block.TypeRune == 0 ? InfoZone.state_vet.Vertival : InfoZone.state_vet.Horizontal);
                         break;
                     case RefilingGen_Info.type_reffeling.lava:
-                        BoxController.SetColor(BoxController.LAVA_ID);
-                        BoxController.start_laval_level = BoxController.lava_level = info_block.DestroyLevel;
+                        box.SetColor(BoxController.LAVA_ID);
+                        box.start_laval_level = box.lava_level = info_block.DestroyLevel;
                         break;
                     case RefilingGen_Info.type_reffeling.ice:
-                        BoxController.SetColor(BoxController.GLASS_ID);
-                        BoxController.start_glass_level = BoxController.glass_level = info_block.DestroyLevel;
+                        box.SetColor(BoxController.GLASS_ID);
+                        box.start_glass_level = box.glass_level = info_block.DestroyLevel;
                         break;
                     case RefilingGen_Info.type_reffeling.gnome:
-                        BoxController.set_get_trapped = info_block.Trapped ? (int)info_block.TrappedColor + 6 : -1;
+                        box.set_get_trapped = info_block.Trapped ? (int)info_block.TrappedColor + BoxController.TRAPPED_ENTER_ID : -1;
                         break;
                     case RefilingGen_Info.type_reffeling.bomb:
-                        BoxController.SetColor(BoxController.GNOME_ID - 1);
-                        BoxController.SetGlassActive = info_block.Glass;
+                        box.SetColor(BoxController.GNOME_ID - 1);
+                        box.SetGlassActive = info_block.Glass;
                         break;
                     case RefilingGen_Info.type_reffeling.tnt:
-                        BoxController.SetColor(BoxController.BOMBT_AND_TNT_ID + (int)info_block.Color);
-                        BoxController.SetGlassActive = info_block.Glass;
+                        box.SetColor(BoxController.BOMBT_AND_TNT_ID + (int)info_block.Color);
+                        box.SetGlassActive = info_block.Glass;
                         break;
                     default:
                         break;
                 }
 
-				BoxController.game = this;
+				box.game = this;
 
                 // The key stored here is a different object from boxPos. Lookups still match
                 // through PosEqualityComparer.
@@ -622,13 +622,13 @@ public class GameplayController : MonoBehaviour {
                     Debug.Log("Moved: " + box.name + " : " + box.color + " : " + box.boxPos + " To: " + sel_box.name + " : " + sel_box.color + " : " + sel_box.boxPos);
 
                     //Меняем позиции
-                    Position pos0 = box.boxPos;
+                    Position old_pos = box.boxPos;
                     box.boxPos = sel_box.boxPos;
-                    sel_box.boxPos = pos0;
+                    sel_box.boxPos = old_pos;
 
-                    // pos0 still holds box's old Position object, so sel_box is stored under the
+                    // old_pos still holds box's old Position object, so sel_box is stored under the
                     // old key and box is stored under its new one.
-                    boxes[pos0] = sel_box;
+                    boxes[old_pos] = sel_box;
                     boxes[box.boxPos] = box;
                     //Меняем положение объектов
                     Vector3 pos1 = sel_box.transform.position;
@@ -699,8 +699,7 @@ public class GameplayController : MonoBehaviour {
     public void On_Active_Visible_ART()
     {
         is_artefact_use = false;
-        List<BoxController> objs = GetListVisibleObject(BoxController.BoxType.ColorBox);
-        foreach (BoxController box in objs)
+        foreach (BoxController box in GetListVisibleObject(BoxController.BoxType.ColorBox))
         {
             if (box.artefact_use != null)
             {
@@ -729,7 +728,7 @@ public class GameplayController : MonoBehaviour {
         return lst;
     }
 
-    public void OnDrill(BoxController center_pos, tk2dButton btn)
+    public void OnDrill(BoxController center_box, tk2dButton btn)
     {
         GameObject rocket_ready = GameObject.Find("RocketReady");
         if (rocket_ready != null)
@@ -738,7 +737,7 @@ public class GameplayController : MonoBehaviour {
         }
         GameAudio.Play("Drill");
         Is_Drill_Active = false;
-        foreach (BoxController box in GetBoxLine(center_pos.boxPos.y))
+        foreach (BoxController box in GetBoxLine(center_box.boxPos.y))
         {
             if (box.type == BoxController.BoxType.ColorBox)
             {
@@ -748,7 +747,7 @@ public class GameplayController : MonoBehaviour {
         Debug.Log("Deactive Drill");
     }
 
-    public void ONRocketDrill(BoxController center_pos, tk2dButton btn)
+    public void ONRocketDrill(BoxController center_box, tk2dButton btn)
     {
         GameObject rocket_ready = GameObject.Find("RocketReady");
         if (rocket_ready != null)
@@ -757,7 +756,7 @@ public class GameplayController : MonoBehaviour {
         }
         GameAudio.Play("RocketStart");
         is_Rocket_Drill_Active = false;
-        foreach (BoxController box in GetBoxLineX(center_pos.boxPos.x))
+        foreach (BoxController box in GetBoxLineX(center_box.boxPos.x))
         {
             if (box.type == BoxController.BoxType.ColorBox)
             {
@@ -785,11 +784,11 @@ public class GameplayController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clears the cells in cent_pos.hand plus the four diagonals. A plain bomb takes any colour
+    /// Clears the cells in center_box.hand plus the four diagonals. A plain bomb takes any colour
     /// tile, while a coloured TNT takes only tiles of its own colour. Unlocked granite walls are
     /// removed in either case, and the TNT itself is always removed last.
     /// </summary>
-    public void OnTNT(BoxController cent_pos, BoxController.tnt_color _color)
+    public void OnTNT(BoxController center_box, BoxController.tnt_color _color)
     {
         BoxController.BoxColor color = (BoxController.BoxColor)_color;
 		// Skipped while tiles are still tweening, so an explosion cannot remove boxes whose
@@ -800,16 +799,16 @@ public class GameplayController : MonoBehaviour {
         Debug.Log("OnTNT");
 		freeze = true;
         GameAudio.Play("BombExplosion");
-        List<Vector2> pos_0 = new List<Vector2>(cent_pos.hand);
-        pos_0.Add(new Vector2(1, 1));
-        pos_0.Add(new Vector2(-1, 1));
-        pos_0.Add(new Vector2(1, -1));
-        pos_0.Add(new Vector2(-1, -1));
-		foreach (var c in pos_0)
+        List<Vector2> offsets = new List<Vector2>(center_box.hand);
+        offsets.Add(new Vector2(1, 1));
+        offsets.Add(new Vector2(-1, 1));
+        offsets.Add(new Vector2(1, -1));
+        offsets.Add(new Vector2(-1, -1));
+		foreach (var c in offsets)
         {
             Debug.Log(c.ToString());
             // Offsets are added to the centre's coordinates, so hand is read as relative offsets.
-            BoxController box = GetBox(cent_pos.boxPos.x + Convert.ToInt32(c.x), cent_pos.boxPos.y + Convert.ToInt32(c.y));
+            BoxController box = GetBox(center_box.boxPos.x + Convert.ToInt32(c.x), center_box.boxPos.y + Convert.ToInt32(c.y));
             if (box != null)
             {
                 if (box.type == BoxController.BoxType.ColorBox && box.local_id < BoxController.COLORS_COUNT)
@@ -826,11 +825,11 @@ public class GameplayController : MonoBehaviour {
                 DelBox(box);
             }
 		}
-        DelBox(cent_pos);
+        DelBox(center_box);
         freeze = false;
 		Debug.Log("Deactive TNT");
     }
-	public void OnColor(BoxController cent_pos, BoxController.BoxColor _color)
+	public void OnColor(BoxController center_box, BoxController.BoxColor _color)
 	{
         is_Color_Active = false;
 		foreach (var c in GetObjectVisible())
@@ -840,20 +839,20 @@ public class GameplayController : MonoBehaviour {
 				DelBox(c);
             }
 		}
-		if (cent_pos != null)
+		if (center_box != null)
         {
-			DelBox(cent_pos);
+			DelBox(center_box);
         }
 		Debug.Log("Deactive Color");
 	}
-    public void OnHammer(BoxController center_pos, tk2dButton btn)
+    public void OnHammer(BoxController center_box, tk2dButton btn)
     {
         if (freeze)
             return;
         freeze = true;
         GameAudio.Play("MolotokHit");
         is_Hammer_Active = false;
-        DelBox(center_pos);
+        DelBox(center_box);
         Debug.Log("Deactive Hammer");
         freeze = false;
     }
@@ -868,14 +867,13 @@ public class GameplayController : MonoBehaviour {
             return;
         try
         {
-            foreach (BoxController encer in boxes.Values)
+            foreach (BoxController rune_box in boxes.Values)
             {
-                if (encer.Set_Get_Rune)
+                if (rune_box.Set_Get_Rune)
                 {
-                    List<BoxController> zone_color_select = encer.SameColorNeighbors_2();
-                    foreach (BoxController select in zone_color_select)
+                    foreach (BoxController select in rune_box.SameColorNeighbors_2())
                     {
-                        if (IsRuneDestr(encer, select))
+                        if (IsRuneDestr(rune_box, select))
                         {
                             DelColorBoxes(select);
                             return;
@@ -893,11 +891,11 @@ public class GameplayController : MonoBehaviour {
         try
         {
             // Iterates over a copy because DelBox removes entries from boxes.
-            foreach (BoxController picnik in new List<BoxController>(boxes.Values))
+            foreach (BoxController box in new List<BoxController>(boxes.Values))
             {
-                if (picnik.show_art)
+                if (box.show_art)
                 {
-                    DelBox(picnik);
+                    DelBox(box);
                 }
             }
         }
@@ -961,7 +959,7 @@ public class GameplayController : MonoBehaviour {
 	/// </summary>
 	bool WinOrNotWin()
 	{
-        int exit_clear = 0;
+        int met_targets = 0;
 		for (int i = 0; i < Data.Instance.levelsData.currentTarget.Count; i++)
         {
             bool is_next = false;
@@ -1001,10 +999,10 @@ public class GameplayController : MonoBehaviour {
             }
             if (is_next)
             {
-                exit_clear++;
+                met_targets++;
             }
         }
-		return exit_clear == Data.Instance.levelsData.currentTarget.Count;
+		return met_targets == Data.Instance.levelsData.currentTarget.Count;
 	}
     /// <summary>
     /// The isWin parameter is replaced by WinOrNotWin below, so callers cannot force a result.
@@ -1058,8 +1056,7 @@ public class GameplayController : MonoBehaviour {
             if (showPostgame && prefab != null)
             {
                 prefab = Instantiate(prefab) as Transform;
-                string spriteName = (isWin ? "win" : "lose");
-                prefab.GetComponent<tk2dSprite>().SetSprite(spriteName);
+                prefab.GetComponent<tk2dSprite>().SetSprite(isWin ? "win" : "lose");
                 prefab.GetComponent<EventDispatcher>().AddListener(gameObject);
             }
             else
@@ -1177,18 +1174,18 @@ public class GameplayController : MonoBehaviour {
         XAttribute refiling_active = root.Attribute("refilling");//Генерировать или использовать старую генераци
         XAttribute timer = root.Attribute("timer");
         XAttribute clickLimit = root.Attribute("click_limit");
-        XAttribute limit_x = root.Attribute("max_y");
-        XAttribute lim_x = root.Attribute("max_x");
+        XAttribute limit_y = root.Attribute("max_y");
+        XAttribute limit_x = root.Attribute("max_x");
         XAttribute gen_color = root.Attribute("use_generation_color");
-        string[] dfsdfsdfsdf = new string[0];
+        string[] values = new string[0];
         if (stars != null)
         {
-            dfsdfsdfsdf = stars.Value.Split(new char[] { ',' });
-            for (int i = 0; i < dfsdfsdfsdf.Length; i++)
+            values = stars.Value.Split(new char[] { ',' });
+            for (int i = 0; i < values.Length; i++)
             {
                 // Values are written by index into an existing array, so more comma-separated
                 // entries than the array holds throws.
-                Data.Instance.levelsData.scoreForStars[i] = int.Parse(dfsdfsdfsdf[i]);
+                Data.Instance.levelsData.scoreForStars[i] = int.Parse(values[i]);
             }
         }
         // A target counts only if both its type and its params are present. targetParams[i] always
@@ -1196,36 +1193,36 @@ public class GameplayController : MonoBehaviour {
         if(target != null && targetParams != null)
         {
             Data.Instance.levelsData.currentTarget.Add(int.Parse(target.Value));
-            dfsdfsdfsdf = targetParams.Value.Split(new char[] { ',' });
-            int sdfsdf = Data.Instance.levelsData.targetParams.Count;
+            values = targetParams.Value.Split(new char[] { ',' });
+            int target_index = Data.Instance.levelsData.targetParams.Count;
             Data.Instance.levelsData.targetParams.Add(new List<int>());
-            for (int i = 0; i < dfsdfsdfsdf.Length; i++)
+            for (int i = 0; i < values.Length; i++)
             {
-                Data.Instance.levelsData.targetParams[sdfsdf].Add(int.Parse(dfsdfsdfsdf[i]));
+                Data.Instance.levelsData.targetParams[target_index].Add(int.Parse(values[i]));
             }
         }
         if(secondTarget != null && secondTargetParams != null)
         {
 
             Data.Instance.levelsData.currentTarget.Add(int.Parse(secondTarget.Value));
-            dfsdfsdfsdf = secondTargetParams.Value.Split(new char[] { ',' });
-            int sdfsdf = Data.Instance.levelsData.targetParams.Count;
+            values = secondTargetParams.Value.Split(new char[] { ',' });
+            int target_index = Data.Instance.levelsData.targetParams.Count;
             Data.Instance.levelsData.targetParams.Add(new List<int>());
-            for (int i = 0; i < dfsdfsdfsdf.Length; i++)
+            for (int i = 0; i < values.Length; i++)
             {
-                Data.Instance.levelsData.targetParams[sdfsdf].Add(int.Parse(dfsdfsdfsdf[i]));
+                Data.Instance.levelsData.targetParams[target_index].Add(int.Parse(values[i]));
             }
         }
         if (thirdTarget != null && thirdTargetParams != null)
         {
 
             Data.Instance.levelsData.currentTarget.Add(int.Parse(thirdTarget.Value));
-            dfsdfsdfsdf = thirdTargetParams.Value.Split(new char[] { ',' });
-            int sdfsdf = Data.Instance.levelsData.targetParams.Count;
+            values = thirdTargetParams.Value.Split(new char[] { ',' });
+            int target_index = Data.Instance.levelsData.targetParams.Count;
             Data.Instance.levelsData.targetParams.Add(new List<int>());
-            for (int i = 0; i < dfsdfsdfsdf.Length; i++)
+            for (int i = 0; i < values.Length; i++)
             {
-                Data.Instance.levelsData.targetParams[sdfsdf].Add(int.Parse(dfsdfsdfsdf[i]));
+                Data.Instance.levelsData.targetParams[target_index].Add(int.Parse(values[i]));
             }
         }
         
@@ -1349,14 +1346,12 @@ public class GameplayController : MonoBehaviour {
         // neither is given the level has no limit.
         if (timer != null)
         {
-            int timerValue = int.Parse(timer.Value);
-            gameInterfaceController.timeLimit = timerValue;
+            gameInterfaceController.timeLimit = int.Parse(timer.Value);
             gameInterfaceController.clickLimit = 0;
         }
         else if (clickLimit != null)
         {
-            int clickLimitValue = int.Parse(clickLimit.Value);
-            gameInterfaceController.clickLimit = clickLimitValue;
+            gameInterfaceController.clickLimit = int.Parse(clickLimit.Value);
             gameInterfaceController.timeLimit = 0;
         }
         else
@@ -1369,28 +1364,28 @@ public class GameplayController : MonoBehaviour {
         if(target_rocket != null)
         score_view_rocket = int.Parse(target_rocket.Value);
 
-        if (lim_x != null)
+        if (limit_x != null)
         {
-            boxesXSize = int.Parse(lim_x.Value);
+            boxesXSize = int.Parse(limit_x.Value);
             Debug.Log("Size X: "+boxesXSize);
         }
 
-        if (limit_x != null)
+        if (limit_y != null)
         {
-            boxesYSize = int.Parse(limit_x.Value);
-            Debug.Log("Size Y: " + boxesYSize+" : " + limit_x.Value);
+            boxesYSize = int.Parse(limit_y.Value);
+            Debug.Log("Size Y: " + boxesYSize+" : " + limit_y.Value);
         }
 
         // Empty items are skipped, so a trailing comma in the list is harmless.
         if (gen_color != null)
         {
             use_color_generation.Clear();
-            string[] syp = gen_color.Value.Split(new char[] { ',' });
-            foreach (string ss in syp)
+            string[] color_ids = gen_color.Value.Split(new char[] { ',' });
+            foreach (string color_id in color_ids)
             {
-                if (ss != string.Empty)
+                if (color_id != string.Empty)
                 {
-                    use_color_generation.Add(int.Parse(ss));
+                    use_color_generation.Add(int.Parse(color_id));
                 }
             }
         }
@@ -1409,7 +1404,7 @@ public class GameplayController : MonoBehaviour {
             {
                 int _x = int.Parse(x.Value.ToString());
                 int _y = int.Parse(y.Value.ToString());
-                int __id = 0;
+                int block_id = 0;
                 string name = id.Value;
                 // Granite is built as a solid wall flagged granit, which is what lets keys and TNT
                 // remove it later.
@@ -1418,10 +1413,10 @@ public class GameplayController : MonoBehaviour {
                     name = "wall_solid";
                     zone.granit = true;
                 }
-                __id = DataId.GetIdinName(name);
+                block_id = DataId.GetIdinName(name);
                 zone.X = _x;
                 zone.Y = _y;
-                zone.ID = __id;
+                zone.ID = block_id;
                 
                 // no_generation leaves the cell empty. no_generation2 places a hidden fixed filler
                 // (NoGen2) that gravity passes through.
@@ -1461,17 +1456,17 @@ public class GameplayController : MonoBehaviour {
                     {
                         // Glass is allowed only on IDs up to KEY_BOX_ID and on the bomb/TNT range
                         // below GNOME_ID.
-                        zone.Is_Glass = ((__id <= BoxController.KEY_BOX_ID || (__id >= BoxController.BOMBT_AND_TNT_ID && __id < BoxController.GNOME_ID)) && glass.Value == "true");
+                        zone.Is_Glass = ((block_id <= BoxController.KEY_BOX_ID || (block_id >= BoxController.BOMBT_AND_TNT_ID && block_id < BoxController.GNOME_ID)) && glass.Value == "true");
                     }
                     if (grass != null)
                     {
-                        zone.Is_Grass = __id < BoxController.COLORS_COUNT && grass.Value == "true";
+                        zone.Is_Grass = block_id < BoxController.COLORS_COUNT && grass.Value == "true";
                     }
                     if (_lock != null)
                     {
-                        zone.Is_Lock = (__id < BoxController.COLORS_COUNT || __id == BoxController.WALL_SOLID_ID) && _lock.Value == "true";
+                        zone.Is_Lock = (block_id < BoxController.COLORS_COUNT || block_id == BoxController.WALL_SOLID_ID) && _lock.Value == "true";
                     }
-                    if (boosters != null && __id < BoxController.COLORS_COUNT)
+                    if (boosters != null && block_id < BoxController.COLORS_COUNT)
                     {
                         zone.Boosters = int.Parse(boosters.Value);
                     }
@@ -1481,7 +1476,7 @@ public class GameplayController : MonoBehaviour {
                         zone.Visible = true;
                     }
 
-                    if (rune != null && vert != null && __id < BoxController.COLORS_COUNT)
+                    if (rune != null && vert != null && block_id < BoxController.COLORS_COUNT)
                     {
                         zone.Is_Rune = (rune.Value == "true");
                         zone.Vertec = InfoZone.state_vet.Horizontal;
@@ -1490,29 +1485,29 @@ public class GameplayController : MonoBehaviour {
                             zone.Vertec = InfoZone.state_vet.Vertival;
                         }
                     }
-                    if (wooden_planks_level != null && __id == BoxController.WOODEN_PLANK_ID)
+                    if (wooden_planks_level != null && block_id == BoxController.WOODEN_PLANK_ID)
                     {
                         zone.WoodePlank_Level = int.Parse(wooden_planks_level.Value);
                     }
                     if (destroy_level != null)
                     {
                         int lvl = int.Parse(destroy_level.Value);
-                        if (__id == BoxController.LAVA_ID)
+                        if (block_id == BoxController.LAVA_ID)
                         {
                             zone.lava_level = lvl;
                         }
-                        else if (__id == BoxController.GLASS_ID)
+                        else if (block_id == BoxController.GLASS_ID)
                         {
                             zone.GLASS_LEVEL = lvl;
                         }
                     }
                     zone.ID_TRAPED = -1;
-                    if (trapped_id != null && __id == BoxController.GNOME_ID)
+                    if (trapped_id != null && block_id == BoxController.GNOME_ID)
                     {
                         zone.ID_TRAPED = DataId.GetIdinName(trapped_id.Value);
                     }
 
-                    if (attach_id != null && __id == BoxController.BIG_ARTEFACT_ID)
+                    if (attach_id != null && block_id == BoxController.BIG_ARTEFACT_ID)
                     {
                         zone.Attach_ID = int.Parse(attach_id.Value);
                         if (bigart_level != null)
@@ -1525,17 +1520,17 @@ public class GameplayController : MonoBehaviour {
                     {
                         Debug.Log("Art: " + artefact.Value + " : " + DataId.Artefact_Data_Base.ContainsKey(artefact.Value));
                     }
-                    if (artefact != null && __id < BoxController.COLORS_COUNT && DataId.Artefact_Data_Base.ContainsKey(artefact.Value))
+                    if (artefact != null && block_id < BoxController.COLORS_COUNT && DataId.Artefact_Data_Base.ContainsKey(artefact.Value))
                     {
-                        Info_Artefact name_art = DataId.Artefact_Data_Base[artefact.Value];
-                        zone.Artefact_Info = name_art;
+                        Info_Artefact artefact_info = DataId.Artefact_Data_Base[artefact.Value];
+                        zone.Artefact_Info = artefact_info;
                         
                         if (_visible != null)
                         {
                             Debug.Log(artefact.Value);
                             // This writes to the shared Info_Artefact in DataId, so the visibility
                             // setting applies to every cell that uses the same artefact name.
-                            name_art.Visible = (_visible.Value == "true");
+                            artefact_info.Visible = (_visible.Value == "true");
                         }
                     }
                     
@@ -1547,9 +1542,9 @@ public class GameplayController : MonoBehaviour {
         }
         // In refilling mode the board is capped at one screen of rows, since new tiles enter
         // through the top visible row.
-        if (is_newmode && boxesYSize > 9)
+        if (is_newmode && boxesYSize > boxesYScreenSize)
         {
-            boxesYSize = 9;
+            boxesYSize = boxesYScreenSize;
         }
     }
     /// <summary>
@@ -1664,81 +1659,81 @@ public class GameplayController : MonoBehaviour {
                         }
 					}
 				}
-				Vector3 pos0 = NewBox.position;
+				Vector3 pos = NewBox.position;
 				NewBox.name = i + ":" + j;
-				pos0.x = this.pos0.x + distance * i;
-				pos0.y = this.pos0.y + distance * (j - startYLevel);
-				NewBox.position = pos0;
+				pos.x = this.fieldOffset.x + distance * i;
+				pos.y = this.fieldOffset.y + distance * (j - startYLevel);
+				NewBox.position = pos;
 				NewBox.parent = transform; 
-				BoxController BoxController = NewBox.GetComponent<BoxController>();
+				BoxController box = NewBox.GetComponent<BoxController>();
 				var newPos = new Position(i, j);
-				BoxController.boxPos = newPos;
-                BoxController.start_position = newPos;
-                BoxController.zone_box = zoneInfo;
+				box.boxPos = newPos;
+                box.start_position = newPos;
+                box.zone_box = zoneInfo;
                 if (zoneInfo == null)
                 {
-                    int cod = use_color_generation[UnityEngine.Random.Range(0, use_color_generation.Count)]; 
-                    BoxController.SetColor(cod);
+                    int color_id = use_color_generation[UnityEngine.Random.Range(0, use_color_generation.Count)]; 
+                    box.SetColor(color_id);
                 }
                 else
                 {
                     if (!zoneInfo.no_gen2)
                     {
-                        BoxController.start_laval_level = BoxController.lava_level = zoneInfo.lava_level;
-                        BoxController.start_glass_level = BoxController.glass_level = zoneInfo.GLASS_LEVEL;
+                        box.start_laval_level = box.lava_level = zoneInfo.lava_level;
+                        box.start_glass_level = box.glass_level = zoneInfo.GLASS_LEVEL;
                         if (zoneInfo.ID != BoxController.WALL_SOLID_ID && zoneInfo.ID != BoxController.GNOME_ID && zoneInfo.ID != BoxController.WOODEN_PLANK_ID)
                         {
-                            BoxController.SetColor(zoneInfo.ID);
+                            box.SetColor(zoneInfo.ID);
                         }
                         else
                         {
                             if (zoneInfo.ID == BoxController.WOODEN_PLANK_ID)
                             {
-                                BoxController.color = BoxController.BoxColor.hamer;
-                                BoxController.local_id = zoneInfo.ID;
-                                BoxController.transform.Find("box_picture").gameObject.SetActive(false);
+                                box.color = BoxController.BoxColor.hamer;
+                                box.local_id = zoneInfo.ID;
+                                box.transform.Find("box_picture").gameObject.SetActive(false);
                             }
                         }
-                        BoxController.artefact_use = zoneInfo.Artefact_Info;
-                        BoxController.set_get_trapped = zoneInfo.ID_TRAPED;
-                        BoxController.Set_Get_Grass = zoneInfo.Is_Grass;
-                        BoxController.SetGlassActive = zoneInfo.Is_Glass;
-                        BoxController.granite = zoneInfo.granit;
-                        BoxController.Set_Get_Lock = zoneInfo.Is_Lock;
-                        BoxController.Set_Get_Rune = zoneInfo.Is_Rune;
-                        BoxController.SetVerRune = zoneInfo.Vertec;
-                        BoxController.boosters = zoneInfo.Boosters;
+                        box.artefact_use = zoneInfo.Artefact_Info;
+                        box.set_get_trapped = zoneInfo.ID_TRAPED;
+                        box.Set_Get_Grass = zoneInfo.Is_Grass;
+                        box.SetGlassActive = zoneInfo.Is_Glass;
+                        box.granite = zoneInfo.granit;
+                        box.Set_Get_Lock = zoneInfo.Is_Lock;
+                        box.Set_Get_Rune = zoneInfo.Is_Rune;
+                        box.SetVerRune = zoneInfo.Vertec;
+                        box.boosters = zoneInfo.Boosters;
                         if (zoneInfo.ID == BoxController.BIG_ARTEFACT_ID)
                         {
-                            BoxController.Attach_ID = zoneInfo.Attach_ID;
+                            box.Attach_ID = zoneInfo.Attach_ID;
                             if (zoneInfo.icon_gig_artefact != string.Empty)
                             {
                                 // Dictionary.Add throws if two big-artefact cells name the same
                                 // icon.
-                                FindAttach_Art.Add(zoneInfo.icon_gig_artefact, BoxController);
+                                FindAttach_Art.Add(zoneInfo.icon_gig_artefact, box);
                             }
-                            if (!atac.ContainsKey(zoneInfo.Attach_ID))
+                            if (!attached_groups.ContainsKey(zoneInfo.Attach_ID))
                             {
-                                atac.Add(zoneInfo.Attach_ID, new List<BoxController>());
+                                attached_groups.Add(zoneInfo.Attach_ID, new List<BoxController>());
                             }
-                            atac[zoneInfo.Attach_ID].Add(BoxController);
+                            attached_groups[zoneInfo.Attach_ID].Add(box);
                         }
-                        BoxController.SetLevelWooden = zoneInfo.WoodePlank_Level;
-                        if (BoxController.color == BoxController.BoxColor.glass)
+                        box.SetLevelWooden = zoneInfo.WoodePlank_Level;
+                        if (box.color == BoxController.BoxColor.glass)
                         {
-                            box_glass.Add(BoxController);
+                            box_glass.Add(box);
                         }
-                        if (BoxController.color == BoxController.BoxColor.lava)
+                        if (box.color == BoxController.BoxColor.lava)
                         {
-                            box_lava.Add(BoxController);
+                            box_lava.Add(box);
                         }
                         if ((zoneInfo.Artefact_Info != null) && zoneInfo.Artefact_Info.Visible)
                         {
-                            BoxController.ShowArtefact_Optic();
+                            box.ShowArtefact_Optic();
                         }
                     }
                 }
-                BoxController.game = this;
+                box.game = this;
 				boxes.Add(newPos, NewBox.GetComponent<BoxController>());
 			}
 
@@ -1763,9 +1758,9 @@ public class GameplayController : MonoBehaviour {
         if (boxesYSize - 1 > 17)
         {
             Vector3 pos1 = transform.position;
-            int pos__ = boxesYSize - 1 - 17;
-            currentYLevel += pos__;
-            iTween.MoveTo(gameObject, iTween.Hash("y", pos1.y - distance * pos__, "oncomplete", "Unfreeze", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "speed", screenMoveDownSpeed));
+            int extra_rows = boxesYSize - 1 - 17;
+            currentYLevel += extra_rows;
+            iTween.MoveTo(gameObject, iTween.Hash("y", pos1.y - distance * extra_rows, "oncomplete", "Unfreeze", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "speed", screenMoveDownSpeed));
         }
         
         foreach (KeyValuePair<string, BoxController> items in FindAttach_Art)
@@ -1786,7 +1781,7 @@ public class GameplayController : MonoBehaviour {
             }
             // Only the cell that holds the icon keeps a visible sprite. The other cells of the
             // same attached group are hidden so the artefact draws as one picture.
-            foreach (BoxController obj in atac[items.Value.Attach_ID])
+            foreach (BoxController obj in attached_groups[items.Value.Attach_ID])
             {
                 if (obj != items.Value)
                 {
@@ -1961,9 +1956,9 @@ public class GameplayController : MonoBehaviour {
         is_color_delete = true;
 
         List<BoxController> neighbors = box.SameColorNeighbors();
-        List<BoxController> grass_id = new List<BoxController>();
-        int viser = 0;
-        int sasa = 0;
+        List<BoxController> grass_boxes = new List<BoxController>();
+        int cleared_count = 0;
+        int multiplier_sum = 0;
         bool is_scissors = false;
         foreach (BoxController nebbox in neighbors)
         {
@@ -1995,14 +1990,14 @@ public class GameplayController : MonoBehaviour {
                                     GameAudio.Play("scissors");
                                 is_scissors = true;
                                 nebbox.Checked = false;
-                                grass_id.Add(nebbox);
+                                grass_boxes.Add(nebbox);
                             }
                             else
                             {
-                                viser++;
+                                cleared_count++;
                                 if (nebbox.boosters > 1)
                                 {
-                                    sasa += nebbox.boosters;
+                                    multiplier_sum += nebbox.boosters;
                                 }
                                 DelBox(nebbox);
                             }
@@ -2011,7 +2006,7 @@ public class GameplayController : MonoBehaviour {
                 }
             }
         }
-        if (viser > 6)
+        if (cleared_count > 6)
         {
             GameAudio.Play("ClickBigGroupCube");
         } else
@@ -2020,17 +2015,17 @@ public class GameplayController : MonoBehaviour {
         }
         // Grass is cleared after the loop, so grass tiles still count as part of this group while
         // the neighbours are being walked.
-        foreach (BoxController boxnode in grass_id)
+        foreach (BoxController boxnode in grass_boxes)
         {
             boxnode.Set_Get_Grass = false;
         }
-        // sasa is the sum of multipliers above 1, or 1 if there are none. Clearing 5 tiles where
+        // multiplier_sum is the sum of multipliers above 1, or 1 if there are none. Clearing 5 tiles where
         // two carry x2 and x3 scores 5 * BOX_PRIZE * 5.
-        if (sasa == 0)
+        if (multiplier_sum == 0)
         {
-            sasa = 1;
+            multiplier_sum = 1;
         }
-        Data.Instance.levelsData.AddScore(viser * ProfileData.BOX_PRIZE * sasa);
+        Data.Instance.levelsData.AddScore(cleared_count * ProfileData.BOX_PRIZE * multiplier_sum);
         gameInterfaceController.UpdateInfo();
         Debug.Log("Score: " + Data.Instance.levelsData.currentScore);
         is_color_delete = false;
@@ -2099,20 +2094,20 @@ public class GameplayController : MonoBehaviour {
             {
                 _movbox_veritcal_check.Add(box.boxPos);
             }
-            BoxController box2 = GetBox(x, y - iter_offset - 1);
-            if (box2 == null)
+            BoxController box_below = GetBox(x, y - iter_offset - 1);
+            if (box_below == null)
             {
                 off_set++;
                 break;
             }
-            if (box2.color != BoxController.BoxColor.NoGen2)
+            if (box_below.color != BoxController.BoxColor.NoGen2)
             {
                 off_set = 0;
                 break;
             }
-            if (!_movbox_veritcal_check.Contains(box2.boxPos))
+            if (!_movbox_veritcal_check.Contains(box_below.boxPos))
             {
-                _movbox_veritcal_check.Add(box2.boxPos);
+                _movbox_veritcal_check.Add(box_below.boxPos);
             }
             off_set++;
             iter_offset++;
@@ -2128,12 +2123,12 @@ public class GameplayController : MonoBehaviour {
     void checkVerticalMotions()
     {
         _movbox_veritcal_check.Clear();
-        foreach (KeyValuePair<Position,Position> chels in moves)
+        foreach (KeyValuePair<Position,Position> move in moves)
         {
-            int __x = chels.Key.x + chels.Value.x;
-            int __y = chels.Key.y + chels.Value.y;
-            Debug.Log("Move: " + chels.Value.x + ":"+ chels.Value.y + " > "+__x + ":" + __y);
-            _movbox_veritcal_check.Add(new Position(__x, __y));
+            int target_x = move.Key.x + move.Value.x;
+            int target_y = move.Key.y + move.Value.y;
+            Debug.Log("Move: " + move.Value.x + ":"+ move.Value.y + " > "+target_x + ":" + target_y);
+            _movbox_veritcal_check.Add(new Position(target_x, target_y));
         }
         
         for (int y = currentYLevel; y < currentYLevel + boxesYScreenSize; y++)
@@ -2214,16 +2209,16 @@ public class GameplayController : MonoBehaviour {
                                         }
                                     }
                                     value.y -= real;
-                                    Position pot = new Position(box.boxPos.x + value.x, box.boxPos.y + value.y);
+                                    Position landing_pos = new Position(box.boxPos.x + value.x, box.boxPos.y + value.y);
                                     // If the landing cell is already reserved, the move stays in
                                     // moves with zero vertical travel.
-                                    if (Contairs(_movbox_veritcal_check, pot))
+                                    if (ContainsPosition(_movbox_veritcal_check, landing_pos))
                                     {
                                         value.y = 0;
                                     }
                                     else
                                     {
-                                        _movbox_veritcal_check.Add(pot);
+                                        _movbox_veritcal_check.Add(landing_pos);
                                     }
                                     // Dictionary.Add throws if this position is already in moves;
                                     // the removal above guarantees it is not.
@@ -2238,10 +2233,9 @@ public class GameplayController : MonoBehaviour {
         move_attach(new Position(0, -1));
     }
 
-    public bool Contairs(List<Position> _pos, Position find)
+    public bool ContainsPosition(List<Position> _pos, Position find)
     {
-        List<Position> SessionData = new List<Position>(_pos);
-        foreach (Position o in SessionData)
+        foreach (Position o in new List<Position>(_pos))
         {
             if (o.x == find.x && o.y == find.y)
             {
@@ -2257,9 +2251,9 @@ public class GameplayController : MonoBehaviour {
     /// </summary>
     void move_attach(Position move_vector)
     {
-        foreach (int key in atac.Keys)
+        foreach (int key in attached_groups.Keys)
         {
-            List<BoxController> box_search = atac[key];
+            List<BoxController> box_search = attached_groups[key];
             box_search.Sort(delegate(BoxController a, BoxController b)
             {
                 int val = a.boxPos.x.CompareTo(b.boxPos.x);
@@ -2272,15 +2266,15 @@ public class GameplayController : MonoBehaviour {
                     return a.boxPos.y.CompareTo(b.boxPos.y);
                 }
             });
-            int count__ = 0;
+            int movable_count = 0;
             foreach (BoxController box in box_search)
             {
                 if (boxIsMovableVertical(box, move_vector))
                 {
-                    count__++;
+                    movable_count++;
                 }
             }
-            if (count__ == atac[key].Count)
+            if (movable_count == attached_groups[key].Count)
             {
                 foreach (BoxController box in box_search)
                 {
@@ -2342,7 +2336,7 @@ public class GameplayController : MonoBehaviour {
                                 if (moves.ContainsKey(new Position(targetBoxCol.boxPos.x - 1, targetBoxCol.boxPos.y)))
                                 {
                                 }
-                                else if(GetBox((int)targetBoxCol.boxPos.x - 1, (int)targetBoxCol.boxPos.y) != null)
+                                else if(GetBox(targetBoxCol.boxPos.x - 1, targetBoxCol.boxPos.y) != null)
                                 {
                                     break;
                                 }
@@ -2411,15 +2405,15 @@ public class GameplayController : MonoBehaviour {
     /// A rune fires only on a neighbour in line with its direction: the same column for vertical
     /// runes and the same row for horizontal ones.
     /// </summary>
-    bool IsRuneDestr(BoxController cont, BoxController cont2)
+    bool IsRuneDestr(BoxController rune_box, BoxController neighbor)
     {
-        if (cont.Set_Get_Rune)
+        if (rune_box.Set_Get_Rune)
         {
-            if (cont.SetVerRune == InfoZone.state_vet.Vertival && cont2.boxPos.x == cont.boxPos.x)
+            if (rune_box.SetVerRune == InfoZone.state_vet.Vertival && neighbor.boxPos.x == rune_box.boxPos.x)
             {
                 return true;
             }
-            else if (cont.SetVerRune == InfoZone.state_vet.Horizontal && cont2.boxPos.y == cont.boxPos.y)
+            else if (rune_box.SetVerRune == InfoZone.state_vet.Horizontal && neighbor.boxPos.y == rune_box.boxPos.y)
             {
                 return true;
             }
@@ -2453,14 +2447,14 @@ public class GameplayController : MonoBehaviour {
             // The box under the old spot is looked up before boxPos changes. With move.y = -2 from
             // y = 5 it checks y = 2, the cell the box lands on, so ice there loses one level per
             // impact.
-            BoxController box1 = GetBox((int)boxPos.x, (int)boxPos.y + (int)move.y - 1);
-            if (box1 != null)
+            BoxController box_below = GetBox(boxPos.x, boxPos.y + move.y - 1);
+            if (box_below != null)
             {
-                if (box1.color == BoxController.BoxColor.glass && box1.glass_level > 0)
+                if (box_below.color == BoxController.BoxColor.glass && box_below.glass_level > 0)
                 {
                     GameAudio.Play("IceBlockCrack");
-                    box1.glass_level--;
-                    box1.SetColor(box1.local_id);
+                    box_below.glass_level--;
+                    box_below.SetColor(box_below.local_id);
                 }
             }
         }
@@ -2471,12 +2465,12 @@ public class GameplayController : MonoBehaviour {
 			// is re-added under the changed value at the end.
 			boxPos.x += move.x;
             iTweenCnt++;
-			iTween.MoveTo(box.gameObject, iTween.Hash("x", pos0.x + distance * boxPos.x,"oncomplete","onHorMoveComplete", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "isLocal", true, "speed", slidingSpeed));
+			iTween.MoveTo(box.gameObject, iTween.Hash("x", fieldOffset.x + distance * boxPos.x,"oncomplete","onHorMoveComplete", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "isLocal", true, "speed", slidingSpeed));
 		}
 		else if (move.y != 0) //Гравитационное опускание вниз
 		{
 			boxPos.y += move.y;
-            BoxController downbox = GetBox((int)boxPos.x, (int)boxPos.y - 1);
+            BoxController downbox = GetBox(boxPos.x, boxPos.y - 1);
             if (downbox != null)
             {
                 if (downbox.type == BoxController.BoxType.FixElement || downbox.local_id == BoxController.WOODEN_PLANK_ID)
@@ -2493,14 +2487,14 @@ public class GameplayController : MonoBehaviour {
 			// The target y is measured from startYLevel, not from currentYLevel. Scrolling is done
 			// by moving this whole transform, so tile local positions stay fixed in board
 			// coordinates.
-			iTween.MoveTo(box.gameObject, iTween.Hash("y", pos0.y + distance * (boxPos.y - startYLevel), "oncomplete", "onVertMoveComplete", "oncompletetarget", gameObject, "easetype", "easeOutBounce", "isLocal", true, "speed", fallingSpeed));
+			iTween.MoveTo(box.gameObject, iTween.Hash("y", fieldOffset.y + distance * (boxPos.y - startYLevel), "oncomplete", "onVertMoveComplete", "oncompletetarget", gameObject, "easetype", "easeOutBounce", "isLocal", true, "speed", fallingSpeed));
 		}
 		// Both the dictionary key and boxPos end up as the same Position instance. Any later
 		// in-place change to it must follow the same remove, change, re-add order.
 		box.boxPos = boxPos;
 		boxes.Add(boxPos, box);
 	}
-    bool is_variation_warr()
+    bool HasVisibleMove()
     {
         for (int y = currentYLevel; y < currentYLevel + boxesYScreenSize; y++)
             for (int x = 0; x < boxesXSize; x++)
@@ -2539,29 +2533,29 @@ public class GameplayController : MonoBehaviour {
     /// </summary>
     bool MoveCam()
     {
-        int rmlens = 0;
-        int pos__ = currentYLevel + boxesYScreenSize - 1;
-        int sasat = 0;
+        int removed_rows = 0;
+        int top_row = currentYLevel + boxesYScreenSize - 1;
+        int scroll_rows = 0;
         // Stops before currentYLevel goes below 0, so the view never scrolls below the board
         // bottom.
-        while (HorizontalLineEmpty(pos__ - sasat) && ((currentYLevel - sasat) > 0))
+        while (HorizontalLineEmpty(top_row - scroll_rows) && ((currentYLevel - scroll_rows) > 0))
         {
-            if (RemoveLine(pos__ - sasat, rmlens == 0))
+            if (RemoveLine(top_row - scroll_rows, removed_rows == 0))
             {
-                rmlens++;
+                removed_rows++;
             }
-            sasat++;
+            scroll_rows++;
         }
-        if (sasat == 0 && !is_variation_warr())
+        if (scroll_rows == 0 && !HasVisibleMove())
         {
-            sasat++;
+            scroll_rows++;
         }
-        if (sasat == 0)
+        if (scroll_rows == 0)
         {
             return false;
         }
         Vector3 pos1 = transform.position;
-        currentYLevel -= sasat;
+        currentYLevel -= scroll_rows;
         // Boards smaller than 9 are offset to stay centred. A 7-row board shifts by (9 - 7) *
         // OFFSET_Y / 2, which is one row's offset.
         float ch0 = (9 - boxesYSize)* LevelsData.OFFSET_Y/2;
@@ -2579,7 +2573,7 @@ public class GameplayController : MonoBehaviour {
         pos1.y += ch0;
         transform.position = pos1;
         // Unfreeze runs after the scroll finishes, so input stays blocked during the move.
-        iTween.MoveTo(gameObject, iTween.Hash("y", pos1.y + distance * sasat, "x", pos1.x, "oncomplete", "Unfreeze", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "speed", screenMoveDownSpeed));
+        iTween.MoveTo(gameObject, iTween.Hash("y", pos1.y + distance * scroll_rows, "x", pos1.x, "oncomplete", "Unfreeze", "oncompletetarget", gameObject, "easetype", "easeInOutQuint", "speed", screenMoveDownSpeed));
         return true;
     }
 
@@ -2666,24 +2660,24 @@ public class GameplayController : MonoBehaviour {
     void Unfreeze()
     {
         gameInterfaceController.StartTimer();
-        List<int> ddc = new List<int>();
-        foreach (int key in atac.Keys)
+        List<int> groups_to_remove = new List<int>();
+        foreach (int key in attached_groups.Keys)
         {
-            foreach (BoxController box in atac[key])
+            foreach (BoxController box in attached_groups[key])
             {
                 // Pieces inside the window are skipped; only pieces above it are checked.
                 if (box.boxPos.y > currentYLevel + boxesYScreenSize - 1)
                 {
-                    BoxController looker = GetBox((int)box.boxPos.x, (int)box.boxPos.y - 1);
-                    if (looker != null && looker.Attach_ID == box.Attach_ID)
+                    BoxController box_below = GetBox(box.boxPos.x, box.boxPos.y - 1);
+                    if (box_below != null && box_below.Attach_ID == box.Attach_ID)
                     {
                         continue;
                     }
                     else
                     {
-                        if (!ddc.Contains(key))
+                        if (!groups_to_remove.Contains(key))
                         {
-                            ddc.Add(key);
+                            groups_to_remove.Add(key);
                         }
                     }
                 }
@@ -2693,14 +2687,14 @@ public class GameplayController : MonoBehaviour {
                 }
             }
         }
-        foreach (int key in ddc)
+        foreach (int key in groups_to_remove)
         {
-            for (int i = atac[key].Count, p = 0; p < i; p++)
+            for (int i = attached_groups[key].Count, p = 0; p < i; p++)
             {
-                DelBox(atac[key][0]);
-                atac[key].RemoveAt(0);
+                DelBox(attached_groups[key][0]);
+                attached_groups[key].RemoveAt(0);
             }
-            atac.Remove(key);
+            attached_groups.Remove(key);
         }
 		freeze = false;
 	}
@@ -2754,29 +2748,29 @@ public class GameplayController : MonoBehaviour {
         {
             return new List<BoxController>();
         }
-        List<BoxController> svv = new List<BoxController>();
+        List<BoxController> line_boxes = new List<BoxController>();
         for (int x = 0; x < boxesXSize; x++)
         {
             Position pos = new Position(x, y);
             if (boxes.ContainsKey(pos))
             {
-                svv.Add(boxes[pos]);
+                line_boxes.Add(boxes[pos]);
             }
         }
-        return svv;
+        return line_boxes;
     }
     List<BoxController> GetBoxLineX(int x)
     {
-        List<BoxController> svv = new List<BoxController>();
+        List<BoxController> line_boxes = new List<BoxController>();
         for (int y = currentYLevel; y < currentYLevel + boxesYScreenSize; y++)
         {
             BoxController box = GetBox(x,y);
             if (box != null)
             {
-                svv.Add(box);
+                line_boxes.Add(box);
             }
         }
-        return svv;
+        return line_boxes;
     }
 	int boxCount()
 	{
@@ -2946,15 +2940,15 @@ public class GameplayController : MonoBehaviour {
                     event_used_art(box.name);
                 }
                 Debug.Log("Used Big Art:" + box.name);
-                int __off = box.Attach_ID;
-                // atac must still contain this group's ID. If Unfreeze already removed the group,
-                // this indexer throws.
-                for (int i__ = atac[box.Attach_ID].Count, p = 0; p < i__; p++)
+                int attach_id = box.Attach_ID;
+                // attached_groups must still contain this group's ID. If Unfreeze already removed the
+                // group, this indexer throws.
+                for (int count = attached_groups[box.Attach_ID].Count, p = 0; p < count; p++)
                 {
-                    DelBox(atac[__off][0]);
-                    atac[__off].RemoveAt(0);
+                    DelBox(attached_groups[attach_id][0]);
+                    attached_groups[attach_id].RemoveAt(0);
                 }
-                atac.Remove(__off);
+                attached_groups.Remove(attach_id);
             }
 
         }
