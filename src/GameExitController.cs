@@ -45,7 +45,7 @@ public class GameExitController : MonoBehaviour {
 		if(btn.name == "exit_button"){
 			EventManager.CreateEvent("ChangeStatusActive", true);
 			EventManager.CreateEvent("ResumeTimer", null);
-			if(GameplayController.game_play_loca != null) GameplayController.game_play_loca.Resume();
+			if(GameplayController.Instance != null) GameplayController.Instance.Resume();
 			Destroy(gameObject);
 		} else
 		if(btn.name == "close_button"){

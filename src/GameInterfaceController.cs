@@ -191,23 +191,23 @@ public class GameInterfaceController : MonoBehaviour
 		if(source.name == "btn_tnt")
 		{
 			Debug.Log("TNT SETACITVE");
-			GameplayController.game_play_loca.Is_TNT_ACTIVE = true;
+			GameplayController.Instance.Is_TNT_ACTIVE = true;
 			GameAudio.Play("BoostActivate");
 		} 
 		else if(source.name == "btn_drill")
 		{
 			// Arming the drill twice is skipped so the ready sound does not restart.
-			if(GameplayController.game_play_loca.Is_Drill_Active == false)
+			if(GameplayController.Instance.Is_Drill_Active == false)
 			{
-				GameplayController.game_play_loca.Is_Drill_Active = true;
+				GameplayController.Instance.Is_Drill_Active = true;
 				GameAudio.Play("RocketReady", true);
 			}
 		}
-		else if(source.name == "btn_rocket_drill" || (source.name == "btn_rocket_drill_bonus" && GameplayController.game_play_loca.is_Rocket_Drill_Active == false))
+		else if(source.name == "btn_rocket_drill" || (source.name == "btn_rocket_drill_bonus" && GameplayController.Instance.is_Rocket_Drill_Active == false))
 		{
 			GameAudio.Play("RocketReady", true);
 			GameAudio.Play("BoostActivate");
-			GameplayController.game_play_loca.is_Rocket_Drill_Active = true;
+			GameplayController.Instance.is_Rocket_Drill_Active = true;
 
 			if(source.name == "btn_rocket_drill_bonus")
 			{
@@ -219,29 +219,29 @@ public class GameInterfaceController : MonoBehaviour
 		else if(source.name == "btn_color")
 		{
 			GameAudio.Play("MagnitClick");
-			GameplayController.game_play_loca.is_Color_Active = true;
+			GameplayController.Instance.is_Color_Active = true;
 		}
 		else if(source.name == "btn_hammer")
 		{
 			GameAudio.Play("BoostActivate");
-			GameplayController.game_play_loca.is_Hammer_Active = true;
+			GameplayController.Instance.is_Hammer_Active = true;
 		}
 		else if(source.name == "btn_color_replace")
 		{
 			GameAudio.Play("BoostActivate");
-			GameplayController.game_play_loca.is_Color_Replace = true;
-			GameplayController.game_play_loca.OnColor_Replace();
+			GameplayController.Instance.is_Color_Replace = true;
+			GameplayController.Instance.OnColor_Replace();
 		}
 		else if(source.name == "btn_visible")
 		{
 			GameAudio.Play("BoostActivate");
-			GameplayController.game_play_loca.is_artefact_use = true;
-			GameplayController.game_play_loca.On_Active_Visible_ART();
+			GameplayController.Instance.is_artefact_use = true;
+			GameplayController.Instance.On_Active_Visible_ART();
 		}
 		else if(source.name == "btn_group")
 		{
 			GameAudio.Play("BoostActivate");
-			GameplayController.game_play_loca.OnGroupBox();
+			GameplayController.Instance.OnGroupBox();
 		}
 	}
 

@@ -11,7 +11,7 @@ using Core;
 
 public class GameplayController : MonoBehaviour {
 
-    public static GameplayController game_play_loca;
+    public static GameplayController Instance;
     //Event Implement
     public delegate void deleg_change_value(int value);
     public static event deleg_change_value Event_Change_Current_Level;
@@ -239,7 +239,7 @@ public class GameplayController : MonoBehaviour {
 		GameObject gameInterfaceObj = GameObject.Find("Interface"); 
 		gameInterfaceController = gameInterfaceObj.GetComponent<GameInterfaceController>(); 
 
-        game_play_loca = this;
+        Instance = this;
         gameInterfaceController.gameObject.GetComponent<EventDispatcher>().AddListener(gameObject);
 
         //Загрузим информацию об артефактах
