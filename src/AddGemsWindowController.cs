@@ -45,13 +45,13 @@ public class AddGemsWindowController : MonoBehaviour
 		Transform exitButton = transform.FindChild("buttons/exit_button");
 		if (exitButton != null)
 		{
-			exitButton.GetComponent<tk2dButton>().ButtonPressedEvent += HandleButtonPressedEvent1;
+			exitButton.GetComponent<tk2dButton>().ButtonPressedEvent += OnCloseButtonPressed;
 		}
 
 		Transform backButton = transform.FindChild("buttons/back_button");
 		if (backButton != null)
 		{
-			backButton.GetComponent<tk2dButton>().ButtonPressedEvent += HandleButtonPressedEvent1;
+			backButton.GetComponent<tk2dButton>().ButtonPressedEvent += OnCloseButtonPressed;
 		}
 		if (Camera.main.GetComponent<SlotMachineController>())
 			Camera.main.GetComponent<SlotMachineController>().OnEnableButtons(false);
@@ -97,7 +97,7 @@ public class AddGemsWindowController : MonoBehaviour
 		EventManager.UnlistenEvent("OnChangeTimerSale", OnChangeSaleTimer);
 	}
 
-	private void HandleButtonPressedEvent1(tk2dButton source)
+	private void OnCloseButtonPressed(tk2dButton source)
 	{
 		GameAudio.Play("SmallButtonClick");
 
@@ -116,7 +116,7 @@ public class AddGemsWindowController : MonoBehaviour
 	/// The clicked button's parent holds the line's item data. The amount is kept in a field
 	/// because OnBuy later credits it.
 	/// </summary>
-	private void HandleButtonPressedEvent(tk2dButton source)
+	private void OnBuyButtonPressed(tk2dButton source)
 	{
 		GameAudio.Play("SmallButtonClick");
 
@@ -314,7 +314,7 @@ public class AddGemsWindowController : MonoBehaviour
 				}
 
 				go.transform.FindChild("button_buy").GetComponent<tk2dButton>().ButtonPressedEvent +=
-					HandleButtonPressedEvent;
+					OnBuyButtonPressed;
 
 
 				prefeb_index++;
@@ -327,7 +327,7 @@ public class AddGemsWindowController : MonoBehaviour
 	{
 		foreach(AddGemsLineController l in gemLines)
 		{
-			l.transform.FindChild("button_buy").GetComponent<tk2dButton>().ButtonPressedEvent -= HandleButtonPressedEvent;
+			l.transform.FindChild("button_buy").GetComponent<tk2dButton>().ButtonPressedEvent -= OnBuyButtonPressed;
 			l.currentSale = null;
 			DestroyObject(l.gameObject);
 		}
