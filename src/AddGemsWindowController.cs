@@ -63,15 +63,15 @@ public class AddGemsWindowController : MonoBehaviour
 	{
 		// The event payload is a boxed float, so it is unboxed as float before the cast to int.
 		// Fractional seconds are truncated.
-		int tm = (int)(float)obj;
+		int secondsLeft = (int)(float)obj;
 		// Reacts only when the whole-second value changes.
-		if (saleOldTime != tm)
+		if (saleOldTime != secondsLeft)
 		{
 			Debug.Log("OnChangeSaleTimer :" + (float)obj);
 			// At zero the timer label is removed and the list is rebuilt, unless a purchase has
 			// removed it. The old lines are cleared, dropping their sale references, before the
 			// SaleController object is destroyed.
-			if (tm <= 0)
+			if (secondsLeft <= 0)
 			{
 				DestroyObject(transform.FindChild("saleTimer").gameObject);
 				ClearPriceList();
@@ -81,14 +81,14 @@ public class AddGemsWindowController : MonoBehaviour
 			else
 			{
 				// Example: 3725 seconds shows as "01:02:05 left".
-				var time = TimeSpan.FromSeconds(tm);
-				string ss = string.Format("{0:00}", time.Hours) + ":" + string.Format("{0:00}", time.Minutes) + ":" +
+				var time = TimeSpan.FromSeconds(secondsLeft);
+				string timeText = string.Format("{0:00}", time.Hours) + ":" + string.Format("{0:00}", time.Minutes) + ":" +
 					string.Format("{0:00}", time.Seconds) +  " left";
-				Core.Helpers.GameObjectHelper.SetText(transform.FindChild("saleTimer"), ss);
+				Core.Helpers.GameObjectHelper.SetText(transform.FindChild("saleTimer"), timeText);
 			}
 
 		}
-		saleOldTime = tm;
+		saleOldTime = secondsLeft;
 	}
 
 	void OnDestroy()
@@ -133,9 +133,9 @@ public class AddGemsWindowController : MonoBehaviour
 
 		// Every gem line is removed once a purchase starts, so no second buy can be pressed while
 		// it is processing.
-		GameObject[] glist = GameObject.FindGameObjectsWithTag("AddGemsLine");
-		for (int i = 0; i < glist.Length; i++)
-			Destroy(glist[i]);
+		GameObject[] gemLineObjects = GameObject.FindGameObjectsWithTag("AddGemsLine");
+		for (int i = 0; i < gemLineObjects.Length; i++)
+			Destroy(gemLineObjects[i]);
 		gemLines.Clear();
 
 		var sale = source.transform.parent.GetComponent<AddGemsLineController>().currentSale;
@@ -325,11 +325,11 @@ public class AddGemsWindowController : MonoBehaviour
 
 	private void ClearPriceList()
 	{
-		foreach(AddGemsLineController l in gemLines)
+		foreach(AddGemsLineController line in gemLines)
 		{
-			l.transform.FindChild("button_buy").GetComponent<tk2dButton>().ButtonPressedEvent -= OnBuyButtonPressed;
-			l.currentSale = null;
-			DestroyObject(l.gameObject);
+			line.transform.FindChild("button_buy").GetComponent<tk2dButton>().ButtonPressedEvent -= OnBuyButtonPressed;
+			line.currentSale = null;
+			DestroyObject(line.gameObject);
 		}
 
 		gemLines.Clear();
