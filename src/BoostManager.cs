@@ -16,7 +16,7 @@ public class BoostManager : MonoBehaviour
     [System.NonSerialized]
     public OnCompleteBoostEvent OnCompleteBoost;
     private tk2dButton btn_boost_rocket;
-    private BoostRocket br;
+    private BoostRocket rocketBoost;
     private int counter;
     private bool visible_rocket = false;
     private int scoreToOpenRocket = 10000;
@@ -42,10 +42,10 @@ public class BoostManager : MonoBehaviour
     /// </summary>
     public static BoostManager GetBoostManager()
     {
-        GameObject obj = GameObject.Find("BoostManager");
+        GameObject managerObject = GameObject.Find("BoostManager");
 
-        if (obj != null)
-            return obj.GetComponent<BoostManager>();
+        if (managerObject != null)
+            return managerObject.GetComponent<BoostManager>();
 
         return null;
     }
@@ -68,22 +68,22 @@ public class BoostManager : MonoBehaviour
             BoostType bt = (BoostType)(int)boostInfo["boost_type"];
 
             // Fallback with count 0, used when the level data lists no entry of this type.
-            LevelsData.Boost_Data boostinfo = new LevelsData.Boost_Data(bt, 0);
+            LevelsData.Boost_Data boostData = new LevelsData.Boost_Data(bt, 0);
 
 
             for (int i = 0; i < Data.Instance.levelsData.boost.Count; i++)
             {
                 if (Data.Instance.levelsData.boost[i].type == bt)
                 {
-                    boostinfo = Data.Instance.levelsData.boost[i];
+                    boostData = Data.Instance.levelsData.boost[i];
                     break;
                 }
             }
 
-            BaseBoost bb = BaseBoost.Create(this, boostinfo, boostButtons[index], index);
+            BaseBoost boost = BaseBoost.Create(this, boostData, boostButtons[index], index);
 
 
-            bost_level.Add(bb);
+            bost_level.Add(boost);
             index++;
         }
     }
@@ -100,11 +100,11 @@ public class BoostManager : MonoBehaviour
     /// Counts matched score down toward the rocket, from level index 4 on and only while the rocket
     /// is hidden; at zero or below the rocket appears.
     /// </summary>
-    void AddScore(object obj)
+    void AddScore(object score)
     {
-        if (!br.gameObject.active && !visible_rocket && Data.Instance.levelsData.currentLevel >= 4)
+        if (!rocketBoost.gameObject.active && !visible_rocket && Data.Instance.levelsData.currentLevel >= 4)
         {
-            counter -= (int)obj;
+            counter -= (int)score;
 
             if (counter <= 0)
             {
@@ -121,7 +121,7 @@ public class BoostManager : MonoBehaviour
     {
         if (useEffect)
         {
-            PositionF pos = br.GetPos;
+            PositionF pos = rocketBoost.GetPos;
             PositionF pos2 = pos;
 
             pos2.x += -0.1f;
@@ -139,18 +139,18 @@ public class BoostManager : MonoBehaviour
             ManagerEffect.ShowEffect("CFX_SmallExplosion", pos4);
         }
 
-        br.gameObject.SetActive(true);
+        rocketBoost.gameObject.SetActive(true);
         visible_rocket = true;
-        br.Count = 1;
+        rocketBoost.Count = 1;
     }
 
     /// <summary>
     /// Replaces both the threshold and the running counter, so progress already made toward the
     /// rocket is discarded.
     /// </summary>
-    void OnSetScoreToOpenRocket(object obj)
+    void OnSetScoreToOpenRocket(object score)
     {
-        int count = (int)obj;
+        int count = (int)score;
         Debug.Log("Change Rocket Score: " + count);
 
         scoreToOpenRocket = count;
@@ -168,7 +168,7 @@ public class BoostManager : MonoBehaviour
     void Start()
     {
         // Start must run before any score arrives, because AddScore and OnClickBlock dereference
-        // br without a null check.
+        // rocketBoost without a null check.
         counter = scoreToOpenRocket;
 
         EventManager.ListenEvent("CompleadMatchCounter", AddScore);
@@ -178,17 +178,17 @@ public class BoostManager : MonoBehaviour
         if (btn_transform != null)
         {
             btn_boost_rocket = btn_transform.GetComponent<tk2dButton>();
-            br = btn_boost_rocket.gameObject.AddComponent<BoostRocket>();
-            br.Status = BaseBoost.state.sleep;
+            rocketBoost = btn_boost_rocket.gameObject.AddComponent<BoostRocket>();
+            rocketBoost.Status = BaseBoost.state.sleep;
 
-            br.SetIndex = 5;
-            br.GetBoostType = BoostType.Rocket;
-            br.InitButton(btn_boost_rocket.GetComponent<tk2dButton>());
-            br.SetManager = this;
-            br.Count = 1;
-            br.GetManager = this;
-            br.LockedGraphics = true;
-            br.gameObject.SetActive(false);
+            rocketBoost.SetIndex = 5;
+            rocketBoost.GetBoostType = BoostType.Rocket;
+            rocketBoost.InitButton(btn_boost_rocket.GetComponent<tk2dButton>());
+            rocketBoost.SetManager = this;
+            rocketBoost.Count = 1;
+            rocketBoost.GetManager = this;
+            rocketBoost.LockedGraphics = true;
+            rocketBoost.gameObject.SetActive(false);
         }
 
         EventManager.ListenEvent("OnClickBlock", OnClickBlock);
@@ -213,20 +213,20 @@ public class BoostManager : MonoBehaviour
     /// Every level boost in the waitclick state gets the click, so two waiting boosts would both
     /// act on the same block.
     /// </summary>
-    void OnClickBlock(object obj)
+    void OnClickBlock(object block)
     {
         foreach (var b in bost_level)
         {
             if (b.Status == BaseBoost.state.waitclick)
-                b.ClickBox(obj as BaseBlock);
+                b.ClickBox(block as BaseBlock);
         }
 
         // Using the rocket hides it logically and restarts the score countdown at the full
         // threshold.
-        if (br.gameObject.active && visible_rocket && br.Status == BaseBoost.state.waitclick)
+        if (rocketBoost.gameObject.active && visible_rocket && rocketBoost.Status == BaseBoost.state.waitclick)
         {
             visible_rocket = false;
-            br.ClickBox(obj as BaseBlock);
+            rocketBoost.ClickBox(block as BaseBlock);
             counter = scoreToOpenRocket;
         }
     }
@@ -272,14 +272,14 @@ public class BoostManager : MonoBehaviour
         return false;
     }
 
-    public void EnableButtons(bool flag)
+    public void EnableButtons(bool enable)
     {
         if (!GameObject.Find("_Interface"))
             return;
 
         // Passing true resumes the timer and false pauses it; nothing happens when no "_Interface"
         // object exists.
-        EventManager.CreateEvent(flag ? "ResumeTimer" : "PauseTimer", null);
+        EventManager.CreateEvent(enable ? "ResumeTimer" : "PauseTimer", null);
     }
 
     public Vector3 GetPosNextBoost()
