@@ -163,16 +163,16 @@ public class BoostInitializer : MonoBehaviour
         }
     }
 
-    void EnableCancelButton(BaseBoost bb, bool flag)
+    void EnableCancelButton(BaseBoost boost, bool enable)
     {
-        if (bb != null && bb.transform.FindChild("buttonCancel") != null)
+        if (boost != null && boost.transform.FindChild("buttonCancel") != null)
         {
-            bb.GetComponent<tk2dButton>().enabled = !flag;
-            bb.transform.FindChild("buttonCancel").renderer.enabled = flag;
-            bb.transform.FindChild("buttonCancel").GetComponent<tk2dButton>().enabled = flag;
-            if (bb.transform.FindChild("buttonCancel").GetComponent<BoxCollider>() != null)
+            boost.GetComponent<tk2dButton>().enabled = !enable;
+            boost.transform.FindChild("buttonCancel").renderer.enabled = enable;
+            boost.transform.FindChild("buttonCancel").GetComponent<tk2dButton>().enabled = enable;
+            if (boost.transform.FindChild("buttonCancel").GetComponent<BoxCollider>() != null)
             {
-                bb.transform.FindChild("buttonCancel").GetComponent<BoxCollider>().enabled = flag;
+                boost.transform.FindChild("buttonCancel").GetComponent<BoxCollider>().enabled = enable;
             }
         }
     }
@@ -269,15 +269,15 @@ public class BoostInitializer : MonoBehaviour
         }
     }
 
-    private void EnableButtons(bool flag)
+    private void EnableButtons(bool enable)
     {
         if (transform.FindChild("button_close"))
         {
-            transform.FindChild("button_close").GetComponent<tk2dButton>().enabled = flag;
+            transform.FindChild("button_close").GetComponent<tk2dButton>().enabled = enable;
         }
         if (boostManager != null)
         {
-            boostManager.EnableButtons(flag);
+            boostManager.EnableButtons(enable);
         }
     }
 
