@@ -211,7 +211,7 @@ public class BoostInitializer : MonoBehaviour
             go = null;
         }
 
-        if (Data.Instance.levelsData.currentLevel == 16 && Data.Instance.tutorial_enabled && !Data.Instance.useFreeBoost)
+        if (Data.Instance.levelsData.currentLevel == (int)Core.MapLevelIndex.Sfera16 && Data.Instance.tutorial_enabled && !Data.Instance.useFreeBoost)
         {
             Data.Instance.useFreeBoost = true;
             Data.Instance.Save();
@@ -320,7 +320,7 @@ public class BoostInitializer : MonoBehaviour
             int price_map = int.Parse(boostsDataFinal[index]["price_map"].ToString());
             int price_game = int.Parse(boostsDataFinal[index]["price_game"].ToString());
             int eachPrice = (boostManager == null ? price_map : price_game);
-            if (boostManager != null && TutorialController.isActive && Data.Instance.levelsData.currentLevel == 16)
+            if (boostManager != null && TutorialController.isActive && Data.Instance.levelsData.currentLevel == (int)Core.MapLevelIndex.Sfera16)
             {
                 eachPrice = 0;
             }
