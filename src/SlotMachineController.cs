@@ -182,8 +182,8 @@ public class SlotMachineController : MonoBehaviour {
             for (int i = 0; i < 9; i++) {
                 // Icon ids run 1..COUNT_ICONS inclusive; the int overload of Random.Range excludes
                 // its upper bound.
-                int combo_index = UnityEngine.Random.Range(1, ProfileData.SlotMachineWinCombo.COUNT_ICONS + 1);
-                reelsCombo[i / 3, i % 3] = combo_index;
+                int icon = UnityEngine.Random.Range(1, ProfileData.SlotMachineWinCombo.COUNT_ICONS + 1);
+                reelsCombo[i / 3, i % 3] = icon;
             }
 
             int resultCompare = 0;
@@ -210,9 +210,9 @@ public class SlotMachineController : MonoBehaviour {
 
         if (winComboIndex != -1) {
             // Row 1 is the middle payline.
-            int randomRange = 1;
+            int middleRow = 1;
             for(int i = 0; i < 3; i++) {
-                reelsCombo[i, randomRange] = Data.Instance.profileData.winCombos[winComboIndex].combo[i];
+                reelsCombo[i, middleRow] = Data.Instance.profileData.winCombos[winComboIndex].combo[i];
             }
         }
 
@@ -373,14 +373,14 @@ public class SlotMachineController : MonoBehaviour {
         resultIsReady = true;
         int winComboIndex = -1;
 
-        Dictionary<string, object> a = JSONParser.JSONToDict(answer);
-        if ((a != null) && (a.ContainsKey("response")))
+        Dictionary<string, object> reply = JSONParser.JSONToDict(answer);
+        if ((reply != null) && (reply.ContainsKey("response")))
         {
-            Dictionary<string, object> b = a["response"] as Dictionary<string, object>;
+            Dictionary<string, object> response = reply["response"] as Dictionary<string, object>;
 
-            if ((b != null) && (!b.ContainsKey("error_code")))
+            if ((response != null) && (!response.ContainsKey("error_code")))
             {
-                Dictionary<string, object> item = a["response"] as Dictionary<string, object>;
+                Dictionary<string, object> item = reply["response"] as Dictionary<string, object>;
 
                 gettedCombo = new ProfileData.SlotMachineWinCombo();
                 gettedCombo.id = int.Parse(item["id"].ToString());
@@ -529,15 +529,15 @@ public class SlotMachineController : MonoBehaviour {
 		}
 	}
 
-    public void OnEnableButtons(bool flag) {
+    public void OnEnableButtons(bool enable) {
         // Assumes all three buttons exist in the scene; Find returning null here would throw.
-        GameObject.Find("button_spin").GetComponent<tk2dButton>().enabled = flag;
-        GameObject.Find("button_exit_to_map").GetComponent<tk2dButton>().enabled = flag;
-        GameObject.Find("buttonPayTable").GetComponent<tk2dButton>().enabled = flag;
+        GameObject.Find("button_spin").GetComponent<tk2dButton>().enabled = enable;
+        GameObject.Find("button_exit_to_map").GetComponent<tk2dButton>().enabled = enable;
+        GameObject.Find("buttonPayTable").GetComponent<tk2dButton>().enabled = enable;
 
         // обновляем ресурсы
         if (GameObject.Find("topPanel")) {
-            GameObject.Find("topPanel").GetComponent<TopPanelController>().Enable(flag);
+            GameObject.Find("topPanel").GetComponent<TopPanelController>().Enable(enable);
         }
 	}
 }
