@@ -33,13 +33,13 @@ public class GetMoreLiveWindowController : MonoBehaviour
 		
 		
 		
-		int live = Data.Instance.profileData.lives;
+		int lives = Data.Instance.profileData.lives;
 		
 		
 		// Above 4 lives the dialog offers the "coins" pack with the largest amount.
-		if (live>4) 
+		if (lives>4) 
 		{
-			Dictionary<string, object> res = null;
+			Dictionary<string, object> pack = null;
 			var shopData = Data.Instance.profileData.shopData;
 			for (int i=0; i<shopData.Count; i++) 
 			{
@@ -47,29 +47,29 @@ public class GetMoreLiveWindowController : MonoBehaviour
 				if (type != "coins")
 					continue;
 				
-				// minPrice actually holds the amount of the best pack so far; the first coins pack
+				// bestAmount holds the amount of the best pack so far; the first coins pack
 				// always wins when nothing is chosen yet.
-				int minPrice = res != null ? int.Parse(res["amount"].ToString()) : 0;
+				int bestAmount = pack != null ? int.Parse(pack["amount"].ToString()) : 0;
 				
-			    int currentPrice = int.Parse(shopData[i]["amount"].ToString());
-			    if (currentPrice > minPrice || res == null)
+			    int packAmount = int.Parse(shopData[i]["amount"].ToString());
+			    if (packAmount > bestAmount || pack == null)
 			    {
-					    res = shopData[i];
+					    pack = shopData[i];
 			    }
 			}
 			
-			if (res != null) 
+			if (pack != null) 
 			{
 				// The gem cost is read from price_id.
-				need_gems = int.Parse(res["price_id"].ToString());
-				will_lives = int.Parse(res["amount"].ToString());
-				GameObjectHelper.SetText(transform.FindChild("count_gems"), res["price_id"].ToString());
+				need_gems = int.Parse(pack["price_id"].ToString());
+				will_lives = int.Parse(pack["amount"].ToString());
+				GameObjectHelper.SetText(transform.FindChild("count_gems"), pack["price_id"].ToString());
 			}
 			
 			
 		} else 
 		{
-			Dictionary<string, object> res = null;
+			Dictionary<string, object> pack = null;
 			foreach (var data in Data.Instance.profileData.shopData) 
 			{
 				string type = data["type"].ToString();
@@ -78,19 +78,19 @@ public class GetMoreLiveWindowController : MonoBehaviour
 				int pack_lives = int.Parse(data["amount"].ToString());
 				// At 4 or fewer lives it offers the pack that brings lives to exactly 5, e.g. 2
 				// lives picks a 3-life pack. With no exact match the first coins pack is kept.
-				if (( pack_lives + live == 5) || (res == null)) 
+				if (( pack_lives + lives == 5) || (pack == null)) 
 				{
-					res = data;
+					pack = data;
 				}
 			}
-			if (res != null) 
+			if (pack != null) 
 			{
-				need_gems = int.Parse(res["price_id"].ToString());
-				will_lives = int.Parse(res["amount"].ToString());
-				GameObjectHelper.SetText(transform.FindChild("count_gems"), res["price_id"].ToString());
+				need_gems = int.Parse(pack["price_id"].ToString());
+				will_lives = int.Parse(pack["amount"].ToString());
+				GameObjectHelper.SetText(transform.FindChild("count_gems"), pack["price_id"].ToString());
 			}
 			transform.FindChild("last_lives_text").gameObject.renderer.enabled = true;
-			GameObjectHelper.SetText(transform.FindChild("last_lives_text"), live.ToString() + " Lives left!");
+			GameObjectHelper.SetText(transform.FindChild("last_lives_text"), lives.ToString() + " Lives left!");
 			liveRestoreTime = transform.FindChild("time_restore_lives");
 			if (liveRestoreTime != null) 
 			{
