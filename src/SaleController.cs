@@ -65,13 +65,13 @@ public class SaleController : MonoBehaviour
 			return;
 		}
 		
-		foreach (Dictionary<string, object> temp in list)
+		foreach (Dictionary<string, object> offer in list)
 		{
 			string id_item 	  = string.Empty;
 			string id_price   = string.Empty;
 			float stop_time   = -1;
 			
-			foreach (KeyValuePair<string, object> pair in temp)
+			foreach (KeyValuePair<string, object> pair in offer)
 			{
 				if (pair.Value == null) continue;
 				switch (pair.Key)
@@ -106,10 +106,10 @@ public class SaleController : MonoBehaviour
 		while (true)
 		{
 			float maxTimer = 0;
-			foreach (KeyValuePair<string, InfoSale> tempSale in _sales)
+			foreach (KeyValuePair<string, InfoSale> sale in _sales)
 			{
-				tempSale.Value.UpdateTimer();
-				if (tempSale.Value.Timer > maxTimer) maxTimer = tempSale.Value.Timer;
+				sale.Value.UpdateTimer();
+				if (sale.Value.Timer > maxTimer) maxTimer = sale.Value.Timer;
 			}
 			// Sent every frame with the longest time left across all sales, or 0 when there are
 			// none.
@@ -124,21 +124,21 @@ public class InfoSale
 	public string ID = null;
 	public string IDPrice = null;
 	public float Timer = -1.0f;
-	private float TempTimer = 0.0f;
+	private float lastTickTime = 0.0f;
 	public InfoSale(string id, string idPrice, float startTime)
 	{
 		ID = id;
 		IDPrice = idPrice;
 		Timer = startTime;
-		TempTimer = Time.realtimeSinceStartup;
+		lastTickTime = Time.realtimeSinceStartup;
 	}
 	public void UpdateTimer()
 	{
 		// Counts down one whole step per real second or more. This is unaffected by timeScale, and
 		// it is clamped at 0.
-		if (Timer > 0 && Time.realtimeSinceStartup - TempTimer > 1)
+		if (Timer > 0 && Time.realtimeSinceStartup - lastTickTime > 1)
 		{
-			TempTimer = Time.realtimeSinceStartup;
+			lastTickTime = Time.realtimeSinceStartup;
 			Timer--;
 			if (Timer <= 0) Timer = 0;
 		}

@@ -44,8 +44,8 @@ public class SaleTimerViewer : MonoBehaviour
 		{
 			TimeSpan t = TimeSpan.FromSeconds(time);
 			// Hours wrap at 24, because days are not shown.
-			string answer = string.Format("{0:00}", t.Hours) + ":" + string.Format("{0:00}", t.Minutes) + ":" + string.Format("{0:00}", t.Seconds);
-			Core.Helpers.GameObjectHelper.SetText(transform.FindChild("saleTime"), answer);
+			string timeText = string.Format("{0:00}", t.Hours) + ":" + string.Format("{0:00}", t.Minutes) + ":" + string.Format("{0:00}", t.Seconds);
+			Core.Helpers.GameObjectHelper.SetText(transform.FindChild("saleTime"), timeText);
 			// At zero the time label is removed for good. Later sales do not bring it back.
 			if ((int)time <= 0 && transform.FindChild("saleTime") != null) DestroyObject(transform.FindChild("saleTime").gameObject);
 		}
@@ -57,12 +57,12 @@ public class SaleTimerViewer : MonoBehaviour
 	{
 		if (colliderStatus == newStatus) return;
 		colliderStatus = status;
-		Collider[] temp = GetComponentsInChildren<Collider>();
+		Collider[] colliders = GetComponentsInChildren<Collider>();
 		// Only BoxColliders can be in these children. Any other Collider type makes the loop cast
 		// throw.
-		foreach (BoxCollider tempCollider in temp)
+		foreach (BoxCollider boxCollider in colliders)
 		{
-			tempCollider.enabled = newStatus;
+			boxCollider.enabled = newStatus;
 		}
 	}
 	
@@ -71,10 +71,10 @@ public class SaleTimerViewer : MonoBehaviour
 		// Guard flags make showing and hiding no-ops when the state has not changed.
 		if (status == false) return;
 		status = false;
-		Renderer[] temps = GetComponentsInChildren<Renderer>();
-		foreach (Renderer temp in temps)
+		Renderer[] renderers = GetComponentsInChildren<Renderer>();
+		foreach (Renderer childRenderer in renderers)
 		{
-			temp.enabled = false;
+			childRenderer.enabled = false;
 		}
 	}
 	
@@ -82,10 +82,10 @@ public class SaleTimerViewer : MonoBehaviour
 	{
 		if (status == true) return;
 		status = true;
-		Renderer[] temps = GetComponentsInChildren<Renderer>();
-		foreach (Renderer temp in temps)
+		Renderer[] renderers = GetComponentsInChildren<Renderer>();
+		foreach (Renderer childRenderer in renderers)
 		{
-			temp.enabled = true;
+			childRenderer.enabled = true;
 		}
 	}
 }
