@@ -146,8 +146,8 @@ public class MapBoostInfo : MonoBehaviour
 				// The buttons stay off until the shortfall window reports back through
 				// EnoughGemsClose.
 				EnableButtons(false);
-				GameObject ngw = Instantiate(Resources.Load("Prefabs/interface_elements/NotEnoughGemsWindow")) as GameObject;
-				if (ngw != null)
+				GameObject gemsWindow = Instantiate(Resources.Load("Prefabs/interface_elements/NotEnoughGemsWindow")) as GameObject;
+				if (gemsWindow != null)
 				{
 					// The shortfall picks a gem pack. For example, price 50 with 30 gems gives 20.
 					int needGems = price - Data.Instance.profileData.gems;
@@ -155,11 +155,11 @@ public class MapBoostInfo : MonoBehaviour
 					int gemsCount;
 					float foundedGemsPrice;
 					THHelper.GetOptimalGemsPacket(Data.Instance.profileData.shopData, needGems, out shopId, out gemsCount, out foundedGemsPrice);
-					ngw.GetComponent<NotEnoughGemsWindowController>().gems_price_id = shopId;
-					ngw.GetComponent<NotEnoughGemsWindowController>().gems_count = gemsCount;
-					ngw.GetComponent<NotEnoughGemsWindowController>().gems_price = foundedGemsPrice;
-					ngw.GetComponent<NotEnoughGemsWindowController>().lastWindowZPos = transform.position.z - 1;
-					ngw.GetComponent<NotEnoughGemsWindowController>().OnClose = EnoughGemsClose;
+					gemsWindow.GetComponent<NotEnoughGemsWindowController>().gems_price_id = shopId;
+					gemsWindow.GetComponent<NotEnoughGemsWindowController>().gems_count = gemsCount;
+					gemsWindow.GetComponent<NotEnoughGemsWindowController>().gems_price = foundedGemsPrice;
+					gemsWindow.GetComponent<NotEnoughGemsWindowController>().lastWindowZPos = transform.position.z - 1;
+					gemsWindow.GetComponent<NotEnoughGemsWindowController>().OnClose = EnoughGemsClose;
 				}
 			}
 		}
@@ -168,14 +168,14 @@ public class MapBoostInfo : MonoBehaviour
 	void BuyGems(tk2dButton btn)
 	{
 		EnableButtons(false);
-		GameObject wind = Instantiate(Resources.Load("Prefabs/interface_elements/AddGemsWindow")) as GameObject;
-		if (wind != null)
+		GameObject addGemsWindow = Instantiate(Resources.Load("Prefabs/interface_elements/AddGemsWindow")) as GameObject;
+		if (addGemsWindow != null)
 		{
-			wind.GetComponent<AddGemsWindowController>().OnCloseWindow = OnCloseWindowAddGemsWindow;
+			addGemsWindow.GetComponent<AddGemsWindowController>().OnCloseWindow = OnCloseWindowAddGemsWindow;
 			
-			Vector3 p = wind.transform.position;
+			Vector3 p = addGemsWindow.transform.position;
 			p.z = -90f;
-			wind.transform.position = p;
+			addGemsWindow.transform.position = p;
 		}		
 	}
 	
@@ -191,32 +191,32 @@ public class MapBoostInfo : MonoBehaviour
 		GameObjectHelper.SetText(transform.FindChild("gems_back/gems_text"), Data.Instance.profileData.gems.ToString());
 	}
 	
-	void EnableButtons(bool flag)
+	void EnableButtons(bool enable)
 	{
 		// OnMouseUp also reads this flag, so tapping the pop-up cannot close it while a gems
 		// window is open.
-		enableButtons = flag;
+		enableButtons = enable;
 		if (transform.FindChild("button_buy") != null)
 		{
-			transform.FindChild("button_buy").GetComponent<tk2dButton>().enabled = flag;
+			transform.FindChild("button_buy").GetComponent<tk2dButton>().enabled = enable;
 		}
 		if (transform.FindChild("gems_back/button_buy_gems") != null)
 		{
-			transform.FindChild("gems_back/button_buy_gems").GetComponent<tk2dButton>().enabled = flag;
+			transform.FindChild("gems_back/button_buy_gems").GetComponent<tk2dButton>().enabled = enable;
 		}
 	}
 	
-	void EnoughGemsClose (string res, NotEnoughGemsWindowController c)
+	void EnoughGemsClose (string result, NotEnoughGemsWindowController window)
 	{
 		// Closing the shortfall window also closes this pop-up with "close". "buy" keeps it open
 		// with the buttons back on. Any other result leaves the buttons disabled.
-		if (res == "close")
+		if (result == "close")
 		{
 			THHelper.EnableMapControl(false);
 			OnCloseEvent("close", this);
 			Destroy(gameObject);
 		}
-		else if (res == "buy")
+		else if (result == "buy")
 		{
 			EnableButtons(true);
 			THHelper.EnableMapControl(false);
