@@ -10,15 +10,15 @@ public class BoostBomb : BaseBoost
         Status = state.waitclick;
     }
 
-    public override void ClickBox(BaseBlock b)
+    public override void ClickBox(BaseBlock block)
     {
         GameAudio.Play("BombExplosion", false);
-        ManagerEffect.ShowEffect("BombEffect", new Position(b));
+        ManagerEffect.ShowEffect("BombEffect", new Position(block));
         Status = state.sleep;
 
         // Destroyable blocks are removed; a gnome is never destroyed, only has its obstacle
         // pre-unlocked.
-        foreach (var to_destroy in b.GetNeighoringBlockExtandMain())
+        foreach (var to_destroy in block.GetNeighoringBlockExtandMain())
         {
             if (to_destroy.CheckDestroy())
             {

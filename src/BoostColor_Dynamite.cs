@@ -8,7 +8,7 @@ public class BoostColor_Dynamite : BaseBoost
 {
     public BoostColor_Dynamite() { }
 
-    public override void ClickBox(BaseBlock b)
+    public override void ClickBox(BaseBlock block)
     {
         Status = state.sleep;
 
@@ -16,28 +16,28 @@ public class BoostColor_Dynamite : BaseBoost
         for (int y = GetManager.GPC.CurrentLevel; y < GetManager.GPC.CurrentLevel + 9; y++)
             for (int x = 0; x < GetManager.GPC.lvlSettings.field_width; x++)
             {
-                BaseBlock tmp = GetManager.GPC.GetBlock(x, y);
+                BaseBlock fieldBlock = GetManager.GPC.GetBlock(x, y);
 
 
-                if (tmp != null)
+                if (fieldBlock != null)
                 {
-                    if (tmp.CheckDestroy() && tmp.Data.type == BlockData.BLOCK_TYPE.REGULAR && tmp.Data.color == b.Data.color)
+                    if (fieldBlock.CheckDestroy() && fieldBlock.Data.type == BlockData.BLOCK_TYPE.REGULAR && fieldBlock.Data.color == block.Data.color)
                     {
                         // Blocks under a match lock are destroyed without the smoke effect.
-                        if (!tmp.GetObstacles.GetLockMatch )
-                            ManagerEffect.ShowEffect("CFX_SmokeExplosionAlt", new Position(tmp));
+                        if (!fieldBlock.GetObstacles.GetLockMatch )
+                            ManagerEffect.ShowEffect("CFX_SmokeExplosionAlt", new Position(fieldBlock));
 
-                        tmp.DestroyObject(false, false);
-                        tmp.GetObstacles.PreUnLock();
+                        fieldBlock.DestroyObject(false, false);
+                        fieldBlock.GetObstacles.PreUnLock();
                         isDestroy = true;
                     }
                 }
             }
 
-        if (!b.GetObstacles.GetLockMatch)
+        if (!block.GetObstacles.GetLockMatch)
         {
             GameAudio.Play("BombExplosion");
-            ManagerEffect.ShowEffect("CFX_SmokeExplosionAlt", new Position(b));
+            ManagerEffect.ShowEffect("CFX_SmokeExplosionAlt", new Position(block));
         }
 
         // CompleadMatch is raised only when at least one block was destroyed.
@@ -45,9 +45,9 @@ public class BoostColor_Dynamite : BaseBoost
             EventManager.CreateEvent("CompleadMatch", null);
 
         // A TNT target is removed from the field as well.
-        if (b.Data.type == BlockData.BLOCK_TYPE.TNT)
+        if (block.Data.type == BlockData.BLOCK_TYPE.TNT)
         {
-            GetManager.GPC.DelBlock(b);
+            GetManager.GPC.DelBlock(block);
         }
 
         CompleadUse();

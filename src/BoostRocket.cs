@@ -41,11 +41,10 @@ public class BoostRocket : BaseBoost
 
         GameAudio.Play("RocketStart");
 
-        // This local hides Component.gameObject inside this method only.
-        var gameObject = GameObject.Find("RocketReady");
+        var rocketReady = GameObject.Find("RocketReady");
 
-        if (gameObject != null)
-            Object.DestroyObject(gameObject);
+        if (rocketReady != null)
+            Object.DestroyObject(rocketReady);
 
         complead = true;
 
@@ -68,19 +67,19 @@ public class BoostRocket : BaseBoost
         while (true)
         {
 
-            BaseBlock bb = null;
+            BaseBlock block = null;
 
             if (rocketDelblock.Count > 0)
             {
-                bb = rocketDelblock[0];
+                block = rocketDelblock[0];
                 rocketDelblock.RemoveAt(0);
             }
 
 
-            if (bb != null)
+            if (block != null)
             {
-                ManagerEffect.ShowEffect("CFX_ElectricityBall", new Position(bb));
-                ManagerEffect.ShowEffect("CFX_ElectricityBolt", new Position(bb));
+                ManagerEffect.ShowEffect("CFX_ElectricityBall", new Position(block));
+                ManagerEffect.ShowEffect("CFX_ElectricityBolt", new Position(block));
                 offset++;
 
                 yield return new WaitForSeconds(0.1f);
@@ -107,10 +106,10 @@ public class BoostRocket : BaseBoost
 
     void OnDestroy()
     {
-        GameObject obj = GameObject.Find("RocketReady");
+        GameObject rocketReady = GameObject.Find("RocketReady");
 
-        if (obj != null)
-            Object.DestroyObject(obj);
+        if (rocketReady != null)
+            Object.DestroyObject(rocketReady);
     }
 
     /// <summary>
@@ -134,10 +133,10 @@ public class BoostRocket : BaseBoost
     /// </summary>
     protected override void Cancel()
     {
-        GameObject obj = GameObject.Find("RocketReady");
+        GameObject rocketReady = GameObject.Find("RocketReady");
 
-        if (obj != null)
-            Object.DestroyObject(obj);
+        if (rocketReady != null)
+            Object.DestroyObject(rocketReady);
 
         ManagerEffect.DelDublicat("CFX_SmokePuffsAltRocket");
 

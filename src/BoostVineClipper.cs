@@ -13,16 +13,16 @@ public class BoostVineClipper : BaseBoost
         Debug.Log("Boost Vine Clipper");
         bool isDestroy = false;
         GetManager.GPC.currentmap.Clear();
-        foreach (var v in GetManager.GPC.blocksData.Values)
+        foreach (var block in GetManager.GPC.blocksData.Values)
         {
-            if (!GetManager.GPC.IsPositionVisible(v))
+            if (!GetManager.GPC.IsPositionVisible(block))
                 continue;
 
-            if (v.Data.Grass && v.GetObstacles.GetLockMatch)
+            if (block.Data.Grass && block.GetObstacles.GetLockMatch)
             {
                 isDestroy = true;
 
-                v.DestroyObject(false, false);
+                block.DestroyObject(false, false);
 
             }
 
