@@ -73,11 +73,11 @@ private Transform Store;
 	void HandleButtonPressedEvent (tk2dButton source)
 	{
 		Debug.Log("Buy " + ItemName + " for " + ItemPrice);
-		StorePurchase sp = THHelper.StartNetworkInteraction(typeof(StorePurchase).Name) as StorePurchase;
+		StorePurchase purchase = THHelper.StartNetworkInteraction(typeof(StorePurchase).Name) as StorePurchase;
 		// The store window must already carry a StoreTabsController, since it receives the
 		// purchase status.
-		sp.Status += Store.GetComponent<StoreTabsController>().HandlePurchaseEvent;
-		sp.Buy(Item);
+		purchase.Status += Store.GetComponent<StoreTabsController>().HandlePurchaseEvent;
+		purchase.Buy(Item);
 	}
 
 	// Update is called once per frame

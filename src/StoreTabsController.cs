@@ -9,9 +9,9 @@ public class StoreTabsController : MonoBehaviour
 {
     private string ActiveTab;
     private Rect CropArea;
-    private Transform List;
+    private Transform ScrollList;
     private Vector3 ListInitialPosition;
-    private ControlsController cc;
+    private ControlsController controls;
     private bool FingerPressed;
     private List<Transform> Children = new List<Transform>();
     private Dictionary<string, List<Dictionary<string, object>>> dictItems = new Dictionary<string, List<Dictionary<string, object>>>();
@@ -22,18 +22,18 @@ public class StoreTabsController : MonoBehaviour
 	void Start() 
     {
         GameAudio.Play("OpenMarket");
-        foreach (Transform b in this.transform.Find("Buttons"))
+        foreach (Transform button in this.transform.Find("Buttons"))
         {
-            b.GetComponent<tk2dButton>().ButtonPressedEvent += HandleButtonPressedEvent;
-            b.GetComponent<tk2dSprite>().SetSprite((b.name + "_inact").ToLower());
+            button.GetComponent<tk2dButton>().ButtonPressedEvent += HandleButtonPressedEvent;
+            button.GetComponent<tk2dSprite>().SetSprite((button.name + "_inact").ToLower());
         }
         foreach (Transform tab in this.transform.Find("Items"))
         {
             tab.gameObject.SetActive(false);
         }
         
-        cc = new ControlsController(Control.CONTROL_TOUCH);
-        cc.AddListener(this.gameObject);   
+        controls = new ControlsController(Control.CONTROL_TOUCH);
+        controls.AddListener(this.gameObject);   
 
         transform.Find("ScrollArea").GetComponent<tk2dButton>().ButtonPressedEvent += HandleButtonPressedEvent;
         CropArea = new Rect(transform.position.x - 300, transform.position.y - 365, 600, 710);
@@ -69,8 +69,8 @@ public class StoreTabsController : MonoBehaviour
 
     private void Update()
     {
-        if (cc != null)
-            cc.Update();
+        if (controls != null)
+            controls.Update();
     }
 
     private void HandleButtonPressedEvent(tk2dButton source)
@@ -103,11 +103,11 @@ public class StoreTabsController : MonoBehaviour
 	}
 
 
-    void OnControlMessage_Move(ControlInfo cc)
+    void OnControlMessage_Move(ControlInfo info)
     {
         if (FingerPressed)
         {
-            List.localPosition = new Vector3(List.localPosition.x, List.localPosition.y + AdjustPos(cc.deltaPos.y), List.localPosition.z);
+            ScrollList.localPosition = new Vector3(ScrollList.localPosition.x, ScrollList.localPosition.y + AdjustPos(info.deltaPos.y), ScrollList.localPosition.z);
             foreach (Transform t in Children)
             {
                 Crop(t);
@@ -137,7 +137,7 @@ public class StoreTabsController : MonoBehaviour
             if (ActiveTab != null && ActiveTab != string.Empty)
             {
                 newTab = transform.Find("Items/" + ActiveTab);
-                List = newTab;
+                ScrollList = newTab;
                 Debug.Log("Active: " + ActiveTab);
 
                 GameAudio.Play("TabChange");
@@ -154,19 +154,19 @@ public class StoreTabsController : MonoBehaviour
 
             for (int i = 0; i < dictItem.Count; i++)
             {
-                GameObject obj = Instantiate (Resources.Load ("Prefabs/interface_elements/Item")) as GameObject;
+                GameObject itemObject = Instantiate (Resources.Load ("Prefabs/interface_elements/Item")) as GameObject;
 
-                if (obj != null)
+                if (itemObject != null)
                 {
-                	obj.transform.parent = newTab;
-                    Vector3 pos = obj.transform.localPosition;
+                	itemObject.transform.parent = newTab;
+                    Vector3 pos = itemObject.transform.localPosition;
                     pos.x = transform.position.x;
                     pos.y = -150 - i * 150;
                     pos.z = -0.5f;
-                    obj.transform.localPosition = pos;
+                    itemObject.transform.localPosition = pos;
 
-                    obj.GetComponent<StoreItemController>().SetData(dictItem[i]);
-                    Children.Add(obj.transform);
+                    itemObject.GetComponent<StoreItemController>().SetData(dictItem[i]);
+                    Children.Add(itemObject.transform);
                 }
             }
         }
