@@ -9,20 +9,20 @@ public class BoostDescription : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-        var btn_c = transform.Find("btn_exit");
-        var btn_b = transform.Find("btn_buy");
+        var exitButton = transform.Find("btn_exit");
+        var buyButton = transform.Find("btn_buy");
 
-        if (btn_c != null) {
+        if (exitButton != null) {
             // Both buttons go to OnClickBtn, which tells them apart by object name.
-            btn_c.GetComponent<tk2dButton>().ButtonPressedEvent += OnClickBtn;
+            exitButton.GetComponent<tk2dButton>().ButtonPressedEvent += OnClickBtn;
         }
-        if (btn_b != null) {
-            btn_b.GetComponent<tk2dButton>().ButtonPressedEvent += OnClickBtn;
+        if (buyButton != null) {
+            buyButton.GetComponent<tk2dButton>().ButtonPressedEvent += OnClickBtn;
         }
 
         var image = transform.Find("icon");
         var text = transform.Find("Text_Description");
-        var name = transform.Find("Text_name");
+        var nameText = transform.Find("Text_name");
 
         // ForceBuild makes the new text show at once.
         if (text != null) {
@@ -30,8 +30,8 @@ public class BoostDescription : MonoBehaviour {
             tm.text = Description_Boost;
             tm.ForceBuild();
         }
-        if (name != null) {
-            var tm = name.GetComponent<tk2dTextMesh>();
+        if (nameText != null) {
+            var tm = nameText.GetComponent<tk2dTextMesh>();
             tm.text = Name_Boost;
             tm.ForceBuild();
         }

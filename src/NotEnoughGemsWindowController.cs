@@ -18,7 +18,7 @@ public class NotEnoughGemsWindowController : MonoBehaviour {
     /// When OnClose is set, the caller owns restoring map input and the field buttons; the window
     /// only reports "close" or "buy".
     /// </summary>
-    public delegate void OnCloseEvent(string result, NotEnoughGemsWindowController t);
+    public delegate void OnCloseEvent(string result, NotEnoughGemsWindowController window);
     public OnCloseEvent OnClose;
 	// Use this for initialization
 	void Start () 

@@ -20,9 +20,9 @@ public class SlotWinComboLineController : MonoBehaviour {
     /// <summary>
     /// Shows one pay-table row: the three combo icons and its gem reward.
     /// </summary>
-    public void SetCombo(ProfileData.SlotMachineWinCombo c) {
-        int[] combo = c.combo;
-        int win_sum = c.gems;
+    public void SetCombo(ProfileData.SlotMachineWinCombo winCombo) {
+        int[] combo = winCombo.combo;
+        int win_sum = winCombo.gems;
         string reel1_sprite = "icon" + string.Format("{0:00}", combo[0]);
         transform.FindChild("reel1").GetComponent<tk2dSprite>().SetSprite(reel1_sprite);
 

@@ -30,8 +30,8 @@ public class StorePurchase : MonoBehaviour
         if (price > Data.Instance.profileData.gems)
         {
             // As MapBoostInfo: the shortfall picks the gem pack offered.
-            NotEnoughGemsWindowController ngw = (Instantiate(Resources.Load("Prefabs/interface_elements/NotEnoughGemsWindow")) as GameObject).GetComponent<NotEnoughGemsWindowController>();
-            THHelper.GetOptimalGemsPacket(Data.Instance.profileData.shopData, price - Data.Instance.profileData.gems, out ngw.gems_price_id, out ngw.gems_count, out ngw.gems_price);
+            NotEnoughGemsWindowController gemsWindow = (Instantiate(Resources.Load("Prefabs/interface_elements/NotEnoughGemsWindow")) as GameObject).GetComponent<NotEnoughGemsWindowController>();
+            THHelper.GetOptimalGemsPacket(Data.Instance.profileData.shopData, price - Data.Instance.profileData.gems, out gemsWindow.gems_price_id, out gemsWindow.gems_count, out gemsWindow.gems_price);
             OnBuy(null, 0, false);
             return;
         }
