@@ -192,17 +192,17 @@ public class SlotMachineController : MonoBehaviour {
 
                 // Starts at 3 and loses one per row that breaks the combo, so a nonzero total
                 // means some row fully matches.
-                int compare4reels = 3;
+                int matchingRows = 3;
 
                 for (int j = 0; j < 3; j++) {
                     for (int i = 0; i < 3; i++) {
                         if (combo.combo[i] != reelsCombo[i, j]) {
-                            compare4reels--;
+                            matchingRows--;
                             break;
                         }
                     }
                 }
-                resultCompare += compare4reels;
+                resultCompare += matchingRows;
             }
 
             found = resultCompare == 0;
@@ -404,15 +404,15 @@ public class SlotMachineController : MonoBehaviour {
                 // Maps the returned icons to a local combo index so the middle row can show them;
                 // the first combo with all three icons equal wins.
                 for (int winComboIndexCompare = 0; winComboIndexCompare < Data.Instance.profileData.winCombos.Count; winComboIndexCompare++) {
-                    int compare4reels = 0;
+                    int matchingIcons = 0;
 
                     for (int i = 0; i < 3; i++) {
                         if (Data.Instance.profileData.winCombos[winComboIndexCompare].combo[i] == gettedCombo.combo[i]) {
-                            compare4reels++;
+                            matchingIcons++;
                         }
                     }
 
-                    if (compare4reels == 3) {
+                    if (matchingIcons == 3) {
                         winComboIndex = winComboIndexCompare;
                         break;
                     }
