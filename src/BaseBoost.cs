@@ -133,7 +133,7 @@ public class BaseBoost : MonoBehaviour {
     /// <summary>
     /// The click sound always plays. With 0 charges, nothing else happens.
     /// </summary>
-    void BtnClick(tk2dButton btn) {
+    void BtnClick(tk2dButton source) {
         GameAudio.Play("SmallButtonClick");
         if (Count > 0) {
             Debug.Log("OnClickBtn");

@@ -43,10 +43,10 @@ public class BoostInitializer : MonoBehaviour
             {
                 boosts[i].transform.FindChild("buttonCancel").GetComponent<tk2dButton>().ButtonPressedEvent += OnCancelBoost;
             }
-            Transform t = boosts[i].transform.FindChild("boostImg");
-            if (t != null)
+            Transform boostImage = boosts[i].transform.FindChild("boostImg");
+            if (boostImage != null)
             {
-                t.renderer.enabled = false;
+                boostImage.renderer.enabled = false;
             }
         }
 
@@ -74,11 +74,11 @@ public class BoostInitializer : MonoBehaviour
             {
                 spriteName = item["boost_sprite"].ToString();
             }
-            Transform t = boosts[index].transform.FindChild("boostImg");
-            if (t != null)
+            Transform boostImage = boosts[index].transform.FindChild("boostImg");
+            if (boostImage != null)
             {
-                t.renderer.enabled = true;
-                t.GetComponent<tk2dSprite>().SetSprite(spriteName);
+                boostImage.renderer.enabled = true;
+                boostImage.GetComponent<tk2dSprite>().SetSprite(spriteName);
             }
             index++;
             if (index == boosts.Length)

@@ -46,11 +46,11 @@ public class BoostMagicMagnet : BaseBoost
             b2.Data.X = pos1.x;
             b2.Data.Y = pos1.y;
 
-            Vector3 v = b1.transform.position;
-            Vector3 v1 = b2.transform.position;
+            Vector3 worldPos1 = b1.transform.position;
+            Vector3 worldPos2 = b2.transform.position;
 
-            b1.transform.position = v1;
-            b2.transform.position = v;
+            b1.transform.position = worldPos2;
+            b2.transform.position = worldPos1;
 
             // Both keys are removed before re-adding, since Add throws on a key that is still
             // present.
