@@ -230,7 +230,7 @@ public class AddGemsWindowController : MonoBehaviour
 		}
 
 		// sort items by amount of purchase
-		List <Dictionary<string, object>> tempList = new List<Dictionary<string, object>>();
+		List <Dictionary<string, object>> sortedGems = new List<Dictionary<string, object>>();
 		// Selection sort by ascending amount. Each pass moves the smallest remaining item, and
 		// ties keep their original order because the comparison is strict.
 		for (int i = 0, iMax = gemsList.Count; i < iMax; i++)
@@ -259,19 +259,19 @@ public class AddGemsWindowController : MonoBehaviour
 					item["description"] = string.Empty;
 				}
 
-				tempList.Add(gemsList[index]);
+				sortedGems.Add(gemsList[index]);
 				gemsList.Remove(gemsList[index]);
 			}
 		}
 
-		for (int i = 0; i < tempList.Count; i++)
+		for (int i = 0; i < sortedGems.Count; i++)
 		{
 			int amount = 0;
-			int.TryParse(tempList[i]["amount"].ToString(), out amount);
+			int.TryParse(sortedGems[i]["amount"].ToString(), out amount);
 
-			string price_id = tempList[i]["price_id"].ToString();
+			string price_id = sortedGems[i]["price_id"].ToString();
 			// The best-value flag is stored as the string "1".
-			bool deal  = tempList[i]["flag_best_value"].ToString().ToLower() =="1";
+			bool deal  = sortedGems[i]["flag_best_value"].ToString().ToLower() =="1";
 
 			// The first, smallest pack sets the per-gem baseline and gets offer 0. Later packs
 			// show the percent saved per gem. Example: 1.00 for 100 gems is 0.01 each, and 4.00
@@ -299,13 +299,13 @@ public class AddGemsWindowController : MonoBehaviour
 
 				go.transform.parent = transform;
 
-				go.GetComponent<AddGemsLineController>().itemInfo = tempList[i];
+				go.GetComponent<AddGemsLineController>().itemInfo = sortedGems[i];
 				go.GetComponent<AddGemsLineController>().index = prefeb_index;
-				go.GetComponent<AddGemsLineController>().total_count = tempList.Count;
+				go.GetComponent<AddGemsLineController>().total_count = sortedGems.Count;
 				go.GetComponent<AddGemsLineController>().offer_value = offer_value;
 				go.GetComponent<AddGemsLineController>().best_deal = deal;
 
-				string id = (tempList[i].ContainsKey("id") ? tempList[i]["id"] : string.Empty) as string;
+				string id = (sortedGems[i].ContainsKey("id") ? sortedGems[i]["id"] : string.Empty) as string;
 
 				// A sale is looked up only when the item has an id and a SaleController exists.
 				if(id != string.Empty && SaleController.Instance != null)
