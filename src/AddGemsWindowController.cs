@@ -45,13 +45,13 @@ public class AddGemsWindowController : MonoBehaviour
 		Transform exitButton = transform.FindChild("buttons/exit_button");
 		if (exitButton != null)
 		{
-			exitButton.GetComponent<tk2dButton>().ButtonPressedEvent += HandleButtonPressedEvent1;
+			exitButton.GetComponent<tk2dButton>().ButtonPressedEvent += OnCloseButtonPressed;
 		}
 
 		Transform backButton = transform.FindChild("buttons/back_button");
 		if (backButton != null)
 		{
-			backButton.GetComponent<tk2dButton>().ButtonPressedEvent += HandleButtonPressedEvent1;
+			backButton.GetComponent<tk2dButton>().ButtonPressedEvent += OnCloseButtonPressed;
 		}
 		if (Camera.main.GetComponent<SlotMachineController>())
 			Camera.main.GetComponent<SlotMachineController>().OnEnableButtons(false);
@@ -63,15 +63,15 @@ public class AddGemsWindowController : MonoBehaviour
 	{
 		// The event payload is a boxed float, so it is unboxed as float before the cast to int.
 		// Fractional seconds are truncated.
-		int tm = (int)(float)obj;
+		int secondsLeft = (int)(float)obj;
 		// Reacts only when the whole-second value changes.
-		if (saleOldTime != tm)
+		if (saleOldTime != secondsLeft)
 		{
 			Debug.Log("OnChangeSaleTimer :" + (float)obj);
 			// At zero the timer label is removed and the list is rebuilt, unless a purchase has
 			// removed it. The old lines are cleared, dropping their sale references, before the
 			// SaleController object is destroyed.
-			if (tm <= 0)
+			if (secondsLeft <= 0)
 			{
 				DestroyObject(transform.FindChild("saleTimer").gameObject);
 				ClearPriceList();
@@ -81,14 +81,14 @@ public class AddGemsWindowController : MonoBehaviour
 			else
 			{
 				// Example: 3725 seconds shows as "01:02:05 left".
-				var time = TimeSpan.FromSeconds(tm);
-				string ss = string.Format("{0:00}", time.Hours) + ":" + string.Format("{0:00}", time.Minutes) + ":" +
+				var time = TimeSpan.FromSeconds(secondsLeft);
+				string timeText = string.Format("{0:00}", time.Hours) + ":" + string.Format("{0:00}", time.Minutes) + ":" +
 					string.Format("{0:00}", time.Seconds) +  " left";
-				Core.Helpers.GameObjectHelper.SetText(transform.FindChild("saleTimer"), ss);
+				Core.Helpers.GameObjectHelper.SetText(transform.FindChild("saleTimer"), timeText);
 			}
 
 		}
-		saleOldTime = tm;
+		saleOldTime = secondsLeft;
 	}
 
 	void OnDestroy()
@@ -97,7 +97,7 @@ public class AddGemsWindowController : MonoBehaviour
 		EventManager.UnlistenEvent("OnChangeTimerSale", OnChangeSaleTimer);
 	}
 
-	private void HandleButtonPressedEvent1(tk2dButton source)
+	private void OnCloseButtonPressed(tk2dButton source)
 	{
 		GameAudio.Play("SmallButtonClick");
 
@@ -116,7 +116,7 @@ public class AddGemsWindowController : MonoBehaviour
 	/// The clicked button's parent holds the line's item data. The amount is kept in a field
 	/// because OnBuy later credits it.
 	/// </summary>
-	private void HandleButtonPressedEvent(tk2dButton source)
+	private void OnBuyButtonPressed(tk2dButton source)
 	{
 		GameAudio.Play("SmallButtonClick");
 
@@ -133,9 +133,9 @@ public class AddGemsWindowController : MonoBehaviour
 
 		// Every gem line is removed once a purchase starts, so no second buy can be pressed while
 		// it is processing.
-		GameObject[] glist = GameObject.FindGameObjectsWithTag("AddGemsLine");
-		for (int i = 0; i < glist.Length; i++)
-			Destroy(glist[i]);
+		GameObject[] gemLineObjects = GameObject.FindGameObjectsWithTag("AddGemsLine");
+		for (int i = 0; i < gemLineObjects.Length; i++)
+			Destroy(gemLineObjects[i]);
 		gemLines.Clear();
 
 		var sale = source.transform.parent.GetComponent<AddGemsLineController>().currentSale;
@@ -230,7 +230,7 @@ public class AddGemsWindowController : MonoBehaviour
 		}
 
 		// sort items by amount of purchase
-		List <Dictionary<string, object>> tempList = new List<Dictionary<string, object>>();
+		List <Dictionary<string, object>> sortedGems = new List<Dictionary<string, object>>();
 		// Selection sort by ascending amount. Each pass moves the smallest remaining item, and
 		// ties keep their original order because the comparison is strict.
 		for (int i = 0, iMax = gemsList.Count; i < iMax; i++)
@@ -259,19 +259,19 @@ public class AddGemsWindowController : MonoBehaviour
 					item["description"] = string.Empty;
 				}
 
-				tempList.Add(gemsList[index]);
+				sortedGems.Add(gemsList[index]);
 				gemsList.Remove(gemsList[index]);
 			}
 		}
 
-		for (int i = 0; i < tempList.Count; i++)
+		for (int i = 0; i < sortedGems.Count; i++)
 		{
 			int amount = 0;
-			int.TryParse(tempList[i]["amount"].ToString(), out amount);
+			int.TryParse(sortedGems[i]["amount"].ToString(), out amount);
 
-			string price_id = tempList[i]["price_id"].ToString();
+			string price_id = sortedGems[i]["price_id"].ToString();
 			// The best-value flag is stored as the string "1".
-			bool deal  = tempList[i]["flag_best_value"].ToString().ToLower() =="1";
+			bool deal  = sortedGems[i]["flag_best_value"].ToString().ToLower() =="1";
 
 			// The first, smallest pack sets the per-gem baseline and gets offer 0. Later packs
 			// show the percent saved per gem. Example: 1.00 for 100 gems is 0.01 each, and 4.00
@@ -299,13 +299,13 @@ public class AddGemsWindowController : MonoBehaviour
 
 				go.transform.parent = transform;
 
-				go.GetComponent<AddGemsLineController>().itemInfo = tempList[i];
+				go.GetComponent<AddGemsLineController>().itemInfo = sortedGems[i];
 				go.GetComponent<AddGemsLineController>().index = prefeb_index;
-				go.GetComponent<AddGemsLineController>().total_count = tempList.Count;
+				go.GetComponent<AddGemsLineController>().total_count = sortedGems.Count;
 				go.GetComponent<AddGemsLineController>().offer_value = offer_value;
 				go.GetComponent<AddGemsLineController>().best_deal = deal;
 
-				string id = (tempList[i].ContainsKey("id") ? tempList[i]["id"] : string.Empty) as string;
+				string id = (sortedGems[i].ContainsKey("id") ? sortedGems[i]["id"] : string.Empty) as string;
 
 				// A sale is looked up only when the item has an id and a SaleController exists.
 				if(id != string.Empty && SaleController.Instance != null)
@@ -314,7 +314,7 @@ public class AddGemsWindowController : MonoBehaviour
 				}
 
 				go.transform.FindChild("button_buy").GetComponent<tk2dButton>().ButtonPressedEvent +=
-					HandleButtonPressedEvent;
+					OnBuyButtonPressed;
 
 
 				prefeb_index++;
@@ -325,11 +325,11 @@ public class AddGemsWindowController : MonoBehaviour
 
 	private void ClearPriceList()
 	{
-		foreach(AddGemsLineController l in gemLines)
+		foreach(AddGemsLineController line in gemLines)
 		{
-			l.transform.FindChild("button_buy").GetComponent<tk2dButton>().ButtonPressedEvent -= HandleButtonPressedEvent;
-			l.currentSale = null;
-			DestroyObject(l.gameObject);
+			line.transform.FindChild("button_buy").GetComponent<tk2dButton>().ButtonPressedEvent -= OnBuyButtonPressed;
+			line.currentSale = null;
+			DestroyObject(line.gameObject);
 		}
 
 		gemLines.Clear();

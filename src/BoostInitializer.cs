@@ -43,10 +43,10 @@ public class BoostInitializer : MonoBehaviour
             {
                 boosts[i].transform.FindChild("buttonCancel").GetComponent<tk2dButton>().ButtonPressedEvent += OnCancelBoost;
             }
-            Transform t = boosts[i].transform.FindChild("boostImg");
-            if (t != null)
+            Transform boostImage = boosts[i].transform.FindChild("boostImg");
+            if (boostImage != null)
             {
-                t.renderer.enabled = false;
+                boostImage.renderer.enabled = false;
             }
         }
 
@@ -74,11 +74,11 @@ public class BoostInitializer : MonoBehaviour
             {
                 spriteName = item["boost_sprite"].ToString();
             }
-            Transform t = boosts[index].transform.FindChild("boostImg");
-            if (t != null)
+            Transform boostImage = boosts[index].transform.FindChild("boostImg");
+            if (boostImage != null)
             {
-                t.renderer.enabled = true;
-                t.GetComponent<tk2dSprite>().SetSprite(spriteName);
+                boostImage.renderer.enabled = true;
+                boostImage.GetComponent<tk2dSprite>().SetSprite(spriteName);
             }
             index++;
             if (index == boosts.Length)
@@ -163,16 +163,16 @@ public class BoostInitializer : MonoBehaviour
         }
     }
 
-    void EnableCancelButton(BaseBoost bb, bool flag)
+    void EnableCancelButton(BaseBoost boost, bool enable)
     {
-        if (bb != null && bb.transform.FindChild("buttonCancel") != null)
+        if (boost != null && boost.transform.FindChild("buttonCancel") != null)
         {
-            bb.GetComponent<tk2dButton>().enabled = !flag;
-            bb.transform.FindChild("buttonCancel").renderer.enabled = flag;
-            bb.transform.FindChild("buttonCancel").GetComponent<tk2dButton>().enabled = flag;
-            if (bb.transform.FindChild("buttonCancel").GetComponent<BoxCollider>() != null)
+            boost.GetComponent<tk2dButton>().enabled = !enable;
+            boost.transform.FindChild("buttonCancel").renderer.enabled = enable;
+            boost.transform.FindChild("buttonCancel").GetComponent<tk2dButton>().enabled = enable;
+            if (boost.transform.FindChild("buttonCancel").GetComponent<BoxCollider>() != null)
             {
-                bb.transform.FindChild("buttonCancel").GetComponent<BoxCollider>().enabled = flag;
+                boost.transform.FindChild("buttonCancel").GetComponent<BoxCollider>().enabled = enable;
             }
         }
     }
@@ -211,7 +211,7 @@ public class BoostInitializer : MonoBehaviour
             go = null;
         }
 
-        if (Data.Instance.levelsData.currentLevel == 16 && Data.Instance.tutorial_enabled && !Data.Instance.useFreeBoost)
+        if (Data.Instance.levelsData.currentLevel == (int)Core.MapLevelIndex.Sfera16 && Data.Instance.tutorial_enabled && !Data.Instance.useFreeBoost)
         {
             Data.Instance.useFreeBoost = true;
             Data.Instance.Save();
@@ -269,15 +269,15 @@ public class BoostInitializer : MonoBehaviour
         }
     }
 
-    private void EnableButtons(bool flag)
+    private void EnableButtons(bool enable)
     {
         if (transform.FindChild("button_close"))
         {
-            transform.FindChild("button_close").GetComponent<tk2dButton>().enabled = flag;
+            transform.FindChild("button_close").GetComponent<tk2dButton>().enabled = enable;
         }
         if (boostManager != null)
         {
-            boostManager.EnableButtons(flag);
+            boostManager.EnableButtons(enable);
         }
     }
 
@@ -320,7 +320,7 @@ public class BoostInitializer : MonoBehaviour
             int price_map = int.Parse(boostsDataFinal[index]["price_map"].ToString());
             int price_game = int.Parse(boostsDataFinal[index]["price_game"].ToString());
             int eachPrice = (boostManager == null ? price_map : price_game);
-            if (boostManager != null && TutorialController.isActive && Data.Instance.levelsData.currentLevel == 16)
+            if (boostManager != null && TutorialController.isActive && Data.Instance.levelsData.currentLevel == (int)Core.MapLevelIndex.Sfera16)
             {
                 eachPrice = 0;
             }
