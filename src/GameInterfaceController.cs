@@ -400,21 +400,21 @@ public class GameInterfaceController : MonoBehaviour
 		// Each star sound plays once, guarded by its own flag; the three-star check runs before
 		// the two-star one, so when one score update fills stars two and three, "ThreeStar" plays
 		// before "TwoStar".
-		if(sc1_filled && !finish_start1)
+		if(sc1_filled && !star1_reached)
 		{
 			GameAudio.Play("OneStar");
-			finish_start1 = true;
+			star1_reached = true;
 		}
 
-		if((sc1_filled && sc2_filled && sc3_filled) && !finish_start3)
+		if((sc1_filled && sc2_filled && sc3_filled) && !star3_reached)
 		{
-			finish_start3 = true;
+			star3_reached = true;
 			GameAudio.Play("ThreeStar");
 		}
 
-		if(sc2_filled && !finish_start2)
+		if(sc2_filled && !star2_reached)
 		{
-			finish_start2 = true;
+			star2_reached = true;
 			GameAudio.Play("TwoStar");
 		}
 
@@ -516,9 +516,9 @@ public class GameInterfaceController : MonoBehaviour
 			finalWindow.GetComponent<LevCompleteWindowController>().star = isWin ? Data.Instance.levelsData.levels[curLevel][2] : 0;
 		}
 	}
-	private bool finish_start1 = false; 
-	private bool finish_start3 = false; 
-	private bool finish_start2 = false;
+	private bool star1_reached = false; 
+	private bool star3_reached = false; 
+	private bool star2_reached = false;
 	private Transform rocket_bonus_button;
 	private Transform root_btn;
 }
