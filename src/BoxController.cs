@@ -744,7 +744,7 @@ public class BoxController : MonoBehaviour
 	/// <summary>
 	/// Gives only the direct matching neighbours, without recursion and without marking Checked.
 	/// </summary>
-	public List<BoxController> SameColorNeighbors_2() 
+	public List<BoxController> DirectSameColorNeighbors() 
 	{		
 		if ( color == BoxColor.None && !Set_Get_Grass && !SetGlassActive && !Set_Get_Lock && SetLevelWooden == 0 )
 		{

@@ -871,7 +871,7 @@ public class GameplayController : MonoBehaviour {
             {
                 if (rune_box.Set_Get_Rune)
                 {
-                    foreach (BoxController select in rune_box.SameColorNeighbors_2())
+                    foreach (BoxController select in rune_box.DirectSameColorNeighbors())
                     {
                         if (IsRuneDestr(rune_box, select))
                         {
