@@ -420,7 +420,7 @@ public class GameProcessController : MonoBehaviour {
 
 #region MagicPrototype
 
-    public bool Exits(BaseBlock searchBlock) {
+    public bool Exists(BaseBlock searchBlock) {
         bool answer = false;
         foreach (var block in blocksData.Values) {
             if (block == searchBlock) answer = true;
